@@ -20,6 +20,13 @@ public class Game : MonoBehaviour
     private GameObject m_BlankCenter; // 画面中央（顔の色）
     private int m_nBlank = 0;	// ブランキー番号
 
+    // モード（SetMode の値）
+    public static class MODE
+    {
+        public const int GAME = 0;      // 行動側
+        public const int BATTLE = 1;    // 戦闘側
+    }
+
     public double Version
     {
         get
@@ -86,7 +93,7 @@ public class Game : MonoBehaviour
         }
 
         // トピック未初期化状態
-        if (m_Topicer.Mode == Topicer.MODE.UNINIT)
+        if (m_Topicer.Mode == Topicer.MODE.BEFORE)
         {
             return;
         }

@@ -1082,7 +1082,7 @@ public class GameBow : MonoBehaviour
 
                 m_Target.GetComponent<SpriteRenderer>().enabled = false;
 
-                SoundPlayer.instance.PlaySE( "se004" );
+                Singleton<SoundPlayer>.instance.PlaySE( "se004" );
             }
         }
     }
@@ -1605,12 +1605,12 @@ public class GameBow : MonoBehaviour
         if( m_nHit == 1 ) {
             m_nSwingCount = 4;
             m_fSwingValue = 0.05f;
-            SoundPlayer.instance.PlaySE( "se005" );
+            Singleton<SoundPlayer>.instance.PlaySE( "se005" );
         }
         if( m_nHit == 2 ) {
             m_nSwingCount = 4;
             m_fSwingValue = 0.15f;
-            SoundPlayer.instance.PlaySE( "se006" );
+            Singleton<SoundPlayer>.instance.PlaySE( "se006" );
         }
         if( m_nHit == 3 ) {
             m_nSwingCount = 4;
@@ -1620,7 +1620,7 @@ public class GameBow : MonoBehaviour
             scale.x = 1.1f;
             scale.y = 1.1f;
             m_Enemy.transform.localScale = scale;
-            SoundPlayer.instance.PlaySE( "se006" );
+            Singleton<SoundPlayer>.instance.PlaySE( "se006" );
             m_EnemyAction.CounterHit();
         }
     }

@@ -25,6 +25,9 @@ public class Map : MonoBehaviour {
     protected const int NO_AREA = 255;          // 該当エリアなし
     protected const int BORDER_AREA = 254;      // 境界エリアは強制タイトル・メニュー表示非表示
 
+    // ２層目セルの移動値（0:不可 1:可）
+    public enum Move { MOVE_ALWAYS = 2 };       // 移動可能で上層に描画
+
     // 足跡条件
     protected const int ACTION2P = 0;
     protected const int ACTION3P = 1;

@@ -1,5 +1,8 @@
 using UnityEngine;
 
+/// <summary> Menu/sys のセル番号（0 はキャンセル、1-15 はタイトル）</summary>
+public enum MSSYS { MINUS = 16, PLUS = 17 };
+
 /// <summary> 選択肢メニュー再現 </summary>
 public class Menu {
 	#region メンバ変数

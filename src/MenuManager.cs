@@ -330,6 +330,28 @@ public enum JudgeID {
 }
 
 //////////////////////////////////////////////////
+// Exec return
+
+// The running node's command, in the order of the command IDs that Node.Exec returns.
+public enum EXE_RETURN {
+    /// <summary>
+    /// No command lies above this one, so no running command stops the character patterns.
+    /// </summary>
+    ALL_MESSAGE_END = ID.EV_LAST,
+}
+
+//////////////////////////////////////////////////
+// Object type
+
+public enum OBJ_TYPE {
+    /// <summary>
+    /// The character of an empty page that replaces its event with nothing: no sprite (-1), as the
+    /// treasure check beside it in BootEvent implies.
+    /// </summary>
+    RA_REPLACE = -1,
+}
+
+//////////////////////////////////////////////////
 // Magic
 
 public struct MAGIC {

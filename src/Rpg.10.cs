@@ -87,7 +87,7 @@ public partial class Rpg : Map
 
         Point pt = this.m_Now.Point();
 
-        if (nEvent == Map.CHARA_EVENT_ID)
+        if (nEvent == CHARA_EVENT_ID)
         {
             if (this.m_nCharaEventID == -1)
             {
@@ -97,7 +97,7 @@ public partial class Rpg : Map
             nEvent = this.m_nCharaEventID;
         }
 
-        if (nEvent == Map.PARTY_EVENT_ID)
+        if (nEvent == PARTY_EVENT_ID)
         {
             if (this.m_nPartyEventID == -1)
             {
@@ -107,7 +107,7 @@ public partial class Rpg : Map
             nEvent = this.m_nPartyEventID;
         }
 
-        if ((nEvent < 0) || (nEvent >= Map.MAX_EVENT))
+        if ((nEvent < 0) || (nEvent >= MAX_EVENT))
         {
             Debug.Log("イベント番号がおかしいよ <Rpg.ChangeFarPos>");
             return;
@@ -163,16 +163,16 @@ public partial class Rpg : Map
                 if (pt1.x == -1) { size.cx = 0; }
                 if (pt1.y == -1) { size.cy = 0; }
 
-                int nDir1 = (size.cx < 0) ? Map.LEFT : Map.RIGHT;
-                int nDir2 = (size.cy < 0) ? Map.UP : Map.DOWN;
+                int nDir1 = (size.cx < 0) ? LEFT : RIGHT;
+                int nDir2 = (size.cy < 0) ? UP : DOWN;
                 int nDirX = 0;
-                if (nDir1 == Map.LEFT)
+                if (nDir1 == LEFT)
                 {
-                    nDirX = (nDir2 == Map.UP) ? Map.LEFT_UP : Map.LEFT_DOWN;
+                    nDirX = (nDir2 == UP) ? UP_LEFT : DOWN_LEFT;
                 }
                 else
                 {
-                    nDirX = (nDir2 == Map.UP) ? Map.RIGHT_UP : Map.RIGHT_DOWN;
+                    nDirX = (nDir2 == UP) ? UP_RIGHT : DOWN_RIGHT;
                 }
 
                 Size size2 = new Size();
@@ -255,10 +255,10 @@ public partial class Rpg : Map
 
         Point pt = this.m_ptPartyDiff[this.m_nPartyNum];
 
-        if (nDir == Map.UP) { pt.y++; }
-        if (nDir == Map.RIGHT) { pt.x--; }
-        if (nDir == Map.DOWN) { pt.y--; }
-        if (nDir == Map.LEFT) { pt.x++; }
+        if (nDir == UP) { pt.y++; }
+        if (nDir == RIGHT) { pt.x--; }
+        if (nDir == DOWN) { pt.y--; }
+        if (nDir == LEFT) { pt.x++; }
 
         Event ev = new Event();
 
@@ -292,7 +292,7 @@ public partial class Rpg : Map
     private void CaptureEvent()
     {
         int nEvent = this.m_Now.Data();
-        C.ASSERT(((nEvent >= 0) || (nEvent < Map.MAX_EVENT)));
+        C.ASSERT(((nEvent >= 0) || (nEvent < MAX_EVENT)));
 
         this.m_nCaptureEvent = nEvent;
     }
@@ -452,7 +452,7 @@ public partial class Rpg : Map
                 }
             }
 
-            if ((nEvent < 0) || (nEvent >= Map.MAX_EVENT))
+            if ((nEvent < 0) || (nEvent >= MAX_EVENT))
             {
                 Debug.Log("イベント番号がおかしいよ <Rpg.PartyTurn>");
                 return;
@@ -485,38 +485,38 @@ public partial class Rpg : Map
             // wins. Other diagonals keep the current facing.
             if (pt2.y == 0)
             {
-                if (pt2.x > 0) { nDir = Map.RIGHT; }
-                else { nDir = Map.LEFT; }
+                if (pt2.x > 0) { nDir = RIGHT; }
+                else { nDir = LEFT; }
             }
             else if (pt2.x == 0)
             {
-                if (pt2.y > 0) { nDir = Map.DOWN; }
-                else { nDir = Map.UP; }
+                if (pt2.y > 0) { nDir = DOWN; }
+                else { nDir = UP; }
             }
             else if (pt2.y < 0)
             {
                 if (pt2.x < 0)
                 {
-                    if (size.cy == 2) { nDir = Map.UP; }
-                    if (size.cx == 2) { nDir = Map.LEFT; }
+                    if (size.cy == 2) { nDir = UP; }
+                    if (size.cx == 2) { nDir = LEFT; }
                 }
                 else
                 {
-                    if (size.cy == 2) { nDir = Map.UP; }
-                    if (size.cx == 2) { nDir = Map.RIGHT; }
+                    if (size.cy == 2) { nDir = UP; }
+                    if (size.cx == 2) { nDir = RIGHT; }
                 }
             }
             else
             {
                 if (pt2.x < 0)
                 {
-                    if (size.cy == 2) { nDir = Map.DOWN; }
-                    if (size.cx == 2) { nDir = Map.LEFT; }
+                    if (size.cy == 2) { nDir = DOWN; }
+                    if (size.cx == 2) { nDir = LEFT; }
                 }
                 else
                 {
-                    if (size.cy == 2) { nDir = Map.DOWN; }
-                    if (size.cx == 2) { nDir = Map.RIGHT; }
+                    if (size.cy == 2) { nDir = DOWN; }
+                    if (size.cx == 2) { nDir = RIGHT; }
                 }
             }
 
@@ -572,16 +572,16 @@ public partial class Rpg : Map
         // below gives DOWN, and the same tile or one above gives UP.
         if (pt1.x == pt.x)
         {
-            if (pt1.y < pt.y) { this.m_Event.Dir = Map.DOWN; }
-            else { this.m_Event.Dir = Map.UP; }
+            if (pt1.y < pt.y) { this.m_Event.Dir = DOWN; }
+            else { this.m_Event.Dir = UP; }
         }
         else if (pt1.x < pt.x)
         {
-            this.m_Event.Dir = Map.RIGHT;
+            this.m_Event.Dir = RIGHT;
         }
         else
         {
-            this.m_Event.Dir = Map.LEFT;
+            this.m_Event.Dir = LEFT;
         }
     }
 
@@ -590,8 +590,8 @@ public partial class Rpg : Map
         this.m_nStoreItem = this.m_Now.Data();
         // Data2 packs two values: the quotient by MAX_EVENT says whether the shop sells weapons,
         // and the remainder is the price percentage, asserted to be between 100 and 500.
-        this.m_bStoreWeapon = ((this.m_Now.Data2() / Map.MAX_EVENT) != 0) ? true : false;
-        this.m_nPricePer = this.m_Now.Data2() % Map.MAX_EVENT;
+        this.m_bStoreWeapon = ((this.m_Now.Data2() / MAX_EVENT) != 0) ? true : false;
+        this.m_nPricePer = this.m_Now.Data2() % MAX_EVENT;
         C.ASSERT((this.m_nPricePer >= 100) && (this.m_nPricePer <= 500));
 
         this.m_nStoreSelNum = 1;
@@ -612,7 +612,7 @@ public partial class Rpg : Map
 
         this.EraseEncountGage();
 
-        this.SelectMenu(Map.MAX_LEFT_PAGE);
+        this.SelectMenu(MAX_LEFT_PAGE);
     }
 
     private void SetTopic()
@@ -633,7 +633,7 @@ public partial class Rpg : Map
     {
         int nEvent = this.m_Now.Data();
         int nEmotion = this.m_Now.Data2();
-        C.ASSERT((nEvent >= Map.CHARA_EVENT_ID) || (nEvent < Map.MAX_EVENT));
+        C.ASSERT((nEvent >= CHARA_EVENT_ID) || (nEvent < MAX_EVENT));
 
         // Point holds milliseconds and thousandths of a tile. Example: (1500, 500) shows the
         // emotion for 1.5 and at a height of 0.5.
@@ -641,7 +641,7 @@ public partial class Rpg : Map
         float fHeight = (float)this.m_Now.Point().y / 1000;
 
         Event ev;
-        if (nEvent != Map.CHARA_EVENT_ID)
+        if (nEvent != CHARA_EVENT_ID)
         {
 	        C.ASSERT(this.m_EventCtr.GetEventRoot(nEvent) != null);
 	        ev = this.GetRealEvent(this.m_EventCtr.GetEventRoot(nEvent));
@@ -1268,7 +1268,7 @@ public partial class Rpg : Map
                 this.m_strEnemyPrefab[nCount2] = strFile;
                 this.m_EnemyPrefab[nCount2] = (GameObject)Resources.Load("Prefabs/Enemy/" + strFile);
                 nCount2++;
-                if (nCount2 >= Map.MAX_MAP_ENEMY) { break; }
+                if (nCount2 >= MAX_MAP_ENEMY) { break; }
                 // The boss needs two extra prefabs, which take the next two slots after it.
                 if (strFile == "boss")
                 {
@@ -1287,7 +1287,7 @@ public partial class Rpg : Map
         // SE のロード!!
         for (int i = 4; i <= 11; i++)
         {
-            if (i < Map.MAX_LEFT_PAGE) { strFile = "se00" + i; } 
+            if (i < MAX_LEFT_PAGE) { strFile = "se00" + i; } 
             else if (i <= 99) { strFile = "se0" + i; }
 
             this.PlaySE(strFile, false);

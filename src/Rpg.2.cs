@@ -10,7 +10,7 @@ public partial class Rpg : Map {
 		m_nStep		= 0;			// ステップ
 		m_fTime		= 0;			// 時間
 		m_bStopExec	= false;		// 動きの停止
-		m_Move = 8.0f;
+		m_Move = STOP;
 		m_bChrForward = true;
 		m_nPartyNum	= 0;			// パーティー数
 		m_bGoalIn		= false;	// ゴールイン
@@ -24,9 +24,9 @@ public partial class Rpg : Map {
 			m_KeyState[i] = 0;		// キー状態
 		}
 		m_nPreSmooth = 4;
-		m_Move = 8.0f;
+		m_Move = STOP;
 		m_bCharaMove = false;
-		m_MapMove = 8.0f;
+		m_MapMove = STOP;
 		m_bAutoMoveMap = false;
 		m_OldDir = 2;		// 踏んだ場所の方向
 		m_nTempPt = 0;
@@ -741,9 +741,9 @@ public partial class Rpg : Map {
 	}
 	public override void Ready() {
 		base.Ready();
-		m_Move		 = 8.0f;
+		m_Move		 = STOP;
 		m_bCharaMove = false;
-		m_MapMove	 = 8.0f;
+		m_MapMove	 = STOP;
 		m_bAutoMoveMap = false;
 		m_bChrForward = true;
 		m_ptSlip.x	 = 0.0f;

@@ -39,19 +39,19 @@ public partial class Rpg : Map {
 					// override the x result, so a diagonal offset is treated as a vertical move.
 					if(pre_pt.x < pt.x)
 					{
-						m_PartyMove[i] = (int)Key.LEFT;
+						m_PartyMove[i] = LEFT;
 					}
 					if(pre_pt.x > pt.x)
 					{
-						m_PartyMove[i] = (int)Key.RIGHT;
+						m_PartyMove[i] = RIGHT;
 					}
 					if(pre_pt.y < pt.y)
 					{
-						m_PartyMove[i] = (int)Key.UP;
+						m_PartyMove[i] = UP;
 					}
 					if(pre_pt.y > pt.y)
 					{
-						m_PartyMove[i] = (int)Key.DOWN;
+						m_PartyMove[i] = DOWN;
 					}
 					m_Party[i].Dir = m_PartyMove[i];
 				}
@@ -66,12 +66,12 @@ public partial class Rpg : Map {
 					m_bChrForward = false;
 				}
 
-				if(m_ptNow.y == m_ptParty[0].y && m_Move == (int)Key.UP )
+				if(m_ptNow.y == m_ptParty[0].y && m_Move == UP )
 				{
 					m_bChrForward = false;
 				}
 
-				if(m_ptNow.y == m_ptParty[0].y && m_PartyMove[0] == (int)Key.DOWN)
+				if(m_ptNow.y == m_ptParty[0].y && m_PartyMove[0] == DOWN)
 				{
 					m_bChrForward = false;
 				}
@@ -86,27 +86,27 @@ public partial class Rpg : Map {
 		switch(m_Move)
 		{
 			// 上
-			case (int)Key.UP	:
+			case UP	:
 				if(m_ptNow.y > 0)
 				{
 					ScrollToMap(m_sizeScrollArea.cy-1,0,-1);
 				}
 				break;
 			// 右
-			case (int)Key.RIGHT	:
+			case RIGHT	:
 				if(m_ptNow.x < m_sizeMap.cx -1)
 				{
 					ScrollToMap(m_sizeView.cx-m_sizeScrollArea.cx,1,0);
 				}
 				break;
-			case (int)Key.DOWN	:
+			case DOWN	:
 				if(m_ptNow.y < m_sizeMap.cy -1)
 				{
 					ScrollToMap(m_sizeView.cy-m_sizeScrollArea.cy,0,1);
 				}
 				break;
 			//　左
-			case (int)Key.LEFT	:
+			case LEFT	:
 				if(m_ptNow.x > 0)
 				{
 					ScrollToMap(m_sizeScrollArea.cx-1,-1,0);
@@ -151,7 +151,7 @@ public partial class Rpg : Map {
 				if(pt.x == nScrollArea && m_bStopScroll == false && m_ptNow.x > size.cx && m_ptNow.x < m_sizeMap.cx-1-size.cx)
 				{
 					int turn = 0;								// マップが動く方向
-					turn = (nDifX < 0) ? (int)Key.LEFT : (int)Key.RIGHT;
+					turn = (nDifX < 0) ? LEFT : RIGHT;
 					MoveMap(turn);
 				}else
 				{
@@ -163,7 +163,7 @@ public partial class Rpg : Map {
 				if(pt.y == nScrollArea && m_bStopScroll == false && m_ptNow.y > 0+size.cy && m_ptNow.y < m_sizeMap.cy-1-size.cy)
 				{
 					int turn = 0;								// マップが動く方向
-					turn = (nDifY < 0) ? (int)Key.UP : (int)Key.DOWN;
+					turn = (nDifY < 0) ? UP : DOWN;
 					MoveMap(turn);
 				}else
 				{
@@ -441,13 +441,13 @@ public partial class Rpg : Map {
 			// ショップで個数変更可能場合の処理
 				if(m_nDepth == 2 && m_DepthTbl[0] == MAX_LEFT_PAGE && m_bChangeNum)
 				{
-					if(m_KeyState[(int)Key.LEFT] == 1)
+					if(m_KeyState[LEFT] == 1)
 					{
 						MenuBuy(false,-1);
 						return;
 					}
 					else
-					if(m_KeyState[(int)Key.RIGHT] == 1)
+					if(m_KeyState[RIGHT] == 1)
 					{
 						MenuBuy(false,+1);
 						return;
@@ -632,12 +632,12 @@ public partial class Rpg : Map {
 			BackMenu();
 		}
 
-		if(m_KeyState[(int)Key.LEFT] == 1 && m_nStatusPage > 0)
+		if(m_KeyState[LEFT] == 1 && m_nStatusPage > 0)
 		{
 			PlaySE("se015");
 			MenuStatus(m_nStatusPage-1, false);
 		}else
-		if(m_KeyState[(int)Key.RIGHT] == 1 && m_nStatusPage < 2)
+		if(m_KeyState[RIGHT] == 1 && m_nStatusPage < 2)
 		{
 			PlaySE("se015");
 			MenuStatus(m_nStatusPage+1, false);
@@ -701,12 +701,12 @@ public partial class Rpg : Map {
 			int play_mode = m_CharaCtr.m_nPlayMode;
 			bool select_flag = false;
 
-			if(m_KeyState[(int)Key.LEFT] == 1 && play_mode == 1)
+			if(m_KeyState[LEFT] == 1 && play_mode == 1)
 			{
 				select_flag = true;
 			}
 
-			if(m_KeyState[(int)Key.RIGHT] == 1 && play_mode == 0)
+			if(m_KeyState[RIGHT] == 1 && play_mode == 0)
 			{
 				select_flag = true;
 			}
@@ -739,12 +739,12 @@ public partial class Rpg : Map {
 			m_nPreSmooth = m_CharaCtr.m_nSmooth;
 
 			// 移動速度
-			if(m_KeyState[(int)Key.LEFT] == 1 && m_CharaCtr.m_nSmooth > 1)
+			if(m_KeyState[LEFT] == 1 && m_CharaCtr.m_nSmooth > 1)
 			{
 				m_CharaCtr.m_nSmooth --;
 				MenuSystem(false);
 			}
-			if(m_KeyState[(int)Key.RIGHT] == 1 && m_CharaCtr.m_nSmooth < 5)
+			if(m_KeyState[RIGHT] == 1 && m_CharaCtr.m_nSmooth < 5)
 			{
 				m_CharaCtr.m_nSmooth ++;
 				MenuSystem(false);
@@ -754,13 +754,13 @@ public partial class Rpg : Map {
 		if(m_Menu[m_nDepth].Now == 2)
 		{
 			// 効果音の音量
-			if(m_KeyState[(int)Key.LEFT] == 1 && m_CharaCtr.m_nSound > 1)
+			if(m_KeyState[LEFT] == 1 && m_CharaCtr.m_nSound > 1)
 			{
 				m_CharaCtr.m_nSound --;
 				MenuSystem(false);
 				SetVolume();
 			}
-			if(m_KeyState[(int)Key.RIGHT] == 1 && m_CharaCtr.m_nSound < 5)
+			if(m_KeyState[RIGHT] == 1 && m_CharaCtr.m_nSound < 5)
 			{
 				m_CharaCtr.m_nSound ++;
 				MenuSystem(false);
@@ -773,12 +773,12 @@ public partial class Rpg : Map {
 			int target = m_CharaCtr.m_nTarget;
 			bool select_flag = false;
 
-			if(m_KeyState[(int)Key.LEFT] == 1 && target == 1)
+			if(m_KeyState[LEFT] == 1 && target == 1)
 			{
 				select_flag = true;
 			}
 
-			if(m_KeyState[(int)Key.RIGHT] == 1 && target == 0)
+			if(m_KeyState[RIGHT] == 1 && target == 0)
 			{
 				select_flag = true;
 			}

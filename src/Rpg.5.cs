@@ -571,7 +571,7 @@ public partial class Rpg : Map
 			if (m_Now == null) {
 				return;
 			}
-			EXE_RETURN ret = m_Now.Exec();
+			EXE_RETURN ret = (EXE_RETURN)m_Now.Exec();
 			if (ret > EXE_RETURN.ALL_MESSAGE_END) {
 				return;
 			}

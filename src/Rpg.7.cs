@@ -989,6 +989,136 @@ public partial class Rpg : Map
     {
         MenuRunEnhance(false);
     }
+    //========================================
+    //  経験値強化の実行画面
+    //  bRun : false 装備を選んだ直後（装備・成功率・禁断を決めて確認を出す）
+    //         true  「はい」の後の描き直し（値はそのまま、確認は出さない）
+    //========================================
+    void MenuRunEnhance( bool bRun )
+    {
+        // Up to this plus an enhancement is normal and always succeeds. Past it the enhancement
+        // is forbidden (meld): it needs m_CharaCtr.m_bMeld (EV_MELD_OK), and each plus past the
+        // limit takes 10 points off the success rate, down to 10.
+        const int	nNormalMax	= 5;
+        Chara		chara		= m_CharaCtr.GetChara(m_nNowChara);
+        if( !bRun )
+        {
+            // The slot is row m_DepthTbl[1] of the equipment list. With m_nEnhance 1 the list
+            // starts at the shield, so rows 0 to 2 are slots 1 to 3. With 0 the row is 0, the
+            // weapon.
+            C.ASSERT( m_nEnhance >= 0 && m_nEnhance <= 2 );
+            m_nSelEquip		= m_DepthTbl[1];
+            if( m_nEnhance == 1 )
+            {
+                m_nSelEquip	= m_DepthTbl[1] + 1;
+            }
+            C.ASSERT( m_nSelEquip >= 0 && m_nSelEquip < 4 );
+            int			nPlus		= chara.m_Equip[m_nSelEquip].nPlus;
+            string		strError	= null;
+            m_bMeldEquip	= false;
+            m_nEnhancePer	= 100;
+            if( chara.m_Equip[m_nSelEquip].nID == -1 )
+            {
+                strError	= "  そこには何も装備していない。";
+            }
+            else if( nPlus >= nNormalMax )
+            {
+                if( m_CharaCtr.m_bMeld )
+                {
+                    m_bMeldEquip	= true;
+                    m_nEnhancePer	= 100 - (nPlus + 1 - nNormalMax) * 10;
+                    if( m_nEnhancePer < 10 )
+                    {
+                        m_nEnhancePer	= 10;
+                    }
+                }
+                else
+                {
+                    strError	= "  これ以上は強化できない。";
+                }
+            }
+            // A forbidden enhancement saves first. CheckEnhance shows the warning on the first
+            // "yes", and ExecMenuClip clears m_bMeldSave before the run, so the true call below
+            // must leave it alone.
+            m_bMeldSave		= m_bMeldEquip;
+            if( strError != null )
+            {
+                // Nothing is drawn and the gem is kept. After the message, step 2 of ExecMenuClip
+                // goes back to the item list through EraseRunEnhance.
+                m_bMenuClip		= true;
+                m_bEraseText	= true;
+                m_nMenuData		= 2;
+                DrawText( strError );
+                return;
+            }
+        }
+        C.ASSERT( m_nSelEquip >= 0 );
+        ITEM_UNIT	equip	= chara.m_Equip[m_nSelEquip];
+        Item		item	= m_ItemCtr.GetItem(equip.nID);
+        // The check box is built like the one in MenuEnhance: a white question and the equipment
+        // in cyan with its icon. It sits higher than that one so the result images EnhanceResult
+        // draws at y 415 fall where the yes/no was.
+        string[]	strCheck	= new string[]{"この装備を強化しますか？",item.m_strName};
+        if( m_bMeldEquip )
+        {
+            strCheck[0]	= "禁断の強化を行いますか？";
+        }
+        if( equip.nPlus > 0 )
+        {
+            strCheck[1]	+= "+" + equip.nPlus;
+        }
+        string[][]	strPack		= new string[2][];
+        Color[][]	colPack		= new Color[2][];
+        for( int i = 0; i < 2; i++ )
+        {
+            strPack[i]	= new string[1];
+            colPack[i]	= new Color[1];
+            strPack[i][0]	= strCheck[i];
+        }
+        Sprite[] anIcon	= new Sprite[2];
+        anIcon[0]	= null;
+        if( item.m_nIcon >= 0 )
+        {
+            C.ASSERT( item.m_nIcon < m_IconCell.Length );
+            anIcon[1]	= m_IconCell[item.m_nIcon];
+        }
+        else
+        {
+            anIcon[1]	= null;
+        }
+        GameObject[]	objSys	= new GameObject[2];
+        for( int i = 0; i < 2; i++ )
+        {
+            objSys[i]		= m_System[5+i];
+        }
+        colPack[0][0]	= Color.white;
+        colPack[1][0]	= new Color( 0.5019608f, 1.0f, 1.0f );
+        int[]	anSize	= new int[]{355};
+        int[]	nSel	= new int[]{2};
+        int		nView	= VIEW_FUNC_NUM;
+        m_CheckMenu.SetSize( 32, new Size(20,20), new Size(8,8) );
+        m_CheckMenu.SetSystem(false);
+        m_CheckMenu.SetPack( strPack, anSize, colPack, nSel );
+        m_CheckMenu.SetMenu( new RECT(80,200+nView,470,275+nView), 2, strCheck );
+        m_CheckMenu.SetIcon( anIcon, objSys );
+        m_CheckMenu.SetFocus(false);
+        m_CheckMenu.DrawMenu();
+        // EnhanceGUI draws these labels from slot 3 of m_TextGUI, in the gap StartMenuSelect
+        // leaves under the check box: the plus before and after, and the success rate.
+        // m_styleText[4] is not used by the message window.
+        RECT	rect	= m_CheckMenu.GetFrameRect();
+        m_styleText[4].normal.textColor	= Color.white;
+        m_TextGUI[3].Text	= "+" + equip.nPlus + "  →  +" + (equip.nPlus+1);
+        m_TextGUI[3].SetArea( rect.left+30, rect.bottom+4, 25, m_styleText[4] );
+        m_TextGUI[4].Text	= "成功率  " + m_nEnhancePer + "%";
+        m_TextGUI[4].SetArea( rect.left+220, rect.bottom+4, 25, m_styleText[4] );
+        m_nLabelNum	= 2;
+        m_bEnhance	= true;
+        if( !bRun )
+        {
+            StartMenuSelect();
+        }
+    }
     //=================================
     //  経験値強化画面から経験値強化に戻る
     //=================================

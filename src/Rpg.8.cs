@@ -817,16 +817,16 @@ public partial class Rpg : Map
 
 			current = root.GetEvent (i);
 			// 通常出現ならそのまま返す
-			if (current.Emerge == Event.EMERGE.NORMAL)
+			if (current.Emerge == Event.EMERGE.NOT_EMERGE)
 				return current;
 			// スイッチ出現が true のもので
 			if (current.Emerge == Event.EMERGE.SWITCH_EMERGE) {
 				nSwitch = current.EmergeData;
 				if (m_bSwitch [nSwitch] == true) {
 					// 当たるのがリプレイスイベントならnullを返す
-					if (current.Chara == (int)ID.OBJ_TYPE.RA_REPLACE
+					if (current.Chara == (int)OBJ_TYPE.RA_REPLACE
 						&& current.First.Next == null
-						&& current.Type == Event.TYPE.EVENT) {
+						&& current.Type == Event.TYPE.NORMAL) {
 						return null;
 					}
 					return current;
@@ -836,8 +836,8 @@ public partial class Rpg : Map
 				nSwitch = current.EmergeData;
 				if (m_bLocalSwitch [nSwitch] == true) {
 					// 当たるのがリプレイスイベントならnullを返す
-					if (current.Chara == (int)ID.OBJ_TYPE.RA_REPLACE
-						&& current.First.Next == null && current.Type == Event.TYPE.EVENT) {
+					if (current.Chara == (int)OBJ_TYPE.RA_REPLACE
+						&& current.First.Next == null && current.Type == Event.TYPE.NORMAL) {
 						return null;
 					}
 					return current;
@@ -902,10 +902,10 @@ public partial class Rpg : Map
 			// The tile in front of the player is checked first, then the player's own tile; only a
 			// direction of UP, RIGHT, DOWN or LEFT sets nEventID, any other value falls straight
 			// to the own tile.
-			if(m_Chara.Dir==(int)DIR.UP)nEventID = m_EventCtr.GetNumber(m_ptNow.x, m_ptNow.y-1);
-			if(m_Chara.Dir==(int)DIR.RIGHT)nEventID = m_EventCtr.GetNumber(m_ptNow.x+1, m_ptNow.y);
-			if(m_Chara.Dir==(int)DIR.DOWN)nEventID = m_EventCtr.GetNumber(m_ptNow.x, m_ptNow.y+1);
-			if(m_Chara.Dir==(int)DIR.LEFT)nEventID = m_EventCtr.GetNumber(m_ptNow.x-1, m_ptNow.y);
+			if(m_Chara.Dir==UP)nEventID = m_EventCtr.GetNumber(m_ptNow.x, m_ptNow.y-1);
+			if(m_Chara.Dir==RIGHT)nEventID = m_EventCtr.GetNumber(m_ptNow.x+1, m_ptNow.y);
+			if(m_Chara.Dir==DOWN)nEventID = m_EventCtr.GetNumber(m_ptNow.x, m_ptNow.y+1);
+			if(m_Chara.Dir==LEFT)nEventID = m_EventCtr.GetNumber(m_ptNow.x-1, m_ptNow.y);
 			if (nEventID == -1) {
 				nEventID = m_EventCtr.GetNumber (m_ptNow.x, m_ptNow.y);
 				if (nEventID == -1) {
@@ -934,8 +934,8 @@ public partial class Rpg : Map
 			// 起動できるイベントを取得する
 			ev = GetRealEvent(root);
 			// 取得できないか、起動できないならリターン
-			if (ev == null || ev.Boot != Event.BOOT.ON_CHECK
-				|| (ev.Chara == (int)ID.OBJ_TYPE.RA_REPLACE
+			if (ev == null || ev.Boot != Event.BOOT.RETURN_BOOT
+				|| (ev.Chara == (int)OBJ_TYPE.RA_REPLACE
 				&& ev.First.Next == null && ev.Type != Event.TYPE.TREASURE))
 				return false;
 
@@ -1161,10 +1161,10 @@ public partial class Rpg : Map
 
 		// Commands wait until the character, the map scroll and any move events have stopped, so
 		// positions read by the next command are final.
-		if (m_Move != (int)DIR.STOP) {
+		if (m_Move != STOP) {
 			return;
 		}
-		if (m_MapMove != (int)DIR.STOP) {
+		if (m_MapMove != STOP) {
 			return;
 		}
 		if (m_MoveEventCtr.IsRun () == true) {

@@ -204,32 +204,32 @@ public partial class Rpg : Map {
 	//---------------
 	private void ChrMoveUp() {
 		HelpChrMove();
-		m_Move = m_Chara.Dir = CTR_UP;
-		CharacterScroll(CTR_UP);
+		m_Move = m_Chara.Dir = UP;
+		CharacterScroll(UP);
 	}
 
 	//	右方を向く
 	//---------------
 	private void ChrMoveRight() {
 		HelpChrMove();
-		m_Move = m_Chara.Dir = CTR_RIGHT;
-		CharacterScroll(CTR_RIGHT);
+		m_Move = m_Chara.Dir = RIGHT;
+		CharacterScroll(RIGHT);
 	}
 
 	//	下方を向く
 	//---------------
 	private void ChrMoveDown() {
 		HelpChrMove();
-		m_Move = m_Chara.Dir = CTR_DOWN;
-		CharacterScroll(CTR_DOWN);
+		m_Move = m_Chara.Dir = DOWN;
+		CharacterScroll(DOWN);
 	}
 
 	//	左方を向く
 	//---------------
 	private void ChrMoveLeft() {
 		HelpChrMove();
-		m_Move = m_Chara.Dir = CTR_LEFT;
-		CharacterScroll(CTR_LEFT);
+		m_Move = m_Chara.Dir = LEFT;
+		CharacterScroll(LEFT);
 	}
 
 	//	キャラクターの移動処理
@@ -266,25 +266,25 @@ public partial class Rpg : Map {
 	//	指定ＩＤのイベントを１つ上向きにセットする
 	//-------------------------------------------
 	private void EventUp() {
-		m_Event.Dir = CTR_UP;
+		m_Event.Dir = UP;
 	}
 
 	//	指定ＩＤのイベントを右向きにセットする
 	//-------------------------------------------
 	private void EventRight() {
-		m_Event.Dir = CTR_RIGHT;
+		m_Event.Dir = RIGHT;
 	}
 
 	//	指定ＩＤのイベントを下向きにセットする
 	//-------------------------------------------
 	private void EventDown() {
-		m_Event.Dir = CTR_DOWN;
+		m_Event.Dir = DOWN;
 	}
 
 	//	指定ＩＤのイベントを左向きにセットする
 	//-------------------------------------------
 	private void EventLeft() {
-		m_Event.Dir = CTR_LEFT;
+		m_Event.Dir = LEFT;
 	}
 
 	//	指定ＩＤのイベントをプレイヤーキャラの方へ向ける
@@ -301,14 +301,14 @@ public partial class Rpg : Map {
 		// vertical one, so a diagonal neighbour faces sideways.
 		if(pt.x == m_ptNow.x){
 			if(pt.y < m_ptNow.y){
-				m_Event.Dir = CTR_DOWN;
+				m_Event.Dir = DOWN;
 			}else{
-				m_Event.Dir = CTR_UP;
+				m_Event.Dir = UP;
 			}
 		}else if(pt.x < m_ptNow.x){
-			m_Event.Dir = CTR_RIGHT;
+			m_Event.Dir = RIGHT;
 		}else{
-			m_Event.Dir = CTR_LEFT;
+			m_Event.Dir = LEFT;
 		}
 	}
 
@@ -325,14 +325,14 @@ public partial class Rpg : Map {
 
 		if(pt.x == m_ptNow.x){
 			if(pt.y < m_ptNow.y){
-				dir = CTR_DOWN;
+				dir = DOWN;
 			}else{
-				dir = CTR_UP;
+				dir = UP;
 			}
 		}else if(pt.x < m_ptNow.x){
-			dir = CTR_RIGHT;
+			dir = RIGHT;
 		}else{
-			dir = CTR_LEFT;
+			dir = LEFT;
 		}
 
 		EventRoot root = m_Event.Parent;
@@ -389,25 +389,25 @@ public partial class Rpg : Map {
 	//	主人公キャラの向きを強制的に上向きにする
 	//---------------------------------------------
 	private void ChrUp() {
-		m_Chara.Dir = CTR_UP;
+		m_Chara.Dir = UP;
 	}
 
 	//	主人公キャラの向きを強制的に右方向にする
 	//---------------------------------------------
 	private void ChrRight() {
-		m_Chara.Dir = CTR_RIGHT;
+		m_Chara.Dir = RIGHT;
 	}
 
 	//	主人公キャラの向きを強制的に下向きにする
 	//---------------------------------------------
 	private void ChrDown() {
-		m_Chara.Dir = CTR_DOWN;
+		m_Chara.Dir = DOWN;
 	}
 
 	//	主人公キャラの向きを強制的に左方向にする
 	//---------------------------------------------
 	private void ChrLeft() {
-		m_Chara.Dir = CTR_LEFT;
+		m_Chara.Dir = LEFT;
 	}
 
 	//	指定された秒数だけウェイトする
@@ -437,9 +437,9 @@ public partial class Rpg : Map {
 		// facing does not change either.
 		if(m_MoveEventCtr.IsRun())
 			return;
-		m_MoveEventCtr.AddMoveEvent(m_Event, CTR_UP);
+		m_MoveEventCtr.AddMoveEvent(m_Event, UP);
 		m_MoveEventCtr.Ready();
-		m_Event.Dir = CTR_UP;
+		m_Event.Dir = UP;
 	}
 
 	//	指定ＩＤのイベントを１つ右へ動かしながら、右向きに向かせる
@@ -447,9 +447,9 @@ public partial class Rpg : Map {
 	private void EventMoveRight() {
 		if(m_MoveEventCtr.IsRun())
 			return;
-		m_MoveEventCtr.AddMoveEvent(m_Event, CTR_RIGHT);
+		m_MoveEventCtr.AddMoveEvent(m_Event, RIGHT);
 		m_MoveEventCtr.Ready();
-		m_Event.Dir = CTR_RIGHT;
+		m_Event.Dir = RIGHT;
 	}
 
 	//	指定ＩＤのイベントを１つ下へ動かしながら、下向きに向かせる
@@ -457,9 +457,9 @@ public partial class Rpg : Map {
 	private void EventMoveDown() {
 		if(m_MoveEventCtr.IsRun())
 		 	return;
-		m_MoveEventCtr.AddMoveEvent(m_Event, CTR_DOWN);
+		m_MoveEventCtr.AddMoveEvent(m_Event, DOWN);
 		m_MoveEventCtr.Ready();
-		m_Event.Dir = CTR_DOWN;
+		m_Event.Dir = DOWN;
 	}
 
 	//	指定ＩＤのイベントを１つ左へ動かしながら、左向きに向かせる
@@ -467,9 +467,9 @@ public partial class Rpg : Map {
 	private void EventMoveLeft() {
 		if(m_MoveEventCtr.IsRun())
 			return;
-		m_MoveEventCtr.AddMoveEvent(m_Event, CTR_LEFT);
+		m_MoveEventCtr.AddMoveEvent(m_Event, LEFT);
 		m_MoveEventCtr.Ready();
-		m_Event.Dir = CTR_LEFT;
+		m_Event.Dir = LEFT;
 	}
 
 // 文章表示系
@@ -864,16 +864,16 @@ public partial class Rpg : Map {
 				// stack on the leader's tile. Otherwise they line up behind him, one tile further
 				// each, opposite to the way he faces.
 				if(m_Now.Text().IndexOf("field") == -1 && !m_bMoveLapParty){
-					if(m_Chara.Dir == CTR_UP){		// 1個下
+					if(m_Chara.Dir == UP){		// 1個下
 						m_ptPartyDiff[i].y = i + 1;
 					}
-					if(m_Chara.Dir == CTR_RIGHT){		// 1個右
+					if(m_Chara.Dir == RIGHT){		// 1個右
 						m_ptPartyDiff[i].x = -(i + 1);
 					}
-					if(m_Chara.Dir == CTR_DOWN){		// 1個上
+					if(m_Chara.Dir == DOWN){		// 1個上
 						m_ptPartyDiff[i].y = -(i + 1);
 					}
-					if(m_Chara.Dir == CTR_LEFT){		// 1個左
+					if(m_Chara.Dir == LEFT){		// 1個左
 						m_ptPartyDiff[i].x = (i + 1);
 					}
 				}

@@ -224,7 +224,6 @@ public partial class Rpg : Map
     private bool m_bNormalGage = true;         //!< 通常ゲージと検証用MAXゲージのどちらを使うか
     // あしあと
     private GameObject m_Asiato;
-    private Sprite[] m_sptAsiato;
     private bool m_bAsiatoON;
     // 背景
     private Sprite[] m_sptBkgnd;
@@ -246,7 +245,7 @@ public partial class Rpg : Map
     private int m_nSelEquip = -1;      //!< 装備アイテム
     private bool m_bStoreWeapon;            //!< 武器（武器屋）
     private int m_nEnhancePer = 100;            //!< 強化の倍率
-    private int m_nPricePer;                    //!< 値段の倍率
+    private int m_nPricePer = 100;              //!< 値段の倍率
     private bool m_bMeldEquip;                  //!< メルトダウン装備
     private bool m_bMeldSave;                   //!< メルトダウンセーブ
 

@@ -2,44 +2,6 @@ using UnityEngine;
 
 public partial class Rpg : Map
 {
-	private const int MAX_SYSTEM = 35;
-	private const int LABEL_NUM  = 26;
-	private const int VIEW_FUNC_NUM = 20;
-
-	private const int MAX_EVENT     = 1000;
-	private const int MAX_LEFT_PAGE = 10;
-	private const int MAX_MAP_ENEMY = 15;
-
-
-	private	Sprite[]	m_IconCell;
-	private int m_nDepth = 0;
-	private bool m_bGameEnd = false;
-	private Sprite[] m_sptSystem;
-    private Sprite[] m_sptTab;
-	private bool m_bChangeNum = false;
-	private Sprite[][] m_sptNum;
-	private bool	m_bStatus;
-	private int		m_nLabelNum;
-	private int		m_nStoreItem = 0;
-	private int		m_nPricePer = 100;
-	private TouchScreenKeyboard	m_Keyboard;
-	private	TextGUI[]	m_TextGUI;
-	private GUIStyle[]	m_styleText;
-	private int		m_nPreSmooth;
-	private CharaCtr		m_CharaCtr;
-	private Menu[]	m_Menu;
-	private	Sprite[]	m_sptMenuIcon;
-	private	GameObject[] m_System;
-	public Point Now{
-		get{
-			return m_Map.Now;
-		}
-	}
-	private NumSPT[] m_NumSPT;
-	private	Rect[]	m_rcTab;
-	private	RECT[]	m_rcSysFocus;
-	private	UnityEngine.Rect[][] m_rcSysWorld;
-	private	int[]	m_StoreItemTbl;
 	private void HelpMenuStatus( bool bFirst ){
 		m_bStatus = true;
 		Chara chara = m_CharaCtr.GetChara( 0 );

@@ -21,6 +21,10 @@ public class Item {
 	public int m_nIcon;
 	public string m_strComment;
 
+	// 使用区分（m_nUse）：マップでは使えないもの
+	public const int USE_NG_MAP_1 = 1;	// 戦闘のみ
+	public const int USE_NG_MAP_3 = 3;	// 使用不可
+
 	public Item() {
 		m_Action = new Action();
 		m_strName = string.Empty;
@@ -126,6 +130,19 @@ public class Item {
 		return nEquipData;
 	}
 };
+
+// アイテムの効果（Item.Target と比べる Chara.TARGET の値）
+public static class Eff {
+	public const int INC_HP      = (int)Chara.TARGET.HP;
+	public const int INC_ATK     = (int)Chara.TARGET.AP;
+	public const int INC_DEF     = (int)Chara.TARGET.DP;
+	public const int WARP_MAP    = (int)Chara.TARGET.WARP;
+	public const int WARP_FLOAT  = (int)Chara.TARGET.ESCAPE;
+	public const int TRE_SEEK    = (int)Chara.TARGET.LEFT_TREASURE;
+	public const int STR_TO_BASE = (int)Chara.TARGET.ENHANCE_ARMS;
+	public const int STR_TO_LEG  = (int)Chara.TARGET.ENHANCE_ARMOR;
+	public const int STR_TO_ADD  = (int)Chara.TARGET.ENHANCE_EQUIP;
+}
 
 // アイテムコントローラークラス
 public class ItemCtr {

@@ -1,5 +1,12 @@
 using System.IO;
 
+// 装備したときに表示するステータス（Item.Target と比べる）
+public enum SKILL_TARGET
+{
+	SEL_STATUS1 = (int)Chara.TARGET.AP,		// 攻撃力
+	SEL_STATUS2 = (int)Chara.TARGET.DP,		// 防御力
+}
+
 public class Skill
 {
 	public	Action	m_Action;				// アクション
