@@ -139,9 +139,10 @@ public class Host
 		}
 		List<string> sprites = new List<string>();
 		List<string> colliders = new List<string>();
+		List<string> playing = new List<string>();
 		foreach (GameObject root in Engine.Roots)
 		{
-			Walk(root.transform, root.name, sprites, colliders);
+			Walk(root.transform, root.name, sprites, colliders, playing);
 		}
 		m_Out.WriteLine("-- sprites (path, sprite, screen rect, order)");
 		foreach (string s in sprites)
@@ -150,6 +151,11 @@ public class Host
 		}
 		m_Out.WriteLine("-- colliders (path, screen rect to click)");
 		foreach (string s in colliders)
+		{
+			m_Out.WriteLine("  " + s);
+		}
+		m_Out.WriteLine("-- playing (clip, volume)");
+		foreach (string s in playing)
 		{
 			m_Out.WriteLine("  " + s);
 		}
@@ -164,7 +170,7 @@ public class Host
 		}
 	}
 
-	void Walk(Transform t, string path, List<string> sprites, List<string> colliders)
+	void Walk(Transform t, string path, List<string> sprites, List<string> colliders, List<string> playing)
 	{
 		GameObject obj = t.gameObject;
 		if (!Engine.IsActive(obj))
@@ -195,10 +201,15 @@ public class Host
 			float r = circle.radius * Math.Abs(scale.x);
 			colliders.Add(path + " " + ScreenRect(center, new Vector2(r, r)));
 		}
+		AudioSource source = obj.GetComponent<AudioSource>();
+		if (source != null && source.isPlaying)
+		{
+			playing.Add(source.clip.name + " " + source.volume.ToString("0.##", Inv) + (source.loop ? " loop" : ""));
+		}
 		for (int i = 0; i < t.childCount; i++)
 		{
 			Transform child = t.GetChild(i);
-			Walk(child, path + "/" + child.gameObject.name, sprites, colliders);
+			Walk(child, path + "/" + child.gameObject.name, sprites, colliders, playing);
 		}
 	}
 
