@@ -885,7 +885,7 @@ public partial class Rpg : Map
         {
             for (int i = 0; i < 3; ++i)
             {
-                m_System[0].GetComponent<SpriteRenderer>().enabled = false;
+                m_System[i].GetComponent<SpriteRenderer>().enabled = false;
             }
             m_NumSPT[0].EraseNum();
             if (FileController.IsInfoFile())
