@@ -1,0 +1,57 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+// Enhancing equipment with a gem from the item menu (MenuEnhance, MenuRunEnhance, CheckEnhance).
+public class EnhanceTests
+{
+	// Clicks the middle of the first label that shows exactly this text.
+	static void ClickText(GameSession game, string text)
+	{
+		Match m = Regex.Match(game.Look(), @"label \((-?\d+),(-?\d+) (-?\d+)x(\d+)\) """ + Regex.Escape(text) + @"""\n");
+		Assert.True(m.Success, "no label \"" + text + "\"");
+		int w = System.Math.Max(int.Parse(m.Groups[3].Value), 20);
+		int x = int.Parse(m.Groups[1].Value) + w / 2;
+		int y = int.Parse(m.Groups[2].Value) + int.Parse(m.Groups[4].Value) / 2;
+		game.Do("click " + x + " " + y, "wait 0.5");
+	}
+
+	[Fact]
+	public void AnArmorGemRaisesTheChosenShieldByOneAndIsUsedUp()
+	{
+		using (GameSession game = GameSession.NewGame())
+		{
+			// The menu pad, then the code icon at the top left: the code gives one of each gem.
+			game.Do("click 270 758", "wait 0.5", "click 70 215", "wait 0.5", "type ナス与一", "wait 1");
+			Assert.Contains("強化ジェムセットを入手しました！", game.Look());
+			// The top menu's first button: items.
+			game.Do("key Return", "wait 0.5", "click 403 197", "wait 0.5");
+
+			ClickText(game, "Armor Gem");
+			ClickText(game, "使用する");
+			// The armor gem leaves the bow out: row 0 is the shield, equipment slot 1.
+			ClickText(game, "盾");
+			string screen = game.Look();
+			Assert.Contains("\"Wood Shield\"", screen);
+			Assert.Contains("\"+0  →  +1\"", screen);
+			Assert.Contains("\"成功率  100%\"", screen);
+
+			ClickText(game, "はい");
+			game.Do("wait 4");
+			Assert.Contains("Wood Shield+1への強化に成功した！", game.Look());
+
+			// Back in the item list the gem is gone and the others are left.
+			game.Do("key Return", "wait 0.5");
+			string items = game.Look();
+			Assert.DoesNotContain("\"Armor Gem\"", items);
+			Assert.Contains("\"Bow Gem\"", items);
+			Assert.Contains("\"Prism Gem\"", items);
+
+			// The equipment menu (the top menu's second button): the shield is +1 and the bow is
+			// as it was.
+			game.Do("key Escape", "wait 0.5", "click 403 263", "wait 0.5");
+			string equip = game.Look();
+			Assert.Contains("\"Wood Shield+1\"", equip);
+			Assert.Contains("\"Short Bow\"", equip);
+		}
+	}
+}
