@@ -445,14 +445,16 @@ FACE = 0
 # Items
 POTION, SMOKE_BALL, WARP_WING, ESCAPE_ROPE, SEEK_LENS, RABBIT_FUR = 0, 1, 2, 3, 4, 5
 SHORT_BOW, LONG_BOW, WOOD_SHIELD, IRON_SHIELD, LEATHER_CAP, LEATHER_VEST, LUCKY_CHARM = range(6, 13)
+POWER_RING = 13
 BOW_GEM, ARMOR_GEM, PRISM_GEM = 500, 501, 502
 
 # Item effects (Eff, compared with Item.Target; Chara.TARGET)
-INC_HP, INC_DEF, ENEMY_RUNAWAY, BOSS_RECOVERY = 20, 23, 60, 90
+INC_HP, INC_DEF, HP_SLIP, ENEMY_RUNAWAY, BOSS_RECOVERY = 20, 23, 28, 60, 90
+INC_ATK = 22
 WARP_MAP, WARP_FLOAT, TRE_SEEK = 50, 51, 52
 STR_TO_BASE, STR_TO_LEG, STR_TO_ADD = 100, 101, 102
-# Item.m_nUse: 0 anywhere, 1 battle only (USE_NG_MAP_1), 2 map and battle
-USE_ANY, USE_BATTLE, USE_BOTH = 0, 1, 2
+# Item.m_nUse: 0 anywhere, 1 battle only (USE_NG_MAP_1), 2 map and battle, 3 nowhere (USE_NG_MAP_3)
+USE_ANY, USE_BATTLE, USE_BOTH, USE_NONE = 0, 1, 2, 3
 # Item.m_nType: 0 bow, 1 shield, 2 head, 3 body, 4 accessory, 5 tool, 6 material (sell-all)
 WEAPON, SHIELD, HEAD, BODY, ACCESSORY, TOOL, MATERIAL = range(7)
 
@@ -469,7 +471,7 @@ ITEMS = {
                       comment='Leads you out of the field.'),
     SEEK_LENS: item('Seek Lens', TOOL, 30, 15, icon=4, act=action(TRE_SEEK),
                     comment='Shows the closed chests of this place.'),
-    RABBIT_FUR: item('Rabbit Fur', MATERIAL, 0, 8, icon=5, comment='Sells well.'),
+    RABBIT_FUR: item('Rabbit Fur', MATERIAL, 0, 8, USE_NONE, icon=5, comment='Sells well.'),
     SHORT_BOW: item('Short Bow', WEAPON, 50, 25, equip=8, icon=6, comment='Attack 8.'),
     LONG_BOW: item('Long Bow', WEAPON, 120, 60, equip=14, icon=7, comment='Attack 14.'),
     WOOD_SHIELD: item('Wood Shield', SHIELD, 40, 20, equip=3, icon=8, comment='Defence 3.'),
@@ -478,6 +480,8 @@ ITEMS = {
     LEATHER_VEST: item('Leather Vest', BODY, 80, 40, equip=4, icon=11, comment='Defence 4.'),
     LUCKY_CHARM: item('Lucky Charm', ACCESSORY, 60, 30, icon=12, act=action(INC_DEF, 2),
                       comment='Defence +2.'),
+    POWER_RING: item('Power Ring', ACCESSORY, 60, 30, icon=12, act=action(INC_ATK, 2),
+                     comment='Attack +2.'),
     BOW_GEM: item('Bow Gem', TOOL, 50, 25, icon=13, act=action(STR_TO_BASE),
                   comment='Enhances your bow.'),
     ARMOR_GEM: item('Armor Gem', TOOL, 50, 25, icon=14, act=action(STR_TO_LEG),
@@ -486,7 +490,7 @@ ITEMS = {
                     comment='Enhances any equipment.'),
 }
 ITEM_SHOP = [POTION, SMOKE_BALL, WARP_WING, ESCAPE_ROPE, SEEK_LENS, BOW_GEM, ARMOR_GEM, PRISM_GEM]
-WEAPON_SHOP = [LONG_BOW, IRON_SHIELD, LEATHER_CAP, LEATHER_VEST, LUCKY_CHARM]
+WEAPON_SHOP = [LONG_BOW, IRON_SHIELD, LEATHER_CAP, LEATHER_VEST, LUCKY_CHARM, POWER_RING]
 
 # Skills, learnt at levels 1-3. Action.Value picks the battle effect (Battle.TickEffect):
 # 0 hawk eye, 5 three arrows, 10 heal.
@@ -509,7 +513,8 @@ ENEMIES = {
                        money=8, drop=RABBIT_FUR, drop_per=50.0, drop2=POTION, drop2_per=10.0,
                        kind=0, lv=1),
     # The last boss: file "boss" gives it two paws with HP of their own (EnemyAction.cs:305-350);
-    # its skills 0 and 1 are the paws' attacks, 2 regrows a lost paw (Battle.LastBossHandSkill).
+    # its skills 0 and 1 are the paws' attacks, 2 regrows a lost paw (Battle.LastBossHandSkill);
+    # after the paws the highest slot with a chance is its own skill (Battle.EnemySkill): 3 poisons.
     GIANT_RABBIT: enemy('Giant Rabbit', 'boss.png', hp=60, ap=14, dp=6, rdp=4, spd=6, exp=40,
                         money=50, drop=POTION, drop_per=100.0, drop2=-1, drop2_per=0.0,
                         kind=2, lv=3,
@@ -522,14 +527,19 @@ ENEMIES = {
                                                                      '', 'It missed.'))),
                                 enemy_skill('Regrow', action(BOSS_RECOVERY,
                                                              msgs=('A paw grows back!', '',
-                                                                   ''))))),
+                                                                   ''))),
+                                # Target 28 with a minus value: poisoned, 2 HP lost every 5 s
+                                enemy_skill('Poison Bite', action(HP_SLIP, -2, se_key='se034',
+                                                                  msgs=('The giant rabbit bites!',
+                                                                        '%n is poisoned.',
+                                                                        'It missed.'))))),
 }
 
 # Encounter group 0 of EmergeCtr table 0: percent per step past the threshold, enemy ids.
 EMERGE_GROUPS = {0: (25, [WILD_RABBIT])}
 
 # Treasure slots: (item id or -3 money, amount)
-TREASURES = {0: (POTION, 0), 1: (-3, 100), 2: (LEATHER_CAP, 0)}
+TREASURES = {0: (POTION, 0), 1: (-3, 100), 2: (LEATHER_CAP, 0), 3: (RABBIT_FUR, 0)}
 
 SAVE_POINTS = {0: ('Town Crystal', 'town', (7, 8), 'The crystal in the square.')}
 REVIVAL_POINTS = {0: ('town', (5, 8)),      # after a lost battle
@@ -591,8 +601,8 @@ TOWN_ROWS = [
     'T.........T',
     'T.........T',
     'T~~S......T',
-    'T~~.......T',
-    'T....=....T',
+    'T.~.......T',      # (1, 4): a grass islet in the pond that no route reaches
+    'T~...=....T',
     'T....=....T',
     'T....=....T',
     'T=========T',
@@ -764,6 +774,8 @@ def field_events():
               page(GIANT, commands=giant),
               page(emerge=SWITCH, emerge_data=SW_BEAST_GONE)),
         event(2, 9, 1, page(type=TREASURE, type_data=2)),
+        # A material, the only one found without a battle: what the shops' sell-all buys.
+        event(4, 1, 11, page(type=TREASURE, type_data=3)),
         # The entrance, where the town gate and the Warp Wing put the hero: after either, the step
         # check at the end of the script (Rpg.8.cs:1231) runs it. The escape rope leads back to
         # revival point 1; the Warp Wing does not work while an escape point is set.

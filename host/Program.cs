@@ -35,6 +35,8 @@ public class Host
 	{
 		m_Out = output;
 		Engine.Reset();
+		// A new run starts without the game's sound player (its volume), as a new process would.
+		typeof(Singleton<SoundPlayer>).GetField("obj", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		Engine.ResourcesPath = resources;
 		Engine.PersistentDataPath = save;
 		Directory.CreateDirectory(save);

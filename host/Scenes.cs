@@ -63,7 +63,6 @@ public static class Scenes
 	static void BuildBattle()
 	{
 		GameObject battle = new GameObject("Battle");
-		battle.AddComponent<Battle>();
 
 		GameObject bow = Child(battle, "GameBow", 3.5f, -1.3f);
 		bow.transform.localEulerAngles = new Vector3(0f, 0f, 270f);
@@ -85,7 +84,10 @@ public static class Scenes
 		shield.AddComponent<CircleCollider2D>().radius = 0.5f;
 
 		GameObject enemy = Child(battle, "Enemy", 3.5f, 4.5f);
-		enemy.AddComponent<SpriteRenderer>();
+		// The scene's own enemy picture, a single sprite named "rabbit": the test mode loads the
+		// prefab of that name (EnemyAction.cs:284).
+		Texture2D rabbit = Resources.Load<Texture2D>("Enemy/rabbit");
+		enemy.AddComponent<SpriteRenderer>().sprite = Sprite.Create(rabbit, new Rect(0, 0, rabbit.width, rabbit.height), new Vector2(0.5f, 0.5f), 77.142857f);
 		enemy.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
 		enemy.AddComponent<Rigidbody2D>().gravityScale = 1f;
 		enemy.AddComponent<EnemyAction>();
@@ -111,6 +113,9 @@ public static class Scenes
 		Child(battle, "List", 0f, 0f);
 		Child(battle, "Light", 0f, 0f).AddComponent<Light>();
 		Child(battle, "Target", 0f, 0f).AddComponent<SpriteRenderer>();
+		// Added last, so its Start follows its parts' Starts: in test mode it resets them at once
+		// (Battle.cs:437, GameBow.cs:347).
+		battle.AddComponent<Battle>();
 	}
 
 	static void BuildTest()

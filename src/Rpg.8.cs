@@ -160,7 +160,7 @@ public partial class Rpg : Map
 
 			for (i=0; i<MAX_MAP_ENEMY; i++) {
 			strMenu [i] = C.sprintf ("エリア%2d: %5d ～ %2d",
-				new object[]{i, i * MAX_LEFT_PAGE, (i + 1) * MAX_LEFT_PAGE - 1});
+				new object[]{i, i * VIEW_FUNC_NUM, (i + 1) * VIEW_FUNC_NUM - 1});
 			}
 
 			Point ptMenu = new Point (70, 110);
