@@ -1,20 +1,8 @@
-using System.Text.RegularExpressions;
 using Xunit;
 
 // Enhancing equipment with a gem from the item menu (MenuEnhance, MenuRunEnhance, CheckEnhance).
 public class EnhanceTests
 {
-	// Clicks the middle of the first label that shows exactly this text.
-	static void ClickText(GameSession game, string text)
-	{
-		Match m = Regex.Match(game.Look(), @"label \((-?\d+),(-?\d+) (-?\d+)x(\d+)\) """ + Regex.Escape(text) + @"""\n");
-		Assert.True(m.Success, "no label \"" + text + "\"");
-		int w = System.Math.Max(int.Parse(m.Groups[3].Value), 20);
-		int x = int.Parse(m.Groups[1].Value) + w / 2;
-		int y = int.Parse(m.Groups[2].Value) + int.Parse(m.Groups[4].Value) / 2;
-		game.Do("click " + x + " " + y, "wait 0.5");
-	}
-
 	[Fact]
 	public void AnArmorGemRaisesTheChosenShieldByOneAndIsUsedUp()
 	{
@@ -26,16 +14,16 @@ public class EnhanceTests
 			// The top menu's first button: items.
 			game.Do("key Return", "wait 0.5", "click 403 197", "wait 0.5");
 
-			ClickText(game, "Armor Gem");
-			ClickText(game, "使用する");
+			game.ClickLabel("Armor Gem");
+			game.ClickLabel("使用する");
 			// The armor gem leaves the bow out: row 0 is the shield, equipment slot 1.
-			ClickText(game, "盾");
+			game.ClickLabel("盾");
 			string screen = game.Look();
 			Assert.Contains("\"Wood Shield\"", screen);
 			Assert.Contains("\"+0  →  +1\"", screen);
 			Assert.Contains("\"成功率  100%\"", screen);
 
-			ClickText(game, "はい");
+			game.ClickLabel("はい");
 			game.Do("wait 4");
 			Assert.Contains("Wood Shield+1への強化に成功した！", game.Look());
 

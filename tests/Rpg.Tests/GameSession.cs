@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
+using Xunit;
 
 // The game as a player runs it: the host's scene builders and the real classes, typed commands
 // in, what `look` prints out. Each session saves into a folder of its own.
@@ -45,6 +47,23 @@ sealed class GameSession : IDisposable
 	public string Look()
 	{
 		return Do("look");
+	}
+
+	/// <summary>Clicks the middle of the first label that reads exactly this text.</summary>
+	public void ClickLabel(string text)
+	{
+		Match m = Regex.Match(Look(), @"label \((-?\d+),(-?\d+) (-?\d+)x(\d+)\) """ + Regex.Escape(text) + @"""\n");
+		Assert.True(m.Success, "no label \"" + text + "\"");
+		int w = Math.Max(int.Parse(m.Groups[3].Value), 20);
+		int x = int.Parse(m.Groups[1].Value) + w / 2;
+		int y = int.Parse(m.Groups[2].Value) + int.Parse(m.Groups[4].Value) / 2;
+		Do("click " + x + " " + y, "wait 0.5");
+	}
+
+	/// <summary>The hero stands on map cell (x, y).</summary>
+	public void At(int x, int y)
+	{
+		Assert.Equal(x + "," + y, Rpg.Now.x + "," + Rpg.Now.y);
 	}
 
 	public void Dispose()

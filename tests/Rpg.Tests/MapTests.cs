@@ -17,7 +17,7 @@ public class MapTests
 	{
 		using (GameSession game = GameSession.NewGame())
 		{
-			At(game, 5, 8);
+			game.At(5, 8);
 			// (8, 8): the save crystal at (7, 8) stands in the straight line.
 			string look = game.Do(Tap(game, 8, 8), "wait 0.2", "look");
 			Match mark = Regex.Match(look, @"Main/System/Tap Effect_p034s_\d+ \((\d+),(\d+) (\d+)x(\d+)\)");
@@ -35,18 +35,18 @@ public class MapTests
 				round |= game.Rpg.Now.y != 8;
 				return game.Rpg.Now.x == 8 && game.Rpg.Move == 8;
 			});
-			At(game, 8, 8);
+			game.At(8, 8);
 			Assert.True(round, "the hero walked through the crystal");
 			Assert.DoesNotContain("Main/System/Tap", game.Look());
 
 			// A tree (no event beside it to walk to): no route, no marker.
 			look = game.Do(Tap(game, 10, 6), "wait 1", "look");
-			At(game, 8, 8);
+			game.At(8, 8);
 			Assert.DoesNotContain("Main/System/Tap", look);
 
 			// The back key stops a walk after the step under way.
 			game.Do(Tap(game, 8, 11), "wait 0.1", "key Escape", "wait 1.5");
-			At(game, 8, 9);
+			game.At(8, 9);
 			Assert.DoesNotContain("Main/System/Tap", game.Look());
 			game.Do(Tap(game, 8, 8));
 			WaitFor(game, () => game.Rpg.Now.y == 8 && game.Rpg.Move == 8);
@@ -54,7 +54,7 @@ public class MapTests
 			// The crystal, next to him: he turns to it and its script starts.
 			game.Do(Tap(game, 7, 8), "wait 1.5");
 			Assert.Contains("A save crystal glows.", game.Look());
-			At(game, 8, 8);
+			game.At(8, 8);
 		}
 	}
 
@@ -75,11 +75,11 @@ public class MapTests
 			Assert.Contains("Main/MiniMap/Cross", look);
 			Assert.Contains("Main/MiniMap/MiniMap", look);
 			Assert.DoesNotContain("Main/MiniMap/Cross", game.Do("wait 1.1", "look"));
-			At(game, 5, 8);
+			game.At(5, 8);
 
 			game.Do(pinchIn);
 			Assert.DoesNotContain("Main/MiniMap/MiniMap", game.Look());
-			At(game, 5, 8);
+			game.At(5, 8);
 
 			game.Do(pinchOut);
 			look = game.Do(MiniTap(game, 9, 2), "wait 0.1", "look");
@@ -105,7 +105,7 @@ public class MapTests
 			Assert.NotNull(game.Rpg.GetRealEvent(events.GetEventRoot(events.GetNumber(3, 6))));
 
 			Walk(game, "Left", "Up", "Up", "Left");
-			At(game, 4, 6);
+			game.At(4, 6);
 			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
 			game.Do("key Return");
 			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
@@ -144,7 +144,7 @@ public class MapTests
 			Assert.Equal(Rpg.STATE.SELECT, game.Rpg.State);
 			look = game.Look();
 			Assert.Contains("\"Yes\"", look);
-			game.Do(ClickLabel(look, "No"));
+			game.ClickLabel("No");
 			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
 			look = game.Look();
 			Assert.Contains("Come back any time.", look);
@@ -167,10 +167,10 @@ public class MapTests
 		using (GameSession game = GameSession.NewGame())
 		{
 			Walk(game, "Up", "Up", "Up", "Up", "Up", "Right", "Right", "Right");
-			At(game, 8, 3);
+			game.At(8, 3);
 			game.Do(Tap(game, 9, 1));
 			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
-			At(game, 9, 2);
+			game.At(9, 2);
 			string look = game.Look();
 			Assert.Contains("Robinは宝箱をあけた。", look);
 			Assert.Equal("tiles_up_0", SpriteOn(game, look, 9, 1));
@@ -201,7 +201,7 @@ public class MapTests
 			game.Do("wait 2");
 			Walk(game, "Right", "Right", "Right", "Right");
 			Walk(game, "Up", "Up", "Up", "Up", "Up", "Up", "Up", "Up", "Up", "Up");
-			At(game, 9, 2);
+			game.At(9, 2);
 			game.Do("key Return");
 			Read(game);
 			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
@@ -212,7 +212,7 @@ public class MapTests
 			Read(game);
 			string look = "";
 			WaitFor(game, () => (look = game.Look()).Contains("\"はい\""));
-			game.Do(ClickLabel(look, "はい"));
+			game.ClickLabel("はい");
 			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
 			look = game.Look();
 			Assert.Contains("Leather Capを装備した。", look);
@@ -229,20 +229,20 @@ public class MapTests
 		using (GameSession game = GameSession.NewGame())
 		{
 			Walk(game, "Down", "Down", "Down");
-			At(game, 5, 11);
+			game.At(5, 11);
 			game.Do("key Return", "wait 1");
 			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
-			At(game, 5, 11);
+			game.At(5, 11);
 			Assert.DoesNotContain("Data/field", game.Look());
 
 			Assert.Contains("log: strMap = Data/field", game.Do("key DownArrow", "wait 2", "look"));
-			At(game, 5, 11);
+			game.At(5, 11);
 			Assert.Contains("log: strMap = Data/town", game.Do("key DownArrow", "wait 2", "look"));
-			At(game, 5, 11);
+			game.At(5, 11);
 
 			Walk(game, "Left", "Left", "Left", "Left");
 			WaitFor(game, () => game.Rpg.State == Rpg.STATE.NORMAL && game.Rpg.Move == 8);
-			At(game, 9, 2);
+			game.At(9, 2);
 		}
 	}
 
@@ -281,14 +281,14 @@ public class MapTests
 		using (GameSession game = GameSession.NewGame())
 		{
 			Walk(game, "Up", "Up", "Up", "Right", "Right", "Right", "Right");
-			At(game, 8, 5);
+			game.At(8, 5);
 			game.Do("key Return");
 			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
 			Assert.Contains("Listen to the tale of our town.", game.Look());
 			Read(game);
 			string look = game.Do("wait 2", "key UpArrow", "wait 1", "look");
 			Assert.Contains("Game/Topic story0", look);
-			At(game, 8, 5);
+			game.At(8, 5);
 			look = game.Do("click 270 300", "wait 1.5", "look");
 			Assert.Contains("Game/Topic story1", look);
 			Assert.DoesNotContain("Game/Topic story0", look);
@@ -324,12 +324,12 @@ public class MapTests
 			Assert.Contains("Main/Toggle toggle_1", game.Do("click 490 110", "look"));
 			float fast = step();
 			Assert.True(fast < slow, "a step took " + fast + " s with the toggle on, " + slow + " s off");
-			At(game, 8, 3);
+			game.At(8, 3);
 
 			look = game.Do("click 410 110", "wait 1", "look");
 			Assert.Contains("Main/Radio0 radio_0", look);
 			Assert.Contains("Main/Radio1 radio_3", look);
-			At(game, 8, 2);
+			game.At(8, 2);
 		}
 	}
 
@@ -343,7 +343,7 @@ public class MapTests
 		using (GameSession game = GameSession.NewGame())
 		{
 			Walk(game, "Up", "Up", "Up", "Up", "Right", "Right");
-			At(game, 6, 4);
+			game.At(6, 4);
 			Assert.Matches("^chara_7[5-7]$", SpriteOn(game, game.Look(), 7, 4));
 			game.Do("key Return");
 			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
@@ -351,7 +351,7 @@ public class MapTests
 			Assert.Equal(Rpg.STATE.SELECT, game.Rpg.State);
 			game.Do("key Escape", "wait 0.2", "click 255 365", "wait 0.2", "rclick 300 600", "wait 0.2");
 			Assert.Equal(Rpg.STATE.SELECT, game.Rpg.State);                 // a choice cannot be cancelled
-			game.Do(ClickLabel(game.Look(), "Yes"));
+			game.ClickLabel("Yes");
 			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
 			Assert.Contains("Rob joined the party!", game.Look());
 			Read(game);
@@ -360,14 +360,14 @@ public class MapTests
 			// Rob is character 5 of Chip/chara: cells 51-53 face up, 63-65 right, 75-77 down, 87-89
 			// left.
 			Walk(game, "Down", "Right");
-			At(game, 7, 5);
+			game.At(7, 5);
 			string look = game.Look();
 			Assert.Equal("none", SpriteOn(game, look, 7, 4));
 			Assert.Matches("^chara_7[5-7]$", SpriteOn(game, look, 6, 5));
 
 			game.Do("key UpArrow");
 			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
-			At(game, 7, 4);
+			game.At(7, 4);
 			look = game.Look();
 			Assert.Contains("I'll wait here for you.", look);
 			Assert.Matches("^chara_6[3-5]$", SpriteOn(game, look, 7, 5));
@@ -401,19 +401,6 @@ public class MapTests
 	static string Click(double x, double y)
 	{
 		return string.Format(CultureInfo.InvariantCulture, "click {0:0} {1:0}", x, y);
-	}
-
-	// A click on the centre of the label drawn with this text.
-	static string ClickLabel(string look, string text)
-	{
-		Match m = Regex.Match(look, @"label \((\d+),(\d+) (\d+)x(\d+)\) """ + Regex.Escape(text) + @"""");
-		Assert.True(m.Success, "no label " + text);
-		int[] v = new int[4];
-		for (int i = 0; i < 4; i++)
-		{
-			v[i] = int.Parse(m.Groups[i + 1].Value);
-		}
-		return Click(v[0] + v[2] / 2.0, v[1] + v[3] / 2.0);
 	}
 
 	// The event sprite drawn on map cell (x, y) of the view, if any.
@@ -450,10 +437,5 @@ public class MapTests
 	{
 		WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
 		game.Do("key Return", "wait 0.1");
-	}
-
-	static void At(GameSession game, int x, int y)
-	{
-		Assert.Equal(x + "," + y, game.Rpg.Now.x + "," + game.Rpg.Now.y);
 	}
 }

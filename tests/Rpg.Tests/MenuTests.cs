@@ -54,17 +54,6 @@ public class MenuTests
 		return string.Join(" ", labels.Skip(i + 1).Take(count).Select(s => s.Trim()));
 	}
 
-	// Clicks the middle of the first label that reads exactly this text.
-	static void Click(GameSession game, string text)
-	{
-		Match m = Regex.Match(game.Look(), @"label \((-?\d+),(-?\d+) (-?\d+)x(\d+)\) """ + Regex.Escape(text) + @"""\n");
-		Assert.True(m.Success, "no label \"" + text + "\"");
-		int w = Math.Max(int.Parse(m.Groups[3].Value), 20);
-		int x = int.Parse(m.Groups[1].Value) + w / 2;
-		int y = int.Parse(m.Groups[2].Value) + int.Parse(m.Groups[4].Value) / 2;
-		game.Do("click " + x + " " + y, "wait 0.5");
-	}
-
 	// Clicks the middle of the first visible sprite of this name.
 	static void ClickSprite(GameSession game, string sprite)
 	{
@@ -96,10 +85,6 @@ public class MenuTests
 		return places.Count;
 	}
 
-	static void At(GameSession game, int x, int y)
-	{
-		Assert.Equal(x + "," + y, game.Rpg.Now.x + "," + game.Rpg.Now.y);
-	}
 
 	// From the start, the talk with the merchant read: the store menu is open.
 	static void OpenShop(GameSession game, bool weapons)
@@ -113,8 +98,8 @@ public class MenuTests
 	// At the store menu: buys one of a tool and reads the two messages back to the store menu.
 	static void BuyOne(GameSession game, string name)
 	{
-		Click(game, "買う");
-		Click(game, name);
+		game.ClickLabel("買う");
+		game.ClickLabel(name);
 		game.Do("wait 1.5");
 		Assert.Contains("「はい、" + name + "のお買い上げ！」", Labels(game.Look()));
 		game.Do("key Return", "wait 1", "key Return", "wait 1");
@@ -123,7 +108,7 @@ public class MenuTests
 	// In the item list: picks the item, then 使用する in its popup; returns what the next second drew.
 	static string Use(GameSession game, string name)
 	{
-		Click(game, name);
+		game.ClickLabel(name);
 		return game.Do("key Return", "wait 2", "look");
 	}
 
@@ -134,7 +119,7 @@ public class MenuTests
 		game.Do(Steps("DownArrow", 12 - game.Rpg.Now.y));
 		game.Do("wait 2");
 		Assert.Contains("log: strMap = Data/field", game.Look());
-		At(game, 5, 11);
+		game.At(5, 11);
 	}
 
 	// From the field's entrance: left to the chest at (1, 11), opened; the hero stays at (2, 11).
@@ -198,13 +183,13 @@ public class MenuTests
 			Assert.Contains("Drive the giant rabbit out of the north field.", Labels(look));
 
 			game.Do(Steps("LeftArrow", 1));
-			At(game, 5, 8);
+			game.At(5, 8);
 
 			look = game.Do("key Escape", "wait 1", "look");
 			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
 			Assert.DoesNotContain("Main/Button/Button button_", look);
 			game.Do(Steps("LeftArrow", 1));
-			At(game, 4, 8);
+			game.At(4, 8);
 		}
 	}
 
@@ -258,7 +243,7 @@ public class MenuTests
 			string look = Use(game, "Escape Rope") + game.Do("wait 3", "look");
 			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
 			Assert.Contains("log: strMap = Data/town", look);
-			At(game, 5, 11);
+			game.At(5, 11);
 			labels = Labels(game.Do(PadMenu, "wait 1", TopButton(0), "wait 1", "look"));
 			Assert.Contains("Warp Wing", labels);
 			Assert.DoesNotContain("Escape Rope", labels);
@@ -273,7 +258,7 @@ public class MenuTests
 		using (GameSession game = GameSession.NewGame())
 		{
 			game.Do(PadMenu, "wait 1", TopButton(0), "wait 1");
-			Click(game, "Potion");
+			game.ClickLabel("Potion");
 			List<string> labels = Labels(game.Do("key DownArrow", "key Return", "wait 1", "look"));
 			Assert.Equal(Rpg.STATE.MENU_SELECT, game.Rpg.State);
 			Assert.Contains("本当に捨てていいですか？", labels);
@@ -285,7 +270,7 @@ public class MenuTests
 			Assert.DoesNotContain("本当に捨てていいですか？", labels);
 			Assert.Contains("3 ", labels);
 
-			Click(game, "Potion");
+			game.ClickLabel("Potion");
 			game.Do("key DownArrow", "key Return", "wait 1", "key Return", "wait 1.5");
 			Assert.Contains("  Potionを投げ捨てた。", Labels(game.Look()));
 			labels = Labels(game.Do("key Return", "wait 1", "look"));
@@ -304,7 +289,7 @@ public class MenuTests
 		using (GameSession game = GameSession.NewGame())
 		{
 			OpenShop(game, false);
-			Click(game, "買う");
+			game.ClickLabel("買う");
 			string look = game.Look();
 			Assert.Contains("Main/Minus sys_16 ", look);
 			Assert.Contains("Main/Plus sys_17 ", look);
@@ -329,17 +314,17 @@ public class MenuTests
 			Assert.Equal("3個", Row(look, "購入数", 1));
 			Assert.Equal("30", Row(look, "Potion", 1));
 
-			Click(game, "Potion");
+			game.ClickLabel("Potion");
 			game.Do("wait 1.5");
 			Assert.Contains("「はい、Potionを3個お買い上げ！」", Labels(game.Look()));
 			game.Do("key Return", "wait 1");
 			Assert.Contains("「他に何かご用は？」", Labels(game.Look()));
 			game.Do("key Return", "wait 1");
 
-			Click(game, "売る");
+			game.ClickLabel("売る");
 			look = game.Look();
 			Assert.Equal("170", Row(look, "6 ", 1));
-			Click(game, "Potion");
+			game.ClickLabel("Potion");
 			game.Do("wait 2", "key Return", "wait 1");
 			List<string> labels = Labels(game.Look());
 			Assert.Contains("  それなら5Ｇで買い取ります。", labels);
@@ -348,12 +333,12 @@ public class MenuTests
 			Assert.Contains("「売ってくれないのですね。」", Labels(game.Look()));
 			game.Do("key Return", "wait 1", "key Return", "wait 1");
 
-			Click(game, "売る");
-			Click(game, "Potion");
+			game.ClickLabel("売る");
+			game.ClickLabel("Potion");
 			game.Do("wait 2", "key Return", "wait 1", "key Return", "wait 1");
 			Assert.Contains("「確かに買い取りました。」", Labels(game.Look()));
 			game.Do("key Return", "wait 1", "key Return", "wait 1");
-			Click(game, "売る");
+			game.ClickLabel("売る");
 			Assert.Equal("175", Row(game.Look(), "5 ", 1));
 		}
 	}
@@ -366,7 +351,7 @@ public class MenuTests
 		using (GameSession game = GameSession.NewGame())
 		{
 			OpenShop(game, false);
-			Click(game, "素材売り");
+			game.ClickLabel("素材売り");
 			game.Do("wait 1.5", "key Return", "wait 1.5");
 			Assert.Contains("  素材アイテムはないようですね。」", Labels(game.Look()));
 			game.Do("key Return", "wait 1", "key Return", "wait 1", "key Escape", "wait 1");
@@ -381,7 +366,7 @@ public class MenuTests
 			game.Do(Steps("LeftArrow", 3));
 			game.Do("key Return", "wait 1.5", "key Return", "wait 1");
 
-			Click(game, "素材売り");
+			game.ClickLabel("素材売り");
 			game.Do("wait 1.5", "key Return", "wait 2");
 			List<string> labels = Labels(game.Look());
 			Assert.Contains("「素材アイテムは1種類、1個ですね。", labels);
@@ -391,7 +376,7 @@ public class MenuTests
 			game.Do("key Return", "wait 1.5");
 			Assert.Contains("「はい、素材アイテムを全部", Labels(game.Look()));
 			game.Do("key Return", "wait 1", "key Return", "wait 1");
-			Click(game, "売る");
+			game.ClickLabel("売る");
 			string look = game.Look();
 			Assert.DoesNotContain("Rabbit Fur", Labels(look));
 			Assert.Equal("208", Row(look, "3 ", 1));
@@ -408,7 +393,7 @@ public class MenuTests
 		using (GameSession game = GameSession.NewGame())
 		{
 			OpenShop(game, true);
-			Click(game, "買う");
+			game.ClickLabel("買う");
 			Assert.Equal("20 → 26", Row(game.Look(), "攻撃力", 3));
 			Assert.Equal("9 → 12", Row(game.Do("key DownArrow", "wait 0.5", "look"), "防御力", 3));
 			string look = game.Do("key DownArrow", "key DownArrow", "key DownArrow", "wait 0.5", "look");
@@ -418,7 +403,7 @@ public class MenuTests
 			Assert.Equal("20 → 22", Row(look, "攻撃力", 3));
 			Assert.Equal("9 → 9", Row(look, "防御力", 3));
 
-			Click(game, "Lucky Charm");
+			game.ClickLabel("Lucky Charm");
 			game.Do("wait 1.5", "key Return", "wait 1.5");
 			Assert.Contains("「さっそく装備するかい？」", Labels(game.Look()));
 			game.Do("key Return", "wait 1");
@@ -430,8 +415,8 @@ public class MenuTests
 			game.Do("key Return", "wait 1", "key Return", "wait 1");
 
 			// The ring takes the charm's place.
-			Click(game, "買う");
-			Click(game, "Power Ring");
+			game.ClickLabel("買う");
+			game.ClickLabel("Power Ring");
 			game.Do("wait 1.5", "key Return", "wait 1.5", "key Return", "wait 1");
 			look = game.Look();
 			Assert.Equal("20 → 22", Row(look, "攻撃力", 3));
@@ -442,8 +427,8 @@ public class MenuTests
 			Assert.Contains("  攻撃力が2上がった！", labels);
 			game.Do("key Return", "wait 1", "key Return", "wait 1");
 
-			Click(game, "買う");
-			Click(game, "Long Bow");
+			game.ClickLabel("買う");
+			game.ClickLabel("Long Bow");
 			game.Do("wait 1.5");
 			Assert.Contains("「それを買うにはお金が", Labels(game.Look()));
 		}
@@ -457,8 +442,8 @@ public class MenuTests
 		using (GameSession game = GameSession.NewGame())
 		{
 			OpenShop(game, true);
-			Click(game, "買う");
-			Click(game, "Leather Cap");
+			game.ClickLabel("買う");
+			game.ClickLabel("Leather Cap");
 			game.Do("wait 1.5", "key Return", "wait 1.5", "key Return", "wait 1", "key Escape", "wait 1",
 				"key Return", "wait 1", "key Return", "wait 1", "key Escape", "wait 1");
 			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
@@ -468,12 +453,12 @@ public class MenuTests
 			Assert.Equal("Short Bow", Row(look, "武器", 1));
 			Assert.Equal("Wood Shield", Row(look, "盾", 1));
 			Assert.Equal("", Row(look, "頭装備", 1));
-			Click(game, "頭装備");
+			game.ClickLabel("頭装備");
 			Assert.Equal("11", Row(game.Look(), "防御力  9  →", 1));
-			Click(game, "Leather Cap");
+			game.ClickLabel("Leather Cap");
 			Assert.Equal("Leather Cap", Row(game.Look(), "頭装備", 1));
 
-			Click(game, "武器");
+			game.ClickLabel("武器");
 			game.Do("click 150 435", "wait 1.5");
 			Assert.Contains("  弓を装備からはずすことはできません。", Labels(game.Look()));
 			game.Do("key Return", "wait 1", "key Escape", "wait 1", TopButton(2), "wait 1");
@@ -612,14 +597,14 @@ public class MenuTests
 		using (GameSession first = GameSession.NewGame())
 		{
 			OpenShop(first, false);
-			Click(first, "買う");
+			first.ClickLabel("買う");
 			first.Do("key RightArrow", "key RightArrow", "wait 0.5");
-			Click(first, "Potion");
+			first.ClickLabel("Potion");
 			first.Do("wait 1.5", "key Return", "wait 1", "key Return", "wait 1", "key Escape", "wait 1");
 			first.Do(Steps("RightArrow", 3));
 			first.Do(Steps("UpArrow", 2));
 			first.Do(Steps("RightArrow", 1));
-			At(first, 6, 8);
+			first.At(6, 8);
 			first.Do("key Return", "wait 1.5", "key Return", "wait 1");
 			Assert.Equal(Rpg.STATE.SELECT, first.Rpg.State);
 			string look = first.Do("key Return", "wait 2", "look");
@@ -630,7 +615,7 @@ public class MenuTests
 			{
 				second.Do("wait 3", "click 270 620", "wait 3");
 				Assert.Equal(Rpg.STATE.NORMAL, second.Rpg.State);
-				At(second, 6, 8);
+				second.At(6, 8);
 				Assert.Contains("  village04 0.75 loop", second.Look());
 				second.Do(PadMenu, "wait 1", TopButton(0), "wait 1");
 				Assert.Equal("6", Row(second.Look(), "Potion", 1));
@@ -663,7 +648,7 @@ public class MenuTests
 				second.Do("click 270 450", "wait 3");
 				Assert.Equal(Rpg.STATE.NORMAL, second.Rpg.State);
 				Assert.Contains("log: strMap = Data/field", second.Look());
-				At(second, at.x, at.y);
+				second.At(at.x, at.y);
 			}
 		}
 	}
@@ -679,32 +664,32 @@ public class MenuTests
 			game.Do("key F", "wait 1");
 			Assert.Equal(Rpg.STATE.MENU_TEST, game.Rpg.State);
 			Assert.Equal(new[] { "ロード", "セーブ", "削除", "エリア選択", "キャンセル" }, Labels(game.Look()));
-			Click(game, "セーブ");
-			Click(game, "00:");
+			game.ClickLabel("セーブ");
+			game.ClickLabel("00:");
 			string look = game.Look();
 			Assert.Matches(@"""00: \d\d/\d\d/\d\d \d\d:\d\d  LV01 next00020  Willow Town""", look);
 			Assert.Contains("saved: data/test0", look);
 			Assert.Equal("19:", Labels(look)[19]);
 
 			game.Do("key Escape", "wait 0.5");
-			Click(game, "エリア選択");
+			game.ClickLabel("エリア選択");
 			Assert.Contains("エリア 1:    20 ～ 39", Labels(game.Look()));
 			game.Do("key Escape", "wait 0.5");
-			Click(game, "キャンセル");
+			game.ClickLabel("キャンセル");
 			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
 
 			game.Do(Steps("RightArrow", 1));
-			At(game, 6, 8);
+			game.At(6, 8);
 			game.Do("key F", "wait 1");
-			Click(game, "ロード");
-			Click(game, Labels(game.Look())[0]);
+			game.ClickLabel("ロード");
+			game.ClickLabel(Labels(game.Look())[0]);
 			game.Do("wait 2");
 			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
-			At(game, 5, 8);
+			game.At(5, 8);
 
 			game.Do("key F", "wait 1");
-			Click(game, "ロード");
-			Click(game, "01:");
+			game.ClickLabel("ロード");
+			game.ClickLabel("01:");
 			Assert.Contains("ロードに失敗しました", Labels(game.Look()));
 		}
 	}
@@ -718,11 +703,11 @@ public class MenuTests
 		{
 			game.Do("key S", "wait 1");
 			Assert.Equal(Rpg.STATE.MENU_SWITCH, game.Rpg.State);
-			Click(game, "スイッチ操作");
+			game.ClickLabel("スイッチ操作");
 			List<string> labels = Labels(game.Look());
 			Assert.Equal("00: ON   opening done", labels[0]);
 			Assert.Equal("01: OFF  talked to Mira", labels[1]);
-			Click(game, "01: OFF  talked to Mira");
+			game.ClickLabel("01: OFF  talked to Mira");
 			Assert.Equal("01: ON   talked to Mira", Labels(game.Look())[1]);
 			game.Do("key Escape", "wait 0.5", "key Escape", "wait 0.5");
 			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
@@ -730,7 +715,7 @@ public class MenuTests
 			// Mira at (3, 6).
 			game.Do(Steps("UpArrow", 2));
 			game.Do(Steps("LeftArrow", 2));
-			At(game, 4, 6);
+			game.At(4, 6);
 			game.Do("key Return", "wait 1.5");
 			Assert.Contains("Good luck, Robin!", Labels(game.Look()));
 		}
