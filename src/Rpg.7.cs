@@ -944,42 +944,7 @@ public partial class Rpg : Map
         }
         Item		itemCheck	= m_ItemCtr.GetItem(nID);
         strCheck[1]	= itemCheck.m_strName;
-        string[][]	strPack		= new string[2][];
-        Color[][]	colPack		= new Color[2][];
-        for( int i = 0; i < 2; i++ )
-        {
-            strPack[i]	= new string[1];
-            colPack[i]	= new Color[1];
-            strPack[i][0]	= strCheck[i];
-        }
-        Sprite[] anIcon	= new Sprite[2];
-        anIcon[0]	= null;
-        if( itemCheck.m_nIcon >= 0 )
-        {
-            C.ASSERT( itemCheck.m_nIcon < m_IconCell.Length );
-            anIcon[1]	= m_IconCell[itemCheck.m_nIcon];
-        }
-        else
-        {
-            anIcon[1]	= null;
-        }
-        GameObject[]	objSys	= new GameObject[2];
-        for( int i = 0; i < 2; i++ )
-        {
-            // The check box borrows system sprites 5 and 6.
-            objSys[i]		= m_System[5+i];
-        }
-        colPack[0][0]	= Color.white;
-        colPack[1][0]	= new Color( 0.5019608f, 1.0f, 1.0f );
-        int[]	anSize	= new int[]{355};
-        int[]	nSel	= new int[]{2};
-        m_CheckMenu.SetSize( 32, new Size(20,20), new Size(8,8) );
-        m_CheckMenu.SetSystem(false);
-        m_CheckMenu.SetPack( strPack, anSize, colPack, nSel );
-        m_CheckMenu.SetMenu( new RECT(80,nXmove+nView,470,nXmove+75+nView), 2, strCheck );
-        m_CheckMenu.SetIcon( anIcon, objSys );
-        m_CheckMenu.SetFocus(false);
-        m_CheckMenu.DrawMenu();
+        DrawEnhanceCheck( strCheck, itemCheck, nXmove+nView );
         MenuTopic( 1 );
     }
     //========================================
@@ -1055,9 +1020,8 @@ public partial class Rpg : Map
         C.ASSERT( m_nSelEquip >= 0 );
         ITEM_UNIT	equip	= chara.m_Equip[m_nSelEquip];
         Item		item	= m_ItemCtr.GetItem(equip.nID);
-        // The check box is built like the one in MenuEnhance: a white question and the equipment
-        // in cyan with its icon. It sits higher than that one so the result images EnhanceResult
-        // draws at y 415 fall where the yes/no was.
+        // The check box sits higher than MenuEnhance's so the result images EnhanceResult draws
+        // at y 415 fall where the yes/no was.
         string[]	strCheck	= new string[]{"この装備を強化しますか？",item.m_strName};
         if( m_bMeldEquip )
         {
@@ -1067,42 +1031,7 @@ public partial class Rpg : Map
         {
             strCheck[1]	+= "+" + equip.nPlus;
         }
-        string[][]	strPack		= new string[2][];
-        Color[][]	colPack		= new Color[2][];
-        for( int i = 0; i < 2; i++ )
-        {
-            strPack[i]	= new string[1];
-            colPack[i]	= new Color[1];
-            strPack[i][0]	= strCheck[i];
-        }
-        Sprite[] anIcon	= new Sprite[2];
-        anIcon[0]	= null;
-        if( item.m_nIcon >= 0 )
-        {
-            C.ASSERT( item.m_nIcon < m_IconCell.Length );
-            anIcon[1]	= m_IconCell[item.m_nIcon];
-        }
-        else
-        {
-            anIcon[1]	= null;
-        }
-        GameObject[]	objSys	= new GameObject[2];
-        for( int i = 0; i < 2; i++ )
-        {
-            objSys[i]		= m_System[5+i];
-        }
-        colPack[0][0]	= Color.white;
-        colPack[1][0]	= new Color( 0.5019608f, 1.0f, 1.0f );
-        int[]	anSize	= new int[]{355};
-        int[]	nSel	= new int[]{2};
-        int		nView	= VIEW_FUNC_NUM;
-        m_CheckMenu.SetSize( 32, new Size(20,20), new Size(8,8) );
-        m_CheckMenu.SetSystem(false);
-        m_CheckMenu.SetPack( strPack, anSize, colPack, nSel );
-        m_CheckMenu.SetMenu( new RECT(80,200+nView,470,275+nView), 2, strCheck );
-        m_CheckMenu.SetIcon( anIcon, objSys );
-        m_CheckMenu.SetFocus(false);
-        m_CheckMenu.DrawMenu();
+        DrawEnhanceCheck( strCheck, item, 200+VIEW_FUNC_NUM );
         // EnhanceGUI draws these labels from slot 3 of m_TextGUI, in the gap StartMenuSelect
         // leaves under the check box: the plus before and after, and the success rate.
         // m_styleText[4] is not used by the message window.
@@ -1118,6 +1047,48 @@ public partial class Rpg : Map
         {
             StartMenuSelect();
         }
+    }
+    //========================================
+    //  強化の確認ボックス（白の質問と水色のアイテム名、アイコン付き）
+    //========================================
+    void DrawEnhanceCheck( string[] strCheck, Item itemCheck, int nTop )
+    {
+        string[][]	strPack		= new string[2][];
+        Color[][]	colPack		= new Color[2][];
+        for( int i = 0; i < 2; i++ )
+        {
+            strPack[i]	= new string[1];
+            colPack[i]	= new Color[1];
+            strPack[i][0]	= strCheck[i];
+        }
+        Sprite[] anIcon	= new Sprite[2];
+        anIcon[0]	= null;
+        if( itemCheck.m_nIcon >= 0 )
+        {
+            C.ASSERT( itemCheck.m_nIcon < m_IconCell.Length );
+            anIcon[1]	= m_IconCell[itemCheck.m_nIcon];
+        }
+        else
+        {
+            anIcon[1]	= null;
+        }
+        GameObject[]	objSys	= new GameObject[2];
+        for( int i = 0; i < 2; i++ )
+        {
+            // The check box borrows system sprites 5 and 6.
+            objSys[i]		= m_System[5+i];
+        }
+        colPack[0][0]	= Color.white;
+        colPack[1][0]	= new Color( 0.5019608f, 1.0f, 1.0f );
+        int[]	anSize	= new int[]{355};
+        int[]	nSel	= new int[]{2};
+        m_CheckMenu.SetSize( 32, new Size(20,20), new Size(8,8) );
+        m_CheckMenu.SetSystem(false);
+        m_CheckMenu.SetPack( strPack, anSize, colPack, nSel );
+        m_CheckMenu.SetMenu( new RECT(80,nTop,470,nTop+75), 2, strCheck );
+        m_CheckMenu.SetIcon( anIcon, objSys );
+        m_CheckMenu.SetFocus(false);
+        m_CheckMenu.DrawMenu();
     }
     //=================================
     //  経験値強化画面から経験値強化に戻る
