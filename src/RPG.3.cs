@@ -1016,7 +1016,7 @@ public partial class Rpg : Map
                         Object.Destroy(m_System[3].GetComponent<BoxCollider2D>());
                         Vector2 v = C.ConvertWorldPos(270, 480);
                         Sprite sprite = Resources.Load<Sprite>("Image/fillter");
-                        C.SetObject(m_System[5], sprite, v.x, v.y, 30);
+                        C.SetObject(m_System[5], sprite, v.x, v.y, 30, true);
                         C.SetAlpha(m_System[5], 0);
                     }
                 }
@@ -1059,10 +1059,10 @@ public partial class Rpg : Map
         //タイトル画面
         Sprite sprite = Resources.Load<Sprite>("Image/load");
         Vector2 v = C.ConvertWorldPos(100, 380);
-        C.SetObject(m_System[2], sprite, v.x, v.y, 27);
+        C.SetObject(m_System[2], sprite, v.x, v.y, 27, true);
         C.SetAlpha(m_System[2], 0.9f);
         v = C.ConvertWorldPos(100, 570);
-        C.SetObject(m_System[3], sprite, v.x, v.y, 27);
+        C.SetObject(m_System[3], sprite, v.x, v.y, 27, true);
         C.SetAlpha(m_System[3], 0.9f);
         for (int i = 2; i <= 3; ++i)
         {
@@ -1082,7 +1082,7 @@ public partial class Rpg : Map
         //NEW画像
         sprite = Resources.Load<Sprite>("Image/new");
         v = C.ConvertWorldPos(pt.x + 220, pt.y + 68);
-        C.SetObject(m_System[4], sprite, v.x, v.y, 28);
+        C.SetObject(m_System[4], sprite, v.x, v.y, 28, true);
         for (int a = 0; a < 2; ++a)
         {
             if (a == 0)

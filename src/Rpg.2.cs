@@ -290,8 +290,8 @@ public partial class Rpg : Map {
 	}
 	/// <summary>
 	/// Starts a new game with a fresh GUID and reset state. A non-negative m_FileInfo.nType
-	/// restores saved data, chosen by load type and file type. Otherwise play begins on the start
-	/// map.
+	/// restores saved data, chosen by load type and file type. Otherwise, or when that load fails,
+	/// play begins on the start map.
 	/// </summary>
 	private void GameStart() {
 		m_strGuid = System.Guid.NewGuid().ToString("D");
@@ -304,18 +304,19 @@ public partial class Rpg : Map {
 		m_CharaCtr.SetCtr(m_ItemCtr, m_SkillCtr);
 		
 		// セーブデータ出力
+		bool bLoad = false;
 		if (m_FileInfo.nType >= 0) {
 			if (m_nLoadType == 0) {
-				LoadUser(-1);
+				bLoad = LoadUser(-1);
 			}
 			else if (m_FileInfo.nType == 1) {
-				LoadUser(-2);
+				bLoad = LoadUser(-2);
 			}
 			else {
-				LoadUser(-3);
+				bLoad = LoadUser(-3);
 			}
 		}
-		else {
+		if (!bLoad) {
 			Reset(m_strStartMap);
 			SetColor();
 			m_ptNow		= m_ptStart.Clone();

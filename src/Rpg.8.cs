@@ -223,12 +223,12 @@ public partial class Rpg : Map
 	//=========================================================
 	// ユーザのロードを行う
 	//=========================================================
-	private void LoadUser(int nID)
+	private bool LoadUser(int nID)
 	{
 		UserFile userFile = FileController.Load<UserFile>(nID);
 		if(userFile==null){
 			ErrorMsg("ロードに失敗しました");
-			return ;
+			return false;
 		}
 
 		// リセット名
@@ -239,7 +239,7 @@ public partial class Rpg : Map
 			// セーブ実行
 			if (FileController.Save<UserFile>(userFile, nID, m_FileInfo) == false)
 				ErrorMsg("セーブに失敗しました");
-			return ;
+			return true;
 		}
 
 		int i;
@@ -372,6 +372,7 @@ public partial class Rpg : Map
 		// m_strMapName and places the character at m_ptNow.
 		AdjustGame();
 		SetColor ();
+		return true;
 	}
 
 	//=========================================================
