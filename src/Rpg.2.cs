@@ -298,6 +298,7 @@ public partial class Rpg : Map {
 		Initialize();
 
 		m_CharaCtr.Init();
+		SetVolume();
 		Chara chara = new Chara(m_StartChara);
 		chara.SetAdjustStatus();
 		m_CharaCtr.SetChara(0, chara);

@@ -1127,7 +1127,8 @@ public partial class Rpg : Map {
 
 				if(m_nMenuTest == 1)
 				{
-					LoadUser(file_num);
+					if (!LoadUser(file_num))
+						MenuTest(m_nMenuTest);
 				}
 
 				if(m_nMenuTest == 2)

@@ -187,7 +187,7 @@ public class BattleTests
 			string look = Until(game, "Wild Rabbitが現れた！", 3f);
 			Assert.Contains(BattleStart, look);
 			Assert.Contains("Battle/Enemy rabbit_0", look);
-			Assert.Contains("battle36 1 loop", look);
+			Assert.Contains("battle36 0.75 loop", look);
 		}
 	}
 
@@ -576,7 +576,7 @@ public class BattleTests
 			Assert.Equal(Rpg.STATE.NORMAL, Rpg.State);
 			Assert.Equal((5, 8), (Rpg.Now.x, Rpg.Now.y));
 			Assert.Equal(35, Battle.CharaHP());
-			Assert.Contains("village04 1 loop", game.Look());
+			Assert.Contains("village04 0.75 loop", game.Look());
 		}
 	}
 
@@ -612,7 +612,7 @@ public class BattleTests
 		{
 			FaceTheGiant(game);
 			string look = Until(game, "Battle/LastBoss boss_0", 3f);
-			Assert.Contains("lastboss04 1 loop", look);
+			Assert.Contains("lastboss04 0.75 loop", look);
 			// The last boss always opens with the hawkeye; the weak point takes the arrows.
 			Until(game, "Battle/Enemy/Weak (", 8f);
 			// No running away from a scripted battle.
