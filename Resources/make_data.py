@@ -70,7 +70,7 @@ def strx(*strings):
 # Command ids (enum ID, MenuManager.cs) and their payload classes (EventCtr.InitialExecTypeTbl)
 # ---------------------------------------------------------------------------------------------
 
-EV_EVENT_TURN = 8
+EV_EVENT_TURN = 8           # Data 0: turned back after six steps (UndoDir.cs:69); -1: stays
 EV_SWITCH_ON = 9
 EV_SWITCH_OFF = 10
 EV_TEXT = 28
@@ -631,7 +631,7 @@ FIELD_ROWS = [
 
 def town_events():
     mira = [
-        cmd(EV_EVENT_TURN),
+        cmd(EV_EVENT_TURN, 0),
         judge(JG_SWITCH_ON, SW_TALKED),
         cmd(EV_JUDGE_JUMP, text='again'),
         text('Welcome to Willow, traveller!\nMay I ask your name?$Mira', FACE, 0),
@@ -649,18 +649,18 @@ def town_events():
         label('end'),
     ]
     elder_waiting = [
-        cmd(EV_EVENT_TURN),
+        cmd(EV_EVENT_TURN, 0),
         text('A giant rabbit roams the north field.\nPlease drive it away, %n.$Elder', FACE, 2),
     ]
     elder_thanks = [
-        cmd(EV_EVENT_TURN),
+        cmd(EV_EVENT_TURN, 0),
         text('You drove the giant rabbit away!\nWillow is safe. Thank you.$Elder', FACE, 2),
         text('Will you end your journey here?$Elder', FACE, 2),
         *select(('Yes', [cmd(EV_SAVE, 0), cmd(EV_ENDING)]),
                 ('No', [text('Then rest well, hunter.$Elder', FACE, 2)])),
     ]
     sage = [
-        cmd(EV_EVENT_TURN),
+        cmd(EV_EVENT_TURN, 0),
         text('Listen to the tale of our town.$Sage', FACE, 3),
         cmd(EV_SET_TOPIC, 0),
         cmd(EV_LOAD_IMAGE, 0, 20, 'crest.png'),
@@ -677,11 +677,11 @@ def town_events():
         switch_on(SW_SAGE_GIFTS),
     ]
     sage_after = [
-        cmd(EV_EVENT_TURN),
+        cmd(EV_EVENT_TURN, 0),
         text('Use the charm and the radio well.$Sage', FACE, 3),
     ]
     rob = [
-        cmd(EV_EVENT_TURN),
+        cmd(EV_EVENT_TURN, 0),
         text("I'm Rob, a hunter too.\nShall I come along?$Rob"),
         *select(('Yes', [cmd(EV_JOIN_PARTY, ROB), switch_on(SW_ALLY_JOINED),
                          text('Rob joined the party!')]),
@@ -713,11 +713,11 @@ def town_events():
               page(ELDER, commands=elder_waiting),
               page(ELDER, emerge=SWITCH, emerge_data=SW_BEAST_GONE, commands=elder_thanks)),
         event(3, 2, 10, page(MERCHANT, RIGHT, commands=[
-            cmd(EV_EVENT_TURN),
+            cmd(EV_EVENT_TURN, 0),
             text('Welcome! Take a look.$Merchant'),
             shop(ITEM_SHOP, weapons=False)])),
         event(4, 8, 10, page(MERCHANT, LEFT, commands=[
-            cmd(EV_EVENT_TURN),
+            cmd(EV_EVENT_TURN, 0),
             text('The finest bows in town.$Smith'),
             shop(WEAPON_SHOP, weapons=True)])),
         event(5, 7, 8, page(CRYSTAL, type=SAVE_POINT, commands=[

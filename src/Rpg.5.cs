@@ -1038,6 +1038,8 @@ public partial class Rpg : Map
 			
 			// Events and encounters are checked only after the step completes and the position is
 			// committed.
+			m_UndoDirCtr.WalkCount();
+			m_UndoDirCtr.CheckUndo();
 			BootEvent(false);
 			CheckEmergeEnemy();
 

@@ -212,6 +212,8 @@ public partial class Rpg : Map{
 			s_LastMapTime = now;
 			// Events run before the encounter check, and CheckEmergeEnemy returns unless m_State
 			// is NORMAL.
+			m_UndoDirCtr.WalkCount();
+			m_UndoDirCtr.CheckUndo();
 			BootEvent( false );
 			CheckEmergeEnemy();
 			Refresh();
