@@ -71,7 +71,6 @@ public class Host
 			case "key": Engine.PressKey(Key(arg[1])); Engine.Frame(); break;
 			case "hold": Engine.HoldKey(Key(arg[1])); Engine.Frame(); break;
 			case "release": Engine.ReleaseKey(Key(arg[1])); Engine.Frame(); break;
-			case "axis": Engine.SetAxis(F(arg[1]), F(arg[2])); Engine.Frame(); break;
 			case "touch": Touch(arg); Engine.Frame(); break;
 			case "type":
 				Engine.Type(line.Trim().Substring(4).Trim());

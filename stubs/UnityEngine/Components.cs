@@ -156,11 +156,9 @@ namespace UnityEngine
 	{
 	}
 
-	/// <summary>Holds its values; simulates nothing (forces are kept, nothing moves).</summary>
+	/// <summary>Holds its values; simulates nothing (forces are dropped, nothing moves).</summary>
 	public sealed class Rigidbody2D : Component
 	{
-		internal Vector2 force;     // the forces added since the last Sleep; nothing applies them
-
 		public Vector2 velocity { get; set; }
 		public float angularVelocity { get; set; }
 		public float mass { get; set; } = 1f;
@@ -169,15 +167,13 @@ namespace UnityEngine
 
 		public void AddForce(Vector2 f)
 		{
-			force = new Vector2(force.x + f.x, force.y + f.y);
 		}
 
-		// A sleeping body has no velocity and no force.
+		// A sleeping body has no velocity.
 		public void Sleep()
 		{
 			velocity = new Vector2(0f, 0f);
 			angularVelocity = 0f;
-			force = new Vector2(0f, 0f);
 		}
 
 		public void WakeUp()

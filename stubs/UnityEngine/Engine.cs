@@ -21,10 +21,6 @@ namespace UnityEngine
 		public Rect Rect { get; internal set; }
 		/// <summary>The text, or the texture's name for "DrawTexture".</summary>
 		public string Text { get; internal set; }
-		/// <summary>The style's font size, 14 where the style says 0.</summary>
-		public int FontSize { get; internal set; }
-		/// <summary>The text colour times GUI.color, or GUI.color for "DrawTexture".</summary>
-		public Color Color { get; internal set; }
 	}
 
 	public static class Engine
@@ -144,12 +140,6 @@ namespace UnityEngine
 			return taken;
 		}
 
-		/// <summary>The keyboard last opened by TouchScreenKeyboard.Open, or null.</summary>
-		public static TouchScreenKeyboard Keyboard
-		{
-			get { return keyboard; }
-		}
-
 		/// <summary>Sets the open keyboard's text and marks it done.</summary>
 		public static void Type(string text)
 		{
@@ -167,7 +157,6 @@ namespace UnityEngine
 		public static void PressKey(KeyCode key) { InputState.Queue(InputState.KeyPress, (int)key); }
 		public static void HoldKey(KeyCode key) { InputState.Queue(InputState.KeyHold, (int)key); }
 		public static void ReleaseKey(KeyCode key) { InputState.Queue(InputState.KeyRelease, (int)key); }
-		public static void SetAxis(float horizontal, float vertical) { InputState.SetAxis(horizontal, vertical); }
 		public static void SetTouches(params Vector2[] positions) { InputState.SetTouches(positions); }
 
 		/// <summary>Runs frames for that much game time.</summary>

@@ -25,7 +25,6 @@ namespace UnityEngine
 			call.Kind = "DrawTexture";
 			call.Rect = position;
 			call.Text = (object)image != null ? image.name : "";
-			call.Color = color;
 			Engine.AddGuiCall(call);
 		}
 
@@ -35,8 +34,6 @@ namespace UnityEngine
 			call.Kind = kind;
 			call.Rect = position;
 			call.Text = text ?? "";
-			call.FontSize = style != null ? style.EffectiveFontSize : GUIStyle.DefaultFontSize;
-			call.Color = Color.Multiply(style != null ? style.normal.textColor : Color.black, color);
 			Engine.AddGuiCall(call);
 		}
 	}

@@ -47,23 +47,18 @@ namespace UnityEngine
 
 		public static bool GetKeyDown(KeyCode key) { return InputState.keyDown.Contains((int)key); }
 
-		/// <summary>"Horizontal" and "Vertical", -1..1: the axes set by the host plus the held keys (arrows, and S down).</summary>
+		/// <summary>"Horizontal" and "Vertical", -1..1: the held keys (arrows, and S down).</summary>
 		public static float GetAxisRaw(string axisName)
 		{
-			float value;
 			if (axisName == "Horizontal")
 			{
-				value = InputState.axisH + Held(KeyCode.RightArrow) - Held(KeyCode.LeftArrow);
+				return Held(KeyCode.RightArrow) - Held(KeyCode.LeftArrow);
 			}
-			else if (axisName == "Vertical")
+			if (axisName == "Vertical")
 			{
-				value = InputState.axisV + Held(KeyCode.UpArrow) - Math.Max(Held(KeyCode.DownArrow), Held(KeyCode.S));
+				return Held(KeyCode.UpArrow) - Math.Max(Held(KeyCode.DownArrow), Held(KeyCode.S));
 			}
-			else
-			{
-				throw new ArgumentException("Input Axis " + axisName + " is not setup.");
-			}
-			return value < -1f ? -1f : (value > 1f ? 1f : value);
+			throw new ArgumentException("Input Axis " + axisName + " is not setup.");
 		}
 
 		static float Held(KeyCode key)
@@ -88,12 +83,10 @@ namespace UnityEngine
 		internal static Vector3 mouse;
 		internal static readonly bool[] mouseHeld = new bool[3], mouseDown = new bool[3], mouseUp = new bool[3];
 		internal static readonly HashSet<int> keyDown = new HashSet<int>(), keyHeld = new HashSet<int>();
-		internal static float axisH, axisV;
 		internal static Touch[] touches = new Touch[0];
 
 		static readonly List<(int kind, int code)> pending = new List<(int kind, int code)>();
 		static Vector3 nextMouse;
-		static float nextH, nextV;
 		static Vector2[] touchPositions = new Vector2[0];
 		static int[] touchAges = new int[0];
 
@@ -103,7 +96,6 @@ namespace UnityEngine
 		}
 
 		internal static void SetMouse(float x, float y) { nextMouse = new Vector3(x, y, 0f); }
-		internal static void SetAxis(float h, float v) { nextH = h; nextV = v; }
 		internal static void Queue(int kind, int code) { pending.Add((kind, code)); }
 
 		internal static void SetTouches(Vector2[] positions)
@@ -124,8 +116,6 @@ namespace UnityEngine
 			Array.Clear(mouseUp, 0, mouseUp.Length);
 			keyDown.Clear();
 			mouse = nextMouse;
-			axisH = nextH;
-			axisV = nextV;
 
 			HashSet<(bool, int)> changed = new HashSet<(bool, int)>();
 			List<(int kind, int code)> later = new List<(int kind, int code)>();
@@ -186,7 +176,6 @@ namespace UnityEngine
 			Array.Clear(mouseUp, 0, 3);
 			keyDown.Clear();
 			keyHeld.Clear();
-			axisH = axisV = nextH = nextV = 0f;
 			touches = new Touch[0];
 			touchPositions = new Vector2[0];
 			touchAges = new int[0];

@@ -215,11 +215,6 @@ namespace UnityEngine
 			return HashCode.Combine(r, g, b, a);
 		}
 
-		internal static Color Multiply(Color x, Color y)
-		{
-			return new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
-		}
-
 		public override string ToString()
 		{
 			return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);

@@ -249,8 +249,6 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		Color[] pixels;
-
 		public Texture2D(int width, int height)
 		{
 			textureWidth = width;
@@ -263,15 +261,6 @@ namespace UnityEngine
 
 		public void SetPixel(int x, int y, Color color)
 		{
-			if (x < 0 || y < 0 || x >= textureWidth || y >= textureHeight)
-			{
-				return;
-			}
-			if (pixels == null)
-			{
-				pixels = new Color[textureWidth * textureHeight];
-			}
-			pixels[y * textureWidth + x] = color;
 		}
 
 		public void Apply()
