@@ -1,6 +1,6 @@
 // The host's scene builders: what Unity's scene files and prefabs would hold for the game in src/.
 // Engine scene files are not written; these builders make the same objects, with the names,
-// components and values that the code expects (shared/scenes.md sections 3 and 4).
+// components and values that the code expects.
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
