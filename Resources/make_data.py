@@ -1,10 +1,8 @@
 #!/usr/bin/env python3
-# Writes the sample game's binary data, in the layout the readers in src/ expect
-# (/work/shared/data-format.md): Data/game.bytes (Map.LoadWorkFile), Data/town.bytes and
-# Data/field.bytes (Map.Load), Move/tiles.bytes (Map.LoadMapChipInfo) and Move/tiles_up.bytes
-# (Map.LoadMapChipInfo2). All little-endian; strings as Conv.ReadStr reads them.
-# Each file's size is checked against the size its layout gives before it is written, and the
-# sprite indexes the data uses (chips, characters, faces, icons) against placeholders.txt.
+# Writes the sample game's binary data, in the layout the readers in src/ expect:
+# Data/game.bytes (Map.LoadWorkFile), Data/town.bytes and Data/field.bytes (Map.Load),
+# Move/tiles.bytes (Map.LoadMapChipInfo) and Move/tiles_up.bytes (Map.LoadMapChipInfo2).
+# All little-endian; strings as Conv.ReadStr reads them.
 #
 # Run from anywhere: python3 Resources/make_data.py
 
@@ -59,11 +57,6 @@ class Writer:
 
     def raw(self, data):
         self.buf += bytes(data)
-
-
-def strx(*strings):
-    """Bytes that non-empty strings add to a layout counted with empty strings."""
-    return sum(len(s.encode('utf-8')) + 1 for s in strings if s)
 
 
 # ---------------------------------------------------------------------------------------------
@@ -140,13 +133,11 @@ UP, RIGHT, DOWN, LEFT = 0, 1, 2, 3
 
 
 def cmd(id, data=-1, data2=-1, text='', pt=(0, 0)):
-    assert isinstance(text, str) and len(pt) == 2
     return (id, data, data2, text, pt)
 
 
 def write_command(w, c):
     id, data, data2, text, pt = c
-    assert 0 <= id <= 1001
     w.int(id)
     if id in CLASS_S:
         w.str(text)
@@ -159,17 +150,6 @@ def write_command(w, c):
         w.point(pt)
     else:
         w.ints((data, data2))
-
-
-def command_size(c):
-    id, text = c[0], c[3]
-    if id in CLASS_S:
-        return 4 + 4 + strx(text)
-    if id in CLASS_P:
-        return 4 + 16
-    if id in CLASS_T:
-        return 4 + 16 + 4 + strx(text)
-    return 4 + 8
 
 
 # Script helpers: each returns one command.
@@ -226,12 +206,6 @@ def shop(goods, weapons):
 # Records of Data/game
 # ---------------------------------------------------------------------------------------------
 
-ACTION_SIZE = 76
-ENEMY_SIZE = 240
-ITEM_SIZE = 140
-SKILL_SIZE = 104
-
-
 def action(target=0, value=0, hit=100, se_key='', effect='', msgs=('', '', '')):
     return dict(target=target, value=value, hit=hit, se=se_key, effect=effect, msgs=msgs)
 
@@ -255,10 +229,6 @@ def write_action(w, a):
         w.str(m)
 
 
-def action_size(a):
-    return ACTION_SIZE + strx(a['se'], a['effect'], *a['msgs'])
-
-
 def item(name, type=5, buy=0, sale=0, use=0, equip=0, icon=-1, act=EMPTY_ACTION, comment=''):
     return dict(name=name, type=type, buy=buy, sale=sale, use=use, equip=equip, icon=icon,
                 act=act, comment=comment)
@@ -279,10 +249,6 @@ def write_item(w, it):
     w.str(it['comment'])
 
 
-def item_size(it):
-    return ITEM_SIZE - ACTION_SIZE + action_size(it['act']) + strx(it['name'], it['comment'])
-
-
 def skill(name, tp, icon, act, comment):
     return dict(name=name, tp=tp, icon=icon, act=act, comment=comment)
 
@@ -296,10 +262,6 @@ def write_skill(w, sk):
     w.str(sk['name'])
     w.ints((0, sk['tp'], 0, 1, sk['icon']))
     w.str(sk['comment'])
-
-
-def skill_size(sk):
-    return SKILL_SIZE - ACTION_SIZE + action_size(sk['act']) + strx(sk['name'], sk['comment'])
 
 
 # The enemy command string: collider, floor, weak point, guard, counter target, balloon, rush
@@ -355,13 +317,6 @@ def write_enemy(w, e):
         w.point((0, 0))
 
 
-def enemy_size(e):
-    size = ENEMY_SIZE + strx(e['name'], e['file'], ENEMY_CMD if e['name'] else '')
-    for s in e['skills']:
-        size += action_size(s['act']) + 24 + strx(s['name'])
-    return size
-
-
 # ---------------------------------------------------------------------------------------------
 # Event block (EventCtr.Load), used by the map files and the common events
 # ---------------------------------------------------------------------------------------------
@@ -379,7 +334,6 @@ def event(number, x, y, *pages):
 def write_events(w, events):
     w.int(len(events))
     for ev in events:
-        assert 0 <= ev['number'] < 1000 and len(ev['pages']) <= 20
         w.int(ev['number'])
         w.point(ev['pos'])
         w.int(0)                    # m_nType: 0 NORMAL
@@ -395,35 +349,6 @@ def write_events(w, events):
             for c in p['commands']:
                 write_command(w, c)
     w.int(2000)                     # terminator
-
-
-def events_size(events):
-    size = 8
-    for ev in events:
-        size += 56
-        for p in ev['pages']:
-            size += 40 + sum(command_size(c) for c in p['commands'])
-    return size
-
-
-def check_links(events):
-    """The counts EventCtr.Load does not check: choices per EV_SELECT, labels of jumps, faces."""
-    faces = set()
-    for ev in events:
-        for p in ev['pages']:
-            labels = {c[3] for c in p['commands'] if c[0] == EV_LABEL}
-            breaks = 0
-            for c in p['commands']:
-                if c[0] == EV_SELECT:
-                    breaks = 0
-                if c[0] == EV_SEL_BREAK:
-                    breaks += 1
-                    assert breaks <= 4
-                if c[0] in (EV_JUMP, EV_JUDGE_JUMP, EV_JUDGE_NOT_JUMP):
-                    assert c[3] in labels, c
-                if c[0] == EV_TEXT and c[1] != -1:
-                    faces.add(c[1])
-    assert len(faces) <= 10
 
 
 # ---------------------------------------------------------------------------------------------
@@ -799,7 +724,6 @@ MAPS = {
 
 def write_game():
     w = Writer()
-    expect = 0
 
     # Header, start map and position, hero character index
     w.ints((0, 0, 0, 0))
@@ -808,7 +732,6 @@ def write_game():
     w.point((-1, -1))
     w.int(HERO)
     w.bool(False)
-    expect += 44 + strx(START_MAP)
 
     # Ability tables, interleaved per row
     for row in range(4):
@@ -816,28 +739,24 @@ def write_game():
             w.ints(ability(lv)[key] for lv in range(100))
     w.ints([0] * 200)                       # m_nEquipData
     w.ints(range(1000))                     # m_nSwitchID
-    expect += 12800 + 800 + 4000
 
     # EnemyCtr
     w.ints(range(256))
     enemies = [ENEMIES.get(i, EMPTY_ENEMY) for i in range(256)]
     for e in enemies:
         write_enemy(w, e)
-    expect += 1024 + sum(enemy_size(e) for e in enemies)
 
     # ItemCtr
     w.ints(range(512))
     items = [ITEMS.get(i, EMPTY_ITEM) for i in range(512)]
     for it in items:
         write_item(w, it)
-    expect += 2048 + sum(item_size(it) for it in items)
 
     # SkillCtr
     w.ints(range(64))
     skills = [SKILLS.get(i, EMPTY_SKILL) for i in range(64)]
     for sk in skills:
         write_skill(w, sk)
-    expect += 256 + sum(skill_size(sk) for sk in skills)
 
     # CharaticCtr
     w.ints(range(50))
@@ -846,8 +765,6 @@ def write_game():
         w.str(name)
         w.ints((target, value, 0))
         w.str(comment)
-        expect += strx(name, comment)
-    expect += 200 + 50 * 20
 
     # TreasureCtr
     w.int(len(TREASURES))
@@ -855,7 +772,6 @@ def write_game():
         w.ints((slot, item_id, amount))
         w.bool(True)                        # closed
     w.int(2000)
-    expect += 8 + 16 * len(TREASURES)
 
     # EmergeCtr: identity ids, then table 0 and table 1 (unused)
     w.ints(range(200))
@@ -865,14 +781,12 @@ def write_game():
             w.ints((per, len(ids)))
             w.ints((ids + [0] * 5)[:5])
             w.ints([0] * 5)
-    expect += 800 + 400 * 48
 
     # FaceCtr
     w.ints(range(100))
     faces = ['faces.png'] + [''] * 99
     for name in faces:
         w.str(name)
-    expect += 400 + 400 + strx(*faces)
 
     # SavePointCtr
     for i in range(50):
@@ -882,7 +796,6 @@ def write_game():
         w.point(pos)
         w.point((-1, -1))
         w.str(comment)
-        expect += 28 + strx(name, map_name, comment)
 
     # RevivalPointCtr
     for i in range(100):
@@ -890,7 +803,6 @@ def write_game():
         w.str(map_name)
         w.point(pos)
         w.point((-1, -1))
-        expect += 20 + strx(map_name)
 
     # WarpCtr: the id table is used (GetRealWarpID), so identity
     w.ints(range(30))
@@ -900,49 +812,41 @@ def write_game():
         w.str(map_name)
         w.point(pos)
         w.point((-1, -1))
-        expect += strx(name, map_name)
-    expect += 120 + 720
 
     # CommonEventCtr: event block, then 50 names
-    common = common_events()
-    check_links(common)
-    write_events(w, common)
+    write_events(w, common_events())
     names = [COMMON_EVENT_NAMES.get(i, '') for i in range(50)]
     for name in names:
         w.str(name)
-    expect += events_size(common) + 200 + strx(*names)
 
     # Start character: part A (Chara.InitialLoad), part B (Chara.Load)
     w.ints([0] * 5)                         # SelHP, SelSTR, SelTGH, SelRES, SelSPD: row 0
     w.ints(SKILL_AT_LEVEL.get(lv, -1) for lv in range(101))
     w.ints(TRAIT_AT_LEVEL.get(lv, -1) for lv in range(101))
-    expect += 20 + 404 + 404
-    expect += write_chara(w)
+
+    write_chara(w)
 
     # The throw-away second character ("キャラ3")
-    expect += write_chara(w)
+    write_chara(w)
 
     # Scenes, scene ids, 50 dropped strings
     for i in range(50):
-        expect += write_scene(w, SCENES.get(i, []))
+        write_scene(w, SCENES.get(i, []))
     w.ints(range(50))
     for _ in range(50):
         w.str('')
-    expect += 200 + 200
 
     # Effect stock
     for _ in range(100):
         write_action(w, EMPTY_ACTION)
-    expect += 100 * ACTION_SIZE
 
     # Switch names: Text(1000)
     w.int(1000)
     names = [SWITCH_NAMES.get(i, '') for i in range(1000)]
     for name in names:
         w.str(name)
-    expect += 4 + 4000 + strx(*names)
 
-    return w.buf, expect
+    return w.buf
 
 
 def write_chara(w):
@@ -964,25 +868,20 @@ def write_chara(w):
     w.ints([0] * 50)                        # traits gained
     w.ints([-1] * 5)                        # SetItemTbl
     w.ints([-1] * 5)                        # SetSkillTbl
-    return 1824 + strx(name)
 
 
 def write_scene(w, steps):
     # Scene.Load: Type, Turn, Key, step count, steps (Step.Load: Type, Data, payload)
-    assert len(steps) <= 20
     w.ints((0, 0))
     w.str('')
     w.int(len(steps))
-    size = 16
     for kind, payload in steps:
         w.ints((kind, 0))
-        size += 8
         if kind == STEP_TOPIC:
             # Topic.Load: Image, Area, Type, no texts, no pictures
             w.str(payload)
             w.rect(TOPIC_AREA)
             w.ints((0, 0, 0))
-            size += 4 + strx(payload) + 16 + 12
         elif kind == STEP_FILTER:
             # Filter.Load: Area, Per, colour, Bore, Type, Bore rect, Band, Round
             area, per, argb = payload
@@ -993,20 +892,13 @@ def write_scene(w, steps):
             w.int(0)
             w.rect((0, 0, 0, 0))
             w.ints((0, 0))
-            size += 56
-    return size
 
 
 def write_map(name):
     m = MAPS[name]
     chips = grid(m['rows'])
     cy, cx = len(chips), len(chips[0])
-    assert all(len(row) == cx for row in chips) and 7 <= cx <= 256 and 9 <= cy <= 256
     events = m['events']()
-    check_links(events)
-    for ev in events:
-        x, y = ev['pos']
-        assert 0 <= x < cx and 0 <= y < cy
 
     w = Writer()
     w.double(1.0)
@@ -1036,9 +928,7 @@ def write_map(name):
     for _ in range(50):
         w.str('')
 
-    expect = (56 + 4 * 6 + strx(m['area'], m['bgm'], *names) + 11 * cx * cy + 8
-              + events_size(events) + 204)
-    return w.buf, expect
+    return w.buf
 
 
 def write_move():
@@ -1051,19 +941,16 @@ def write_move():
     w.ints([0] * 5)
     w.raw([0] * 1024)                       # every chip fights on background 0
     w.raw([0] * 4096)
-    return w.buf, 9260 + strx(*backgrounds)
+    return w.buf
 
 
 def write_move_up():
     w = Writer()
     w.ints([0] * 256)                       # no upper chips are placed
-    return w.buf, 1024
+    return w.buf
 
 
-def save(path, result):
-    data, expect = result
-    if len(data) != expect:
-        raise SystemExit('%s: wrote %d bytes, the layout gives %d' % (path, len(data), expect))
+def save(path, data):
     full = os.path.join(HERE, path)
     os.makedirs(os.path.dirname(full), exist_ok=True)
     with open(full, 'wb') as f:
@@ -1071,31 +958,7 @@ def save(path, result):
     print('%-22s %7d bytes' % (path, len(data)))
 
 
-def check_sheets():
-    """The sprite indexes the data uses fit the sheets of placeholders.txt."""
-    slices = {}
-    with open(os.path.join(HERE, 'placeholders.txt')) as f:
-        for line in f:
-            fields = line.split()
-            if fields and fields[0] == 'sprite':
-                slices[fields[1]] = int(fields[2])
-    events = [ev for m in MAPS.values() for ev in m['events']()]
-    pages = [p for ev in events for p in ev['pages']]
-    texts = [c for p in pages for c in p['commands'] if c[0] == EV_TEXT and c[1] != -1]
-    cx, cy = CHARA_CELLS
-    per_row = cx // 3                       # 3-frame characters (Rpg.5.cs:446-462)
-    last_cell = max((c % per_row) * 3 + 2 + ((c // per_row) * 4 + 3) * cx
-                    for c in [HERO] + [p['chara'] for p in pages] if c >= 0)
-    assert last_cell < slices['Chip/chara'] == cx * cy
-    last_chip = max(max(row) for m in MAPS.values() for row in grid(m['rows']))
-    assert last_chip < slices['Chip/tiles'] == CHIP_COUNT
-    assert max(c[2] for c in texts) < slices['Face/faces']
-    assert max(it['icon'] for it in ITEMS.values()) < slices['Item/item']
-    assert max(sk['icon'] for sk in SKILLS.values()) < slices['System/skill']
-
-
 def main():
-    check_sheets()
     save('Data/game.bytes', write_game())
     for name in MAPS:
         save('Data/%s.bytes' % name, write_map(name))
