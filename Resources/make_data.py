@@ -110,6 +110,9 @@ EV_JUMP = 301
 EV_LABEL = 302
 EV_NAME_PAD = 310
 EV_ENDING = 314
+EV_BANNER_AD_SHOW = 316
+EV_BANNER_AD_HIDE = 317
+EV_FULL_AD_SHOW = 318
 EV_SEL_BREAK = 1000
 EV_SEL_END = 1001
 
@@ -573,9 +576,13 @@ def town_events():
         text('Good luck, %n!$Mira', FACE, 1),
         label('end'),
     ]
+    # The banner hidden while he speaks; then the full-screen ad, one per 300 s (Rpg.11.cs:1067-1073).
     elder_waiting = [
         cmd(EV_EVENT_TURN),
+        cmd(EV_BANNER_AD_HIDE),
         text('A giant rabbit roams the north field.\nPlease drive it away, %n.$Elder', FACE, 2),
+        cmd(EV_BANNER_AD_SHOW),
+        cmd(EV_FULL_AD_SHOW),
     ]
     elder_thanks = [
         cmd(EV_EVENT_TURN),

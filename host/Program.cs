@@ -35,8 +35,9 @@ public class Host
 	{
 		m_Out = output;
 		Engine.Reset();
-		// A new run starts without the game's sound player (its volume), as a new process would.
+		// A new run starts without the game's sound player (its volume) and the ad calls, as a new process would.
 		typeof(Singleton<SoundPlayer>).GetField("obj", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		IMobileSdkAdsUnityPlugin.Calls.Clear();
 		Engine.ResourcesPath = resources;
 		Engine.PersistentDataPath = save;
 		Directory.CreateDirectory(save);
@@ -126,7 +127,7 @@ public class Host
 	// ---- look ----
 
 	/// <summary>Prints the last frame: texts drawn, visible sprites, colliders that can be
-	/// clicked, and what was played, logged, saved or opened since the last look.</summary>
+	/// clicked, and what was played, logged, saved, opened or asked of the ad plug-in since the last look.</summary>
 	public void Look()
 	{
 		m_Out.WriteLine("== frame " + Engine.FrameCount + ", time " + Time.time.ToString("0.00", Inv));
@@ -169,6 +170,11 @@ public class Host
 		{
 			m_Out.WriteLine("  saved: " + s);
 		}
+		foreach (string s in IMobileSdkAdsUnityPlugin.Calls)
+		{
+			m_Out.WriteLine("  ad: " + s);
+		}
+		IMobileSdkAdsUnityPlugin.Calls.Clear();
 	}
 
 	void Walk(Transform t, string path, List<string> sprites, List<string> colliders, List<string> playing)
