@@ -45,54 +45,52 @@ public class AStar
 		m_Path.Clear();
 		Hit = false;
 
-		// 開いたマスと、そこまでの歩数と、来た方向のマス
-		Dictionary<long, int>	cost	= new Dictionary<long, int>();
-		Dictionary<long, long>	from	= new Dictionary<long, long>();
-		List<Point>				open	= new List<Point>();
+		// マスごとの歩数と来たマス、開いたマス
+		Dictionary<long, int>	nCost	= new Dictionary<long, int>();
+		Dictionary<long, Point>	ptFrom	= new Dictionary<long, Point>();
+		List<Point>				ptOpen	= new List<Point>();
 
-		cost[Key(start.x, start.y)] = 0;
-		open.Add(start.Clone());
+		nCost[Key(start.x, start.y)] = 0;
+		ptOpen.Add(start.Clone());
 
-		while (open.Count > 0) {
-			// 推定コスト（歩数＋残りの距離）が最小のマス。同じなら先に開いたもの
+		while(ptOpen.Count > 0) {
+			// 歩数＋残りの距離が最小のマス（同じなら先に開いたもの）
 			int nBest = 0;
 			int nBestScore = int.MaxValue;
-			for (int i = 0; i < open.Count; i++) {
-				int nScore = cost[Key(open[i].x, open[i].y)] + Distance(open[i], goal);
-				if (nScore < nBestScore) {
+			for(int i = 0; i < ptOpen.Count; i++) {
+				Point pt = ptOpen[i];
+				int nScore = nCost[Key(pt.x, pt.y)] + System.Math.Abs(pt.x - goal.x) + System.Math.Abs(pt.y - goal.y);
+				if(nScore < nBestScore) {
 					nBest = i;
 					nBestScore = nScore;
 				}
 			}
-			Point now = open[nBest];
-			open.RemoveAt(nBest);
+			Point ptNow = ptOpen[nBest];
+			ptOpen.RemoveAt(nBest);
 
-			if (now.x == goal.x && now.y == goal.y) {
-				// ゴールからスタートへたどって並べ直す
-				long key = Key(now.x, now.y);
-				m_Path.Add(now.Clone());
-				while (from.ContainsKey(key)) {
-					key = from[key];
-					m_Path.Insert(0, new Point((int)(key >> 32), (int)(key & 0xffffffff)));
+			if(ptNow.Equals(goal)) {
+				// ゴールからスタートへたどって並べる
+				for(Point pt = ptNow; pt != null; ptFrom.TryGetValue(Key(pt.x, pt.y), out pt)) {
+					m_Path.Insert(0, pt);
 				}
 				Hit = true;
 				return;
 			}
 
-			int nCost = cost[Key(now.x, now.y)] + 1;
-			for (int dir = 0; dir < 4; dir++) {
-				int x = now.x + s_nDirX[dir];
-				int y = now.y + s_nDirY[dir];
-				long next = Key(x, y);
-				if (cost.ContainsKey(next) && cost[next] <= nCost) {
+			int nStep = nCost[Key(ptNow.x, ptNow.y)] + 1;
+			for(int i = 0; i < 4; i++) {
+				int nX = ptNow.x + s_nDirX[i];
+				int nY = ptNow.y + s_nDirY[i];
+				long nKey = Key(nX, nY);
+				if(nCost.ContainsKey(nKey) && nCost[nKey] <= nStep) {
 					continue;
 				}
-				if (!m_Rpg.IsMove(x, y)) {
+				if(!m_Rpg.IsMove(nX, nY)) {
 					continue;
 				}
-				cost[next] = nCost;
-				from[next] = Key(now.x, now.y);
-				open.Add(new Point(x, y));
+				nCost[nKey] = nStep;
+				ptFrom[nKey] = ptNow;
+				ptOpen.Add(new Point(nX, nY));
 			}
 		}
 	}
@@ -114,19 +112,19 @@ public class AStar
 	//------------------------------------------------------
 	public Point GetPath(int nIndex)
 	{
-		if (!Hit || nIndex < 0 || nIndex >= m_Path.Count) {
+		if(!Hit || nIndex < 0 || nIndex >= m_Path.Count) {
 			return null;
 		}
 		return m_Path[nIndex];
 	}
 
+	//------------------------------------------------------
+	//
+	// マスのキー
+	//
+	//------------------------------------------------------
 	private static long Key(int x, int y)
 	{
 		return ((long)x << 32) | (uint)y;
-	}
-
-	private static int Distance(Point a, Point b)
-	{
-		return System.Math.Abs(a.x - b.x) + System.Math.Abs(a.y - b.y);
 	}
 }
