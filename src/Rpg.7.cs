@@ -3,6 +3,9 @@ using LitJson;
 
 public partial class Rpg : Map
 {
+    // 通常の強化の上限（超えると禁断の強化）
+    const int MAX_NORMAL_PLUS = 5;
+
     //-----------------------------------
 	//  メニュー
 	//-----------------------------------
@@ -955,27 +958,18 @@ public partial class Rpg : Map
         MenuRunEnhance(false);
     }
     //========================================
-    //  経験値強化の実行画面
-    //  bRun : false 装備を選んだ直後（装備・成功率・禁断を決めて確認を出す）
-    //         true  「はい」の後の描き直し（値はそのまま、確認は出さない）
+    //  経験値強化の実行画面（bRun は「はい」の後の描き直し）
     //========================================
     void MenuRunEnhance( bool bRun )
     {
-        // Up to this plus an enhancement is normal and always succeeds. Past it the enhancement
-        // is forbidden (meld): it needs m_CharaCtr.m_bMeld (EV_MELD_OK), and each plus past the
-        // limit takes 10 points off the success rate, down to 10.
-        const int	nNormalMax	= 5;
         Chara		chara		= m_CharaCtr.GetChara(m_nNowChara);
         if( !bRun )
         {
-            // The slot is row m_DepthTbl[1] of the equipment list. With m_nEnhance 1 the list
-            // starts at the shield, so rows 0 to 2 are slots 1 to 3. With 0 the row is 0, the
-            // weapon.
             C.ASSERT( m_nEnhance >= 0 && m_nEnhance <= 2 );
             m_nSelEquip		= m_DepthTbl[1];
             if( m_nEnhance == 1 )
             {
-                m_nSelEquip	= m_DepthTbl[1] + 1;
+                m_nSelEquip	++;
             }
             C.ASSERT( m_nSelEquip >= 0 && m_nSelEquip < 4 );
             int			nPlus		= chara.m_Equip[m_nSelEquip].nPlus;
@@ -986,12 +980,12 @@ public partial class Rpg : Map
             {
                 strError	= "  そこには何も装備していない。";
             }
-            else if( nPlus >= nNormalMax )
+            else if( nPlus >= MAX_NORMAL_PLUS )
             {
                 if( m_CharaCtr.m_bMeld )
                 {
                     m_bMeldEquip	= true;
-                    m_nEnhancePer	= 100 - (nPlus + 1 - nNormalMax) * 10;
+                    m_nEnhancePer	= 100 - (nPlus + 1 - MAX_NORMAL_PLUS) * 10;
                     if( m_nEnhancePer < 10 )
                     {
                         m_nEnhancePer	= 10;
@@ -1002,14 +996,10 @@ public partial class Rpg : Map
                     strError	= "  これ以上は強化できない。";
                 }
             }
-            // A forbidden enhancement saves first. CheckEnhance shows the warning on the first
-            // "yes", and ExecMenuClip clears m_bMeldSave before the run, so the true call below
-            // must leave it alone.
+            // Left alone when bRun: ExecMenuClip clears it after the meld warning.
             m_bMeldSave		= m_bMeldEquip;
             if( strError != null )
             {
-                // Nothing is drawn and the gem is kept. After the message, step 2 of ExecMenuClip
-                // goes back to the item list through EraseRunEnhance.
                 m_bMenuClip		= true;
                 m_bEraseText	= true;
                 m_nMenuData		= 2;
@@ -1020,8 +1010,6 @@ public partial class Rpg : Map
         C.ASSERT( m_nSelEquip >= 0 );
         ITEM_UNIT	equip	= chara.m_Equip[m_nSelEquip];
         Item		item	= m_ItemCtr.GetItem(equip.nID);
-        // The check box sits higher than MenuEnhance's so the result images EnhanceResult draws
-        // at y 415 fall where the yes/no was.
         string[]	strCheck	= new string[]{"この装備を強化しますか？",item.m_strName};
         if( m_bMeldEquip )
         {
@@ -1031,10 +1019,8 @@ public partial class Rpg : Map
         {
             strCheck[1]	+= "+" + equip.nPlus;
         }
-        DrawEnhanceCheck( strCheck, item, 200+VIEW_FUNC_NUM );
-        // EnhanceGUI draws these labels from slot 3 of m_TextGUI, in the gap StartMenuSelect
-        // leaves under the check box: the plus before and after, and the success rate.
-        // m_styleText[4] is not used by the message window.
+        // Higher than in MenuEnhance, so EnhanceResult's images at y 415 cover the yes/no.
+        DrawEnhanceCheck( strCheck, item, 220 );
         RECT	rect	= m_CheckMenu.GetFrameRect();
         m_styleText[4].normal.textColor	= Color.white;
         m_TextGUI[3].Text	= "+" + equip.nPlus + "  →  +" + (equip.nPlus+1);
