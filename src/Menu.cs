@@ -1,6 +1,6 @@
 using UnityEngine;
 
-/// <summary> Menu/sys のセル番号（0 はキャンセル、1-15 はタイトル）</summary>
+/// <summary> Menu/sys の＋－ボタンのセル番号 </summary>
 public enum MSSYS { MINUS = 16, PLUS = 17 };
 
 /// <summary> 選択肢メニュー再現 </summary>
