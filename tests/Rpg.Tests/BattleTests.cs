@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -34,9 +33,6 @@ public class BattleTests
 		return Engine.Roots.FirstOrDefault(r => r.name == name);
 	}
 
-	// The Rpg, also while a battle has switched Main off.
-	static Rpg Rpg { get { return Root("Main").GetComponent<Rpg>(); } }
-
 	static Battle Battle { get { return Root("Battle").GetComponent<Battle>(); } }
 
 	static float BlankAlpha(string game = "Game")
@@ -44,24 +40,11 @@ public class BattleTests
 		return Root(game).transform.FindChild("Blank").GetComponent<SpriteRenderer>().color.a;
 	}
 
-	// The Rpg's party data, reached from outside the game only to set up a fight that a roll or a
-	// long fight would otherwise decide (the hero's HP, the counter chance).
-	static CharaCtr Party
-	{
-		get { return (CharaCtr)typeof(Rpg).GetField("m_CharaCtr", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Rpg); }
-	}
-
 	// A new game, then down the town's path through the gate to the field's entrance (5, 11).
 	static GameSession OnTheField()
 	{
 		GameSession game = GameSession.NewGame();
-		for (int i = 0; i < 4; i++)
-		{
-			game.Do("key DownArrow", "wait 0.5");
-		}
-		game.Do("wait 1.5");
-		Assert.Equal(Rpg.STATE.NORMAL, Rpg.State);
-		Assert.Equal((5, 11), (Rpg.Now.x, Rpg.Now.y));
+		game.ToTheField();
 		return game;
 	}
 
@@ -69,12 +52,12 @@ public class BattleTests
 	static int WalkToBattle(GameSession game)
 	{
 		int steps = 0;
-		while (Rpg.State != Rpg.STATE.BATTLE && steps < 30)
+		while (game.Rpg.State != Rpg.STATE.BATTLE && steps < 30)
 		{
-			game.Do(Rpg.Now.y > 6 ? "key UpArrow" : "key DownArrow", "wait 0.5");
+			game.Walk(game.Rpg.Now.y > 6 ? "Up" : "Down");
 			steps++;
 		}
-		Assert.Equal(Rpg.STATE.BATTLE, Rpg.State);
+		Assert.Equal(Rpg.STATE.BATTLE, game.Rpg.State);
 		return steps;
 	}
 
@@ -160,11 +143,11 @@ public class BattleTests
 	// Taps the run-away strip until the battle is over (each try resolves after 3 s, 50 % +- speed).
 	static void RunAwayFromBattle(GameSession game)
 	{
-		for (float t = 0f; t < 60f && Rpg.State == Rpg.STATE.BATTLE; t += 0.5f)
+		for (float t = 0f; t < 60f && game.Rpg.State == Rpg.STATE.BATTLE; t += 0.5f)
 		{
 			game.Do("click 100 930", "wait 0.5");
 		}
-		Assert.Equal(Rpg.STATE.NORMAL, Rpg.State);
+		Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
 	}
 
 	// ---- 2.24 random encounters ----
@@ -176,9 +159,9 @@ public class BattleTests
 		{
 			// The gauge bar grows with each step on an encounter tile, not on the path.
 			Assert.Matches(@"Main/Gage gage_2 \(33,83 0x32\)", game.Look());
-			game.Do("key UpArrow", "wait 0.5");
+			game.Walk("Up");
 			Assert.Matches(@"Main/Gage gage_2 \(33,83 0x32\)", game.Look());
-			game.Do("key UpArrow", "wait 0.5");
+			game.Walk("Up");
 			Assert.Matches(@"Main/Gage gage_[23] \(33,83 [1-9]\d*x32\)", game.Look());
 
 			// Past the group's threshold a 25 % roll starts a battle; beyond 10 steps one is forced.
@@ -357,7 +340,7 @@ public class BattleTests
 	{
 		using (GameSession game = OnTheField())
 		{
-			Party.m_nCounterPer = 100;
+			game.Party.m_nCounterPer = 100;
 			WalkToBattle(game);
 			Until(game, "Battle/Rapid (", 5f);
 
@@ -485,7 +468,7 @@ public class BattleTests
 			}
 			Assert.Contains(RunAway, look);
 			Until(game, "Main/Event/Event0 chara_", 5f);
-			Assert.Equal(Rpg.STATE.NORMAL, Rpg.State);
+			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
 		}
 	}
 
@@ -513,7 +496,7 @@ public class BattleTests
 			Assert.Equal(1, Number(look, "Battle/Result", "num2", 14));
 
 			look = game.Do("click 270 480", "wait 2", "look");
-			Assert.Equal(Rpg.STATE.NORMAL, Rpg.State);
+			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
 			Assert.Contains("log: 戦闘勝利後のオートセーブ", look);
 			Assert.Contains("saved: data/auto", look);
 			UserFile auto = FileController.Load<UserFile>(-2);
@@ -541,7 +524,7 @@ public class BattleTests
 			Assert.Contains("\"Triple Shot\"", look);
 
 			game.Do("click 270 480", "wait 2");
-			Assert.Equal(Rpg.STATE.NORMAL, Rpg.State);
+			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
 			UserFile auto = FileController.Load<UserFile>(-2);
 			Assert.Equal(2, auto.m_CharaUser.m_nLV);
 			Assert.Equal(24, auto.m_CharaUser.m_nExp);
@@ -555,7 +538,7 @@ public class BattleTests
 	{
 		using (GameSession game = OnTheField())
 		{
-			Party.GetChara(0).m_nHP = 1;
+			game.Party.GetChara(0).m_nHP = 1;
 			WalkToBattle(game);
 			// The rush, unguarded, takes the last HP.
 			string look = Until(game, MissedGuard, 20f);
@@ -567,14 +550,9 @@ public class BattleTests
 			// After 2 s a tap; the loss picture fades and, for the first losses, scene 3 plays.
 			look = game.Do("wait 2", "click 270 480", "wait 2", "look");
 			Assert.Contains("Game/Topic lose_0", look);
-			for (int i = 0; i < 10 && Rpg.State != Rpg.STATE.NORMAL; i++)
-			{
-				game.Do("key Return", "wait 1");
-			}
-			game.Do("wait 1");
+			game.ReadUntil(Rpg.STATE.NORMAL);
 			// Revival point 0: the town square, HP full again.
-			Assert.Equal(Rpg.STATE.NORMAL, Rpg.State);
-			Assert.Equal((5, 8), (Rpg.Now.x, Rpg.Now.y));
+			game.At(5, 8);
 			Assert.Equal(35, Battle.CharaHP());
 			Assert.Contains("village04 1 loop", game.Look());
 		}
@@ -586,23 +564,14 @@ public class BattleTests
 	// talked to: its growl read, the battle begins.
 	static void FaceTheGiant(GameSession game)
 	{
-		game.Do("key UpArrow", "wait 0.5");
-		for (int i = 0; i < 4; i++)
-		{
-			game.Do("key LeftArrow", "wait 0.5");
-		}
-		for (int i = 0; i < 8; i++)
-		{
-			game.Do("key UpArrow", "wait 0.5");
-		}
-		for (int i = 0; i < 3; i++)
-		{
-			game.Do("key RightArrow", "wait 0.5");
-		}
-		Assert.Equal((4, 2), (Rpg.Now.x, Rpg.Now.y));
+		game.Walk("Up");
+		game.Walk("Left", 4);
+		game.Walk("Up", 8);
+		game.Walk("Right", 3);
+		game.At(4, 2);
 		Assert.Contains("\"Grrrr!\"", game.Do("key Return", "wait 2", "look"));
 		game.Do("key Return", "wait 0.5");
-		Assert.Equal(Rpg.STATE.BATTLE, Rpg.State);
+		Assert.Equal(Rpg.STATE.BATTLE, game.Rpg.State);
 	}
 
 	[Fact]
@@ -625,11 +594,7 @@ public class BattleTests
 			look = Until(game, "The giant rabbit runs off into the hills!", 10f);
 			Assert.DoesNotContain("Battle/Result", look);
 			Assert.DoesNotContain("を倒した", look);
-			for (int i = 0; i < 5 && Rpg.State != Rpg.STATE.NORMAL; i++)
-			{
-				look = game.Do("key Return", "wait 1", "look");
-			}
-			Assert.Equal(Rpg.STATE.NORMAL, Rpg.State);
+			game.ReadUntil(Rpg.STATE.NORMAL);
 			Assert.DoesNotMatch(@"Main/Event/Event\d+ chara_73 ", game.Look());
 			Assert.NotNull(FileController.Load<UserFile>(-2));
 		}
@@ -640,7 +605,7 @@ public class BattleTests
 	{
 		using (GameSession game = OnTheField())
 		{
-			Party.GetChara(0).m_nHP = 1;
+			game.Party.GetChara(0).m_nHP = 1;
 			FaceTheGiant(game);
 			Until(game, "Battle/Enemy/Weak (", 11f);
 			// Arrows on its body fill its TP (15 a hit); at 100 a paw strikes: the battle is lost.
@@ -652,7 +617,7 @@ public class BattleTests
 			}
 			// Type 0: no revival, the script's "lost" branch runs where the hero stands.
 			Assert.Contains("\"You stagger back, bruised but alive.\"", look);
-			Assert.Equal((4, 2), (Rpg.Now.x, Rpg.Now.y));
+			game.At(4, 2);
 			Assert.Equal(35, Battle.CharaHP());
 			Assert.Matches(@"Main/Event/Event\d+ chara_73 ", look);
 		}
@@ -724,20 +689,14 @@ public class BattleTests
 			Assert.Contains("\"02: ON   giant rabbit beaten\"", game.Do("key Return", "wait 0.5", "look"));
 			game.Do("key Escape", "wait 0.5", "key Escape", "wait 0.5");
 			// Up the path to the elder at (5, 2); his thanks, then the question.
-			for (int i = 0; i < 5; i++)
-			{
-				game.Do("key UpArrow", "wait 0.5");
-			}
+			game.Walk("Up", 5);
 			Assert.Contains("You drove the giant rabbit away!", game.Do("key Return", "wait 3", "look"));
-			for (int i = 0; i < 6 && Rpg.State != Rpg.STATE.SELECT; i++)
-			{
-				game.Do("key Return", "wait 1.5");
-			}
+			game.ReadUntil(Rpg.STATE.SELECT);
 			Assert.Contains("\"Will you end your journey here?\"", game.Look());
 
 			// Yes: the game saved, then the end screen; its clear count goes into the save.
 			string look = game.Do("click 230 422", "wait 1", "look");
-			Assert.Equal(Rpg.STATE.ENDING, Rpg.State);
+			Assert.Equal(Rpg.STATE.ENDING, game.Rpg.State);
 			Assert.Contains("Main/System/System end_0", look);
 			Assert.Contains("Main/System/System end_1 (80,635 160x70)", look);
 			Assert.Contains("Main/System/System end_2 (300,635 160x70)", look);

@@ -8,11 +8,11 @@ public class EnhanceTests
 	{
 		using (GameSession game = GameSession.NewGame())
 		{
-			// The menu pad, then the code icon at the top left: the code gives one of each gem.
-			game.Do("click 270 758", "wait 0.5", "click 70 215", "wait 0.5", "type ナス与一", "wait 1");
-			Assert.Contains("強化ジェムセットを入手しました！", game.Look());
-			// The top menu's first button: items.
-			game.Do("key Return", "wait 0.5", "click 403 197", "wait 0.5");
+			// The code gives one of each gem.
+			game.OpenMenu();
+			game.EnterCode("ナス与一");
+			game.Do("key Return", "wait 0.5");
+			game.TopButton(0);
 
 			game.ClickLabel("Armor Gem");
 			game.ClickLabel("使用する");
@@ -34,9 +34,9 @@ public class EnhanceTests
 			Assert.Contains("\"Bow Gem\"", items);
 			Assert.Contains("\"Prism Gem\"", items);
 
-			// The equipment menu (the top menu's second button): the shield is +1 and the bow is
-			// as it was.
-			game.Do("key Escape", "wait 0.5", "click 403 263", "wait 0.5");
+			// The equipment menu: the shield is +1 and the bow is as it was.
+			game.Do("key Escape", "wait 0.5");
+			game.TopButton(1);
 			string equip = game.Look();
 			Assert.Contains("\"Wood Shield+1\"", equip);
 			Assert.Contains("\"Short Bow\"", equip);

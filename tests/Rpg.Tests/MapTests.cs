@@ -30,7 +30,7 @@ public class MapTests
 			Assert.InRange(m[0] + m[2] / 2, 500, 502);          // on cell (6, 4) of the view
 			Assert.InRange(m[1] + m[3] / 2, 363, 365);
 			bool round = false;
-			WaitFor(game, () =>
+			game.WaitFor(() =>
 			{
 				round |= game.Rpg.Now.y != 8;
 				return game.Rpg.Now.x == 8 && game.Rpg.Move == 8;
@@ -49,7 +49,7 @@ public class MapTests
 			game.At(8, 9);
 			Assert.DoesNotContain("Main/System/Tap", game.Look());
 			game.Do(Tap(game, 8, 8));
-			WaitFor(game, () => game.Rpg.Now.y == 8 && game.Rpg.Move == 8);
+			game.WaitFor(() => game.Rpg.Now.y == 8 && game.Rpg.Move == 8);
 
 			// The crystal, next to him: he turns to it and its script starts.
 			game.Do(Tap(game, 7, 8), "wait 1.5");
@@ -84,7 +84,7 @@ public class MapTests
 			game.Do(pinchOut);
 			look = game.Do(MiniTap(game, 9, 2), "wait 0.1", "look");
 			Assert.DoesNotContain("Main/MiniMap/MiniMap", look);
-			WaitFor(game, () => game.Rpg.Now.x == 9 && game.Rpg.Now.y == 2 && game.Rpg.Move == 8, 8f);
+			game.WaitFor(() => game.Rpg.Now.x == 9 && game.Rpg.Now.y == 2 && game.Rpg.Move == 8, 8f);
 		}
 	}
 
@@ -104,11 +104,13 @@ public class MapTests
 			Assert.Null(game.Rpg.GetRealEvent(events.GetEventRoot(events.GetNumber(5, 8))));
 			Assert.NotNull(game.Rpg.GetRealEvent(events.GetEventRoot(events.GetNumber(3, 6))));
 
-			Walk(game, "Left", "Up", "Up", "Left");
+			game.Walk("Left");
+			game.Walk("Up", 2);
+			game.Walk("Left");
 			game.At(4, 6);
 			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
 			game.Do("key Return");
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
 			string look = game.Look();
 			Assert.Matches(@"label \(30,550 \d+x\d+\) "" Mira""", look);
 			Assert.Matches(@"label \(30,586 \d+x\d+\) ""Welcome to Willow, traveller!""", look);
@@ -116,7 +118,7 @@ public class MapTests
 			Assert.Contains("Main/Common/Face faces_0", look);
 			Assert.Matches("^chara_1[5-7]$", SpriteOn(game, look, 3, 6));   // Mira faces right
 
-			Read(game);
+			game.Read();
 			string pad = "NamePad name_0";
 			string confirm = "click 413 704";
 			Assert.Contains(pad, game.Do(confirm, "look"));                 // nothing typed yet
@@ -124,12 +126,12 @@ public class MapTests
 			Assert.Contains("\"ア\"", look);
 			Assert.Contains("\"ギ\"", look);
 			game.Do(confirm);
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
 			look = game.Look();
 			Assert.DoesNotContain(pad, look);
 			Assert.Contains("\"アギ... what a fine name!\"", look);
 
-			Read(game);
+			game.Read();
 			look = game.Do("wait 0.5", "look");
 			Match mira = Regex.Match(look, @"Main/Event/Event\d+ chara_1[5-7] \((\d+),(\d+) ");
 			Match emotion = Regex.Match(look, @"Main/System/Emotion emotion_\d+ \((\d+),(\d+) ");
@@ -137,23 +139,23 @@ public class MapTests
 			Assert.Equal(mira.Groups[1].Value, emotion.Groups[1].Value);
 			Assert.InRange(int.Parse(mira.Groups[2].Value) - int.Parse(emotion.Groups[2].Value), 92, 94);
 			Assert.Contains("アギ... what a fine name!", look);           // the script waits
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
 			Assert.Contains("Shall I tell you about the field?", game.Look());
 
-			Read(game);
+			game.Read();
 			Assert.Equal(Rpg.STATE.SELECT, game.Rpg.State);
 			look = game.Look();
 			Assert.Contains("\"Yes\"", look);
 			game.ClickLabel("No");
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
 			look = game.Look();
 			Assert.Contains("Come back any time.", look);
 			Assert.DoesNotContain("Wild rabbits", look);
-			Read(game);
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.NORMAL);
+			game.Read();
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.NORMAL);
 
 			game.Do("key Return");
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
 			Assert.Contains("Good luck, アギ!", game.Look());
 		}
 	}
@@ -166,22 +168,23 @@ public class MapTests
 	{
 		using (GameSession game = GameSession.NewGame())
 		{
-			Walk(game, "Up", "Up", "Up", "Up", "Up", "Right", "Right", "Right");
+			game.Walk("Up", 5);
+			game.Walk("Right", 3);
 			game.At(8, 3);
 			game.Do(Tap(game, 9, 1));
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
 			game.At(9, 2);
 			string look = game.Look();
 			Assert.Contains("Robinは宝箱をあけた。", look);
 			Assert.Equal("tiles_up_0", SpriteOn(game, look, 9, 1));
 
-			Read(game);
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
+			game.Read();
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
 			look = game.Look();
 			Assert.Contains("100Ｇを手にいれた。", look);
 			Assert.Equal("tiles_up_1", SpriteOn(game, look, 9, 1));
-			Read(game);
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.NORMAL);
+			game.Read();
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.NORMAL);
 
 			look = game.Do("key Return", "wait 1", "look");
 			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
@@ -197,23 +200,22 @@ public class MapTests
 	{
 		using (GameSession game = GameSession.NewGame())
 		{
-			Walk(game, "Down", "Down", "Down", "Down");
-			game.Do("wait 2");
-			Walk(game, "Right", "Right", "Right", "Right");
-			Walk(game, "Up", "Up", "Up", "Up", "Up", "Up", "Up", "Up", "Up", "Up");
+			game.ToTheField();
+			game.Walk("Right", 4);
+			game.Walk("Up", 10);
 			game.At(9, 2);
 			game.Do("key Return");
-			Read(game);
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
+			game.Read();
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
 			Assert.Contains("Leather Capを手にいれた。", game.Look());
-			Read(game);
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
+			game.Read();
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
 			Assert.Contains("手に入れたアイテムを装備しますか？", game.Look());
-			Read(game);
+			game.Read();
 			string look = "";
-			WaitFor(game, () => (look = game.Look()).Contains("\"はい\""));
+			game.WaitFor(() => (look = game.Look()).Contains("\"はい\""));
 			game.ClickLabel("はい");
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
 			look = game.Look();
 			Assert.Contains("Leather Capを装備した。", look);
 			Assert.Contains("防御力が2上がった", look);
@@ -228,7 +230,7 @@ public class MapTests
 	{
 		using (GameSession game = GameSession.NewGame())
 		{
-			Walk(game, "Down", "Down", "Down");
+			game.Walk("Down", 3);
 			game.At(5, 11);
 			game.Do("key Return", "wait 1");
 			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
@@ -240,8 +242,8 @@ public class MapTests
 			Assert.Contains("log: strMap = Data/town", game.Do("key DownArrow", "wait 2", "look"));
 			game.At(5, 11);
 
-			Walk(game, "Left", "Left", "Left", "Left");
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.NORMAL && game.Rpg.Move == 8);
+			game.Walk("Left", 4);
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.NORMAL && game.Rpg.Move == 8);
 			game.At(9, 2);
 		}
 	}
@@ -254,9 +256,9 @@ public class MapTests
 		using (GameSession game = GameSession.NewGame())
 		{
 			Assert.DoesNotContain("Main/Asiato", game.Look());
-			Walk(game, "Down", "Down", "Down", "Down");
-			game.Do("wait 2");
-			Walk(game, "Left", "Left", "Up");
+			game.ToTheField();
+			game.Walk("Left", 2);
+			game.Walk("Up");
 			string look = game.Look();
 			Assert.Contains("Main/Asiato gage_4", look);
 			Assert.DoesNotContain("Main/Asiato/Asiato", look);
@@ -280,12 +282,13 @@ public class MapTests
 	{
 		using (GameSession game = GameSession.NewGame())
 		{
-			Walk(game, "Up", "Up", "Up", "Right", "Right", "Right", "Right");
+			game.Walk("Up", 3);
+			game.Walk("Right", 4);
 			game.At(8, 5);
 			game.Do("key Return");
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
 			Assert.Contains("Listen to the tale of our town.", game.Look());
-			Read(game);
+			game.Read();
 			string look = game.Do("wait 2", "key UpArrow", "wait 1", "look");
 			Assert.Contains("Game/Topic story0", look);
 			game.At(8, 5);
@@ -296,15 +299,15 @@ public class MapTests
 			Assert.DoesNotContain("Game/Topic", look);
 			Assert.Contains("Main/Image crest_0", look);
 
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
 			Assert.Contains("This crest guards Willow.", game.Look());
-			Read(game);
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
+			game.Read();
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
 			look = game.Look();
 			Assert.DoesNotContain("Main/Image", look);
 			Assert.Contains("Take this charm", look);
-			Read(game);
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.NORMAL);
+			game.Read();
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.NORMAL);
 			look = game.Look();
 			Assert.Contains("Main/Toggle toggle_0", look);
 			Assert.Contains("Main/Radio0 radio_2", look);
@@ -316,7 +319,7 @@ public class MapTests
 				int top = game.Rpg.Leftup.y;
 				float start = Time.time;
 				game.Do("key UpArrow", "wait 0.05");
-				WaitFor(game, () => game.Rpg.Move == 8);
+				game.WaitFor(() => game.Rpg.Move == 8);
 				Assert.Equal(top - 1, game.Rpg.Leftup.y);
 				return Time.time - start;
 			};
@@ -342,38 +345,40 @@ public class MapTests
 	{
 		using (GameSession game = GameSession.NewGame())
 		{
-			Walk(game, "Up", "Up", "Up", "Up", "Right", "Right");
+			game.Walk("Up", 4);
+			game.Walk("Right", 2);
 			game.At(6, 4);
 			Assert.Matches("^chara_7[5-7]$", SpriteOn(game, game.Look(), 7, 4));
 			game.Do("key Return");
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
-			Read(game);
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
+			game.Read();
 			Assert.Equal(Rpg.STATE.SELECT, game.Rpg.State);
 			game.Do("key Escape", "wait 0.2", "click 255 365", "wait 0.2", "rclick 300 600", "wait 0.2");
 			Assert.Equal(Rpg.STATE.SELECT, game.Rpg.State);                 // a choice cannot be cancelled
 			game.ClickLabel("Yes");
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
 			Assert.Contains("Rob joined the party!", game.Look());
-			Read(game);
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.NORMAL);
+			game.Read();
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.NORMAL);
 
 			// Rob is character 5 of Chip/chara: cells 51-53 face up, 63-65 right, 75-77 down, 87-89
 			// left.
-			Walk(game, "Down", "Right");
+			game.Walk("Down");
+			game.Walk("Right");
 			game.At(7, 5);
 			string look = game.Look();
 			Assert.Equal("none", SpriteOn(game, look, 7, 4));
 			Assert.Matches("^chara_7[5-7]$", SpriteOn(game, look, 6, 5));
 
 			game.Do("key UpArrow");
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
 			game.At(7, 4);
 			look = game.Look();
 			Assert.Contains("I'll wait here for you.", look);
 			Assert.Matches("^chara_6[3-5]$", SpriteOn(game, look, 7, 5));
-			Read(game);
-			WaitFor(game, () => game.Rpg.State == Rpg.STATE.NORMAL);
-			Walk(game, "Down");
+			game.Read();
+			game.WaitFor(() => game.Rpg.State == Rpg.STATE.NORMAL);
+			game.Walk("Down");
 			look = game.Look();
 			Assert.Matches("^chara_(5[1-3]|6[3-5]|7[5-7]|8[7-9])$", SpriteOn(game, look, 7, 4));
 			Assert.Single(Regex.Matches(look, "chara_(5[1-3]|6[3-5]|7[5-7]|8[7-9]) "));
@@ -411,31 +416,5 @@ public class MapTests
 			77.14 * (x - lu.x), 17.14 + 77.14 * (y - lu.y));
 		Match m = Regex.Match(look, @"  Main/Event/Event\d+ (\S+) " + Regex.Escape(rect));
 		return m.Success ? m.Groups[1].Value : "none";
-	}
-
-	static void Walk(GameSession game, params string[] keys)
-	{
-		foreach (string key in keys)
-		{
-			game.Do("key " + key + "Arrow", "wait 0.4");
-		}
-	}
-
-	// Runs frames until the condition holds (at most the given seconds of game time).
-	static void WaitFor(GameSession game, Func<bool> done, float seconds = 5f)
-	{
-		float end = Time.time + seconds;
-		while (!done() && Time.time < end)
-		{
-			game.Do("wait 0.1");
-		}
-		Assert.True(done(), "still waiting at " + Time.time);
-	}
-
-	// A message typed out, then the confirm key.
-	static void Read(GameSession game)
-	{
-		WaitFor(game, () => game.Rpg.State == Rpg.STATE.WAIT);
-		game.Do("key Return", "wait 0.1");
 	}
 }

@@ -13,26 +13,6 @@ using Xunit;
 // from the title, the autosave after a won fight, and the debug menus on F and S.
 public class MenuTests
 {
-	const string PadMenu = "click 270 758";
-	const string CodeIcon = "click 70 215";
-
-	// The top menu's buttons: 0 items, 1 equipment, 2 status, 3 system.
-	static string TopButton(int i)
-	{
-		return "click 400 " + (197 + 66 * i);
-	}
-
-	static string[] Steps(string key, int n)
-	{
-		List<string> steps = new List<string>();
-		for (int i = 0; i < n; i++)
-		{
-			steps.Add("key " + key);
-			steps.Add("wait 0.6");
-		}
-		return steps.ToArray();
-	}
-
 	static List<string> Labels(string look)
 	{
 		return Regex.Matches(look, @"  label \([^)]*\) ""(.*)""\n").Select(m => m.Groups[1].Value).ToList();
@@ -54,43 +34,25 @@ public class MenuTests
 		return string.Join(" ", labels.Skip(i + 1).Take(count).Select(s => s.Trim()));
 	}
 
-	// Clicks the middle of the first visible sprite of this name.
-	static void ClickSprite(GameSession game, string sprite)
-	{
-		Match m = Regex.Match(game.Look(), " " + Regex.Escape(sprite) + @" \((-?\d+),(-?\d+) (\d+)x(\d+)\)");
-		Assert.True(m.Success, "no sprite " + sprite);
-		int x = int.Parse(m.Groups[1].Value) + int.Parse(m.Groups[3].Value) / 2;
-		int y = int.Parse(m.Groups[2].Value) + int.Parse(m.Groups[4].Value) / 2;
-		game.Do("click " + x + " " + y, "wait 0.5");
-	}
-
-	// The hero is the event sprite drawn at order 4: the top of its screen rect.
-	static int HeroY(string look)
-	{
-		Match m = Regex.Match(look, @"Main/Event/Event\d+ chara_\d+ \(-?\d+,(-?\d+) \d+x\d+\) 4\n");
-		Assert.True(m.Success, "the hero is not drawn");
-		return int.Parse(m.Groups[1].Value);
-	}
-
 	// From (5, 8) one step up: how many places the hero's sprite is drawn at, frame by frame,
 	// until it stands on (5, 7).
 	static int StepFrames(GameSession game)
 	{
 		HashSet<int> places = new HashSet<int>();
 		game.Do("key UpArrow");
-		for (int y = HeroY(game.Look()); y != 249 && places.Count < 100; y = HeroY(game.Do("wait 0.016", "look")))
+		for (int y = game.HeroOnScreen().Y; y != 249 && places.Count < 100; y = game.HeroOnScreen().Y)
 		{
 			places.Add(y);
+			game.Do("wait 0.016");
 		}
 		return places.Count;
 	}
 
-
 	// From the start, the talk with the merchant read: the store menu is open.
 	static void OpenShop(GameSession game, bool weapons)
 	{
-		game.Do(Steps("DownArrow", 2));
-		game.Do(Steps(weapons ? "RightArrow" : "LeftArrow", 2));
+		game.Walk("Down", 2);
+		game.Walk(weapons ? "Right" : "Left", 2);
 		game.Do("key Return", "wait 1.5", "key Return", "wait 1");
 		Assert.Contains("素材売り", Labels(game.Look()));
 	}
@@ -112,20 +74,10 @@ public class MenuTests
 		return game.Do("key Return", "wait 2", "look");
 	}
 
-	// From the town's rows 8 to 11: through the south gate at (5, 12) to the field's entrance.
-	static void ToTheField(GameSession game)
-	{
-		game.Do(Steps(game.Rpg.Now.x < 5 ? "RightArrow" : "LeftArrow", Math.Abs(game.Rpg.Now.x - 5)));
-		game.Do(Steps("DownArrow", 12 - game.Rpg.Now.y));
-		game.Do("wait 2");
-		Assert.Contains("log: strMap = Data/field", game.Look());
-		game.At(5, 11);
-	}
-
 	// From the field's entrance: left to the chest at (1, 11), opened; the hero stays at (2, 11).
 	static void TakeTheFur(GameSession game)
 	{
-		game.Do(Steps("LeftArrow", 4));
+		game.Walk("Left", 4);
 		game.Do("key Return", "wait 1", "key Return", "wait 4");
 		Assert.Contains(" Rabbit Furを手にいれた。", Labels(game.Look()));
 		game.Do("key Return", "wait 1");
@@ -135,14 +87,13 @@ public class MenuTests
 	// until it is beaten and the result screens are tapped away.
 	static void WinAFieldBattle(GameSession game)
 	{
-		game.Do(Steps(game.Rpg.Now.x < 5 ? "RightArrow" : "LeftArrow", Math.Abs(game.Rpg.Now.x - 5)));
-		// "Main", and with it the Rpg, is inactive during the fight, where Find does not see it.
+		game.Walk(game.Rpg.Now.x < 5 ? "Right" : "Left", Math.Abs(game.Rpg.Now.x - 5));
 		Rpg rpg = game.Rpg;
-		game.Do(Steps("UpArrow", 2));
+		game.Walk("Up", 2);
 		while (rpg.State != Rpg.STATE.BATTLE && Time.time < 120f)
 		{
-			game.Do(Steps("UpArrow", 1));
-			game.Do(Steps("DownArrow", 1));
+			game.Walk("Up");
+			game.Walk("Down");
 		}
 		Assert.Equal(Rpg.STATE.BATTLE, rpg.State);
 		game.Do("wait 4");
@@ -156,20 +107,6 @@ public class MenuTests
 		Assert.Equal(Rpg.STATE.NORMAL, rpg.State);
 	}
 
-	// A second session on the same save files, before its boot reads them.
-	static GameSession SecondSession(GameSession first)
-	{
-		GameSession second = new GameSession();
-		string from = Path.Combine(first.SaveDir, "data");
-		string to = Path.Combine(second.SaveDir, "data");
-		Directory.CreateDirectory(to);
-		foreach (string file in Directory.GetFiles(from))
-		{
-			File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
-		}
-		return second;
-	}
-
 	// 2.14: the pad's menu button opens the top menu (four buttons, the purpose), which holds the
 	// hero; cancel closes it and he walks again.
 	[Fact]
@@ -177,18 +114,19 @@ public class MenuTests
 	{
 		using (GameSession game = GameSession.NewGame())
 		{
-			string look = game.Do(PadMenu, "wait 1", "look");
+			game.OpenMenu();
+			string look = game.Look();
 			Assert.Equal(Rpg.STATE.MENU, game.Rpg.State);
 			Assert.Equal(4, Regex.Matches(look, @"Main/Button/Button button_\d ").Count);
 			Assert.Contains("Drive the giant rabbit out of the north field.", Labels(look));
 
-			game.Do(Steps("LeftArrow", 1));
+			game.Walk("Left");
 			game.At(5, 8);
 
 			look = game.Do("key Escape", "wait 1", "look");
 			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
 			Assert.DoesNotContain("Main/Button/Button button_", look);
-			game.Do(Steps("LeftArrow", 1));
+			game.Walk("Left");
 			game.At(4, 8);
 		}
 	}
@@ -210,11 +148,11 @@ public class MenuTests
 			BuyOne(game, "Escape Rope");
 			BuyOne(game, "Seek Lens");
 			game.Do("key Escape", "wait 1");
-			ToTheField(game);
+			game.ToTheField();
 			TakeTheFur(game);
 			WinAFieldBattle(game);
 
-			game.Do(PadMenu, "wait 1", TopButton(0), "wait 1");
+			game.OpenMenu(0);
 			string text = string.Join("\n", Labels(Use(game, "Potion")));
 			Match heal = Regex.Match(text, @"Potionを食べた。\n  HPが(\d+)回復した！");
 			Assert.True(heal.Success, text);
@@ -244,7 +182,8 @@ public class MenuTests
 			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
 			Assert.Contains("log: strMap = Data/town", look);
 			game.At(5, 11);
-			labels = Labels(game.Do(PadMenu, "wait 1", TopButton(0), "wait 1", "look"));
+			game.OpenMenu(0);
+			labels = Labels(game.Look());
 			Assert.Contains("Warp Wing", labels);
 			Assert.DoesNotContain("Escape Rope", labels);
 		}
@@ -257,7 +196,7 @@ public class MenuTests
 	{
 		using (GameSession game = GameSession.NewGame())
 		{
-			game.Do(PadMenu, "wait 1", TopButton(0), "wait 1");
+			game.OpenMenu(0);
 			game.ClickLabel("Potion");
 			List<string> labels = Labels(game.Do("key DownArrow", "key Return", "wait 1", "look"));
 			Assert.Equal(Rpg.STATE.MENU_SELECT, game.Rpg.State);
@@ -298,13 +237,13 @@ public class MenuTests
 			Assert.Equal("1個", Row(look, "購入数", 1));
 			Assert.Equal("3個", Row(look, "所持数", 1));
 
-			ClickSprite(game, "sys_17");
-			ClickSprite(game, "sys_17");
-			ClickSprite(game, "sys_17");
+			game.ClickSprite("sys_17");
+			game.ClickSprite("sys_17");
+			game.ClickSprite("sys_17");
 			look = game.Look();
 			Assert.Equal("4個", Row(look, "購入数", 1));
 			Assert.Equal("40", Row(look, "Potion", 1));
-			ClickSprite(game, "sys_16");
+			game.ClickSprite("sys_16");
 			Assert.Equal("3個", Row(game.Look(), "購入数", 1));
 			// 3 owned: at 7 the plus button goes out and right does no more.
 			look = game.Do("key RightArrow", "key RightArrow", "key RightArrow", "key RightArrow", "key RightArrow", "wait 0.5", "look");
@@ -357,13 +296,13 @@ public class MenuTests
 			game.Do("key Return", "wait 1", "key Return", "wait 1", "key Escape", "wait 1");
 
 			// The fur from the field, and back to the merchant.
-			ToTheField(game);
+			game.ToTheField();
 			TakeTheFur(game);
-			game.Do(Steps("RightArrow", 3));
-			game.Do(Steps("DownArrow", 1));
+			game.Walk("Right", 3);
+			game.Walk("Down");
 			game.Do("wait 2");
-			game.Do(Steps("UpArrow", 1));
-			game.Do(Steps("LeftArrow", 3));
+			game.Walk("Up");
+			game.Walk("Left", 3);
 			game.Do("key Return", "wait 1.5", "key Return", "wait 1");
 
 			game.ClickLabel("素材売り");
@@ -448,7 +387,7 @@ public class MenuTests
 				"key Return", "wait 1", "key Return", "wait 1", "key Escape", "wait 1");
 			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
 
-			game.Do(PadMenu, "wait 1", TopButton(1), "wait 1");
+			game.OpenMenu(1);
 			string look = game.Look();
 			Assert.Equal("Short Bow", Row(look, "武器", 1));
 			Assert.Equal("Wood Shield", Row(look, "盾", 1));
@@ -461,7 +400,8 @@ public class MenuTests
 			game.ClickLabel("武器");
 			game.Do("click 150 435", "wait 1.5");
 			Assert.Contains("  弓を装備からはずすことはできません。", Labels(game.Look()));
-			game.Do("key Return", "wait 1", "key Escape", "wait 1", TopButton(2), "wait 1");
+			game.Do("key Return", "wait 1", "key Escape", "wait 1");
+			game.TopButton(2);
 			// Status: attack 20 (12 + 8), defence 11 (6 + 3 + 2).
 			Assert.Contains("20 ( 12 + 8 ) 11 ( 6 + 5 )", Joined(game.Look()));
 		}
@@ -476,7 +416,7 @@ public class MenuTests
 	{
 		using (GameSession game = GameSession.NewGame())
 		{
-			game.Do(PadMenu, "wait 1", TopButton(2), "wait 1");
+			game.OpenMenu(2);
 			string look = game.Look();
 			Assert.StartsWith("20 ( 12 + 8 ) 9 ( 6 + 3 )", Joined(look));
 			Assert.EndsWith("200 20", Joined(look));
@@ -484,10 +424,10 @@ public class MenuTests
 			List<string> labels = Labels(game.Do("key RightArrow", "wait 0.5", "look"));
 			Assert.Equal(new[] { "Hawk Eye", "Shows the weak point." }, labels);
 
-			ClickSprite(game, "tab_2");
+			game.ClickSprite("tab_2");
 			Assert.Empty(Labels(game.Look()));
 			Assert.Contains("tab_2 (320,102 120x40) 15", game.Look());
-			ClickSprite(game, "tab_0");
+			game.ClickSprite("tab_0");
 			Assert.StartsWith("20 ( 12 + 8 )", Joined(game.Look()));
 			game.Do("key LeftArrow", "wait 0.5");
 			Assert.StartsWith("20 ( 12 + 8 )", Joined(game.Look()));
@@ -507,16 +447,19 @@ public class MenuTests
 	{
 		using (GameSession game = GameSession.NewGame())
 		{
-			game.Do(PadMenu, "wait 1", CodeIcon, "wait 0.5", "type ナス与一", "wait 1.5");
+			game.OpenMenu();
+			game.EnterCode("ナス与一");
 			Assert.Contains("  強化ジェムセットを入手しました！", Labels(game.Look()));
-			game.Do("key Return", "wait 1", CodeIcon, "wait 0.5", "type ナス与一", "wait 1.5");
+			game.Do("key Return", "wait 1");
+			game.EnterCode("ナス与一");
 			Assert.Contains("  すでに実行されています。", Labels(game.Look()));
-			game.Do("key Return", "wait 1", CodeIcon, "wait 0.5", "type なす", "wait 1.5");
+			game.Do("key Return", "wait 1");
+			game.EnterCode("なす");
 			Assert.Contains("  コードを認識できません。", Labels(game.Look()));
 			game.Do("key Return", "wait 1");
 			Assert.Equal(4, Regex.Matches(game.Look(), @"Main/Button/Button button_\d ").Count);
 
-			game.Do(TopButton(0), "wait 1");
+			game.TopButton(0);
 			List<string> labels = Labels(game.Look());
 			Assert.Equal(new[] { "Bow Gem", "Armor Gem", "Prism Gem" }, labels.Where(l => l.EndsWith(" Gem")));
 
@@ -538,7 +481,7 @@ public class MenuTests
 	{
 		using (GameSession game = GameSession.NewGame())
 		{
-			game.Do(PadMenu, "wait 1", TopButton(3), "wait 1");
+			game.OpenMenu(3);
 			// The marker under the play mode: ノーマル on the left.
 			Assert.Contains("sys_19 (137,191 ", game.Look());
 			game.Do("click 280 198", "wait 1");
@@ -552,7 +495,9 @@ public class MenuTests
 			// longer moves (SetSlip: a quarter of a cell at 1).
 			game.Do("key Escape", "wait 0.5", "key Escape", "wait 0.5");
 			int smooth = StepFrames(game);
-			game.Do("key DownArrow", "wait 1", PadMenu, "wait 1", TopButton(3), "wait 1", "click 120 316", "wait 0.5");
+			game.Walk("Down");
+			game.OpenMenu(3);
+			game.Do("click 120 316", "wait 0.5");
 			string look = game.Look();
 			Assert.Contains("sys_23 (85,301 ", look);
 			Assert.DoesNotContain("sys_23 (310,301 ", look);
@@ -560,7 +505,8 @@ public class MenuTests
 			int coarse = StepFrames(game);
 			Assert.True(coarse < smooth && coarse <= 5, coarse + " places at 1, " + smooth + " at 4");
 
-			game.Do(PadMenu, "wait 1", TopButton(3), "wait 1", "click 385 620", "wait 1");
+			game.OpenMenu(3);
+			game.Do("click 385 620", "wait 1");
 			Assert.Contains("ゲームを中断しますか？", Labels(game.Look()));
 			game.Do("key Return", "wait 1");
 			look = game.Look();
@@ -577,7 +523,8 @@ public class MenuTests
 	{
 		using (GameSession game = GameSession.NewGame())
 		{
-			game.Do(PadMenu, "wait 1", TopButton(3), "wait 1", "click 120 452", "wait 0.5");
+			game.OpenMenu(3);
+			game.Do("click 120 452", "wait 0.5");
 			Assert.Contains("  village04 0 loop", game.Look());
 			game.Do("click 270 452", "wait 0.5");
 			string look = game.Look();
@@ -601,9 +548,9 @@ public class MenuTests
 			first.Do("key RightArrow", "key RightArrow", "wait 0.5");
 			first.ClickLabel("Potion");
 			first.Do("wait 1.5", "key Return", "wait 1", "key Return", "wait 1", "key Escape", "wait 1");
-			first.Do(Steps("RightArrow", 3));
-			first.Do(Steps("UpArrow", 2));
-			first.Do(Steps("RightArrow", 1));
+			first.Walk("Right", 3);
+			first.Walk("Up", 2);
+			first.Walk("Right");
 			first.At(6, 8);
 			first.Do("key Return", "wait 1.5", "key Return", "wait 1");
 			Assert.Equal(Rpg.STATE.SELECT, first.Rpg.State);
@@ -611,15 +558,16 @@ public class MenuTests
 			Assert.Contains("Your journey was recorded.", Labels(look));
 			Assert.Contains("saved: data/user", look);
 
-			using (GameSession second = SecondSession(first))
+			using (GameSession second = first.SecondSession())
 			{
 				second.Do("wait 3", "click 270 620", "wait 3");
 				Assert.Equal(Rpg.STATE.NORMAL, second.Rpg.State);
 				second.At(6, 8);
 				Assert.Contains("  village04 0.75 loop", second.Look());
-				second.Do(PadMenu, "wait 1", TopButton(0), "wait 1");
+				second.OpenMenu(0);
 				Assert.Equal("6", Row(second.Look(), "Potion", 1));
-				second.Do("key Escape", "wait 1", TopButton(2), "wait 1");
+				second.Do("key Escape", "wait 1");
+				second.TopButton(2);
 				Assert.EndsWith("170 20", Joined(second.Look()));
 			}
 		}
@@ -632,12 +580,12 @@ public class MenuTests
 	{
 		using (GameSession first = GameSession.NewGame())
 		{
-			ToTheField(first);
+			first.ToTheField();
 			WinAFieldBattle(first);
 			Assert.Contains("saved: data/auto", first.Look());
 			Point at = first.Rpg.Now.Clone();
 
-			using (GameSession second = SecondSession(first))
+			using (GameSession second = first.SecondSession())
 			{
 				second.Do("wait 3", "click 270 620", "wait 1");
 				List<string> labels = Labels(second.Look());
@@ -678,7 +626,7 @@ public class MenuTests
 			game.ClickLabel("キャンセル");
 			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
 
-			game.Do(Steps("RightArrow", 1));
+			game.Walk("Right");
 			game.At(6, 8);
 			game.Do("key F", "wait 1");
 			game.ClickLabel("ロード");
@@ -713,8 +661,8 @@ public class MenuTests
 			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
 
 			// Mira at (3, 6).
-			game.Do(Steps("UpArrow", 2));
-			game.Do(Steps("LeftArrow", 2));
+			game.Walk("Up", 2);
+			game.Walk("Left", 2);
 			game.At(4, 6);
 			game.Do("key Return", "wait 1.5");
 			Assert.Contains("Good luck, Robin!", Labels(game.Look()));
