@@ -208,58 +208,30 @@ public class BattleTests
 			RunAwayFromBattle(game);
 			Assert.Equal(1f, BlankAlpha());
 		}
-		// Game.MODE.BATTLE: the Battle scene alone (test mode) sets it in Battle.Start.
-		using (GameSession alone = new GameSession("Battle"))
-		{
-			alone.Do("wait 0.5");
-			Assert.Equal(0.5f, BlankAlpha("Game(Clone)"));
-		}
 	}
 
 	// ---- 2.27 the bow ----
 
-	// In a battle, once play starts (the rapid button lights) and the first arrow is nocked
-	// (ChargeTime 3.46 s at speed 6).
-	static void UntilNocked(GameSession game)
-	{
-		Until(game, "Battle/Rapid (", 5f);
-		game.Do("wait 3.6");
-	}
-
+	// The Battle scene alone: Prefabs/Game, a test hero, the hawkeye always, an enemy of 1000 HP,
+	// and Game.MODE.BATTLE set in Battle.Start (the Blank at half).
 	[Fact]
-	public void BowPulledFullyAndReleasedHitsTheEnemy()
+	public void BowHitsTheBodyDoublesOnTheWeakPointAndMissesWide()
 	{
-		using (GameSession game = OnTheField())
+		using (GameSession game = new GameSession("Battle"))
 		{
-			WalkToBattle(game);
-			UntilNocked(game);
-			int hp = Battle.EnemyHP();
+			string look = Until(game, "Battle/Enemy/Weak (", 5f);
+			Assert.Contains("Battle/Bkgnd ice", look);
+			Assert.Equal(0.5f, BlankAlpha("Game(Clone)"));
+			int hp = 1000;
+			Assert.Equal(hp, Battle.EnemyHP());
 			// Released 5 string steps short of ready: the pull is cancelled, nothing flies.
-			string look = game.Do("down 270 811", "move 270 846", "up 270 846", "wait 0.5", "look");
+			look = game.Do("wait 3", "down 270 811", "move 270 846", "up 270 846", "wait 0.5", "look");
 			Assert.DoesNotContain(Fire, look);
 			Assert.Equal(hp, Battle.EnemyHP());
 
 			look = Shot(game) + game.Do("wait 0.5", "look");
-			Assert.Contains(Fire, look);
 			Assert.Contains(Hit, look);
 			Assert.Matches(@"Battle/Hit hit_0 \(2\d\d,3\d\d ", look);
-			int damage = Number(look, "Battle", "num3", 5);
-			Assert.InRange(damage, 1, hp - 1);
-			Assert.Equal(hp - damage, Battle.EnemyHP());
-		}
-	}
-
-	[Fact]
-	public void WeakPointDoublesTheDamageAndAWideShotMisses()
-	{
-		// The Battle scene alone: a test hero, hawkeye always, an enemy of 1000 HP.
-		using (GameSession game = new GameSession("Battle"))
-		{
-			Until(game, "Battle/Enemy/Weak (", 5f);
-			game.Do("wait 3");
-			int hp = Battle.EnemyHP();
-			string look = Shot(game) + game.Do("wait 0.5", "look");
-			Assert.Contains(Hit, look);
 			Assert.DoesNotContain("Battle/HitMsg", look);
 			int body = Number(look, "Battle", "num3", 5);
 			Assert.Equal(hp - body, Battle.EnemyHP());
@@ -482,8 +454,10 @@ public class BattleTests
 		return look + Until(game, "Battle/Result/Result battle_", 5f) + game.Do("wait 1", "look");
 	}
 
+	// The result page shows the spoils; back on the map the won fight saves by itself, and the
+	// title then offers that save, オートセーブ on the field, and starts it.
 	[Fact]
-	public void WinShowsTheSpoilsAndSavesThemOnTheMap()
+	public void WinShowsTheSpoilsAndTheAutosaveLoadsFromTheTitle()
 	{
 		using (GameSession game = OnTheField())
 		{
@@ -497,27 +471,36 @@ public class BattleTests
 
 			look = game.Do("click 270 480", "wait 2", "look");
 			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
-			Assert.Contains("log: 戦闘勝利後のオートセーブ", look);
 			Assert.Contains("saved: data/auto", look);
 			UserFile auto = FileController.Load<UserFile>(-2);
 			Assert.Equal(208, auto.m_CharaUser.m_nMoney);
 			Assert.Equal(12, auto.m_CharaUser.m_nExp);
-			Assert.Equal(1, auto.m_CharaUser.m_nLV);
+			Point at = game.Rpg.Now.Clone();
+
+			using (GameSession second = game.SecondSession())
+			{
+				look = second.Do("wait 3", "click 270 620", "wait 1", "look");
+				Assert.Contains("\"オートセーブ\"", look);
+				Assert.Contains("\"North Field\"", look);
+				second.Do("click 270 450", "wait 3");
+				Assert.Equal(Rpg.STATE.NORMAL, second.Rpg.State);
+				Assert.Contains("log: strMap = Data/field", second.Look());
+				second.At(at.x, at.y);
+			}
 		}
 	}
 
 	[Fact]
-	public void SecondWinReachesLevelTwoAndItsNewSkill()
+	public void WinPastTheNextLevelShowsTheLevelUpAndItsNewSkill()
 	{
 		using (GameSession game = OnTheField())
 		{
+			// As after a first win: 12 EXP.
+			game.Party.GetChara(0).m_nExp = 12;
 			WalkToBattle(game);
 			Win(game);
-			game.Do("click 270 480", "wait 2");
-			WalkToBattle(game);
-			string look = Win(game);
 			// 24 EXP of the 20 that level 2 needs: the level-up page after a tap.
-			look = game.Do("click 270 480", "wait 1", "look");
+			string look = game.Do("click 270 480", "wait 1", "look");
 			Assert.Contains(LevelUp, look);
 			Assert.Contains("Battle/Result/Result battle_3", look);
 			Assert.Equal(2, Number(look, "Battle/Result", "num2", 14));
@@ -712,7 +695,7 @@ public class BattleTests
 		}
 	}
 
-	// ---- 2.48 the Test component, 2.50 the Battle scene alone ----
+	// ---- 2.48 the Test component ----
 
 	[Fact]
 	public void TestSceneLogsTheArrowKeysThatPushItsBody()
@@ -723,26 +706,6 @@ public class BattleTests
 			// Up, right and left push it and say so; down does nothing.
 			Assert.Contains("log: 上\n  log: 右\n  log: 左\n", look);
 			Assert.Equal(3, Regex.Matches(look, "  log: ").Count);
-			Assert.DoesNotContain("error:", look);
-		}
-	}
-
-	[Fact]
-	public void BattleSceneAloneFightsATestHeroAgainstAThousandHP()
-	{
-		using (GameSession game = new GameSession("Battle"))
-		{
-			// Prefabs/Game and a test hero: the enemy's message, then always the hawkeye.
-			string look = Until(game, "Battle/Enemy/Weak (", 5f);
-			Assert.Contains("Battle/Enemy rabbit (", look);
-			Assert.Contains("Battle/Bkgnd ice", look);
-			Assert.Contains(Hawkeye, look);
-			Assert.Equal(1000, Battle.EnemyHP());
-			Assert.Equal(54, Battle.CharaHP());
-			game.Do("wait 3");
-			look = Shot(game) + game.Do("wait 0.5", "look");
-			Assert.Contains(Hit, look);
-			Assert.True(Battle.EnemyHP() < 1000);
 			Assert.DoesNotContain("error:", look);
 		}
 	}

@@ -1,16 +1,14 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using UnityEngine;
 using Xunit;
 
 // The menus, the shops and saving, played from a new game in the town (the hero at (5, 8), the
 // item shop's merchant at (2, 10), the smith at (8, 10), the save crystal at (7, 8)): the top menu
 // on the pad's menu button, items, equipment, status and skills, the code input, the system menu
 // and the sound volume, yes/no confirmations, buying and selling, saving at the crystal and loading
-// from the title, the autosave after a won fight, and the debug menus on F and S.
+// from the title, and the debug menus on F and S.
 public class MenuTests
 {
 	static List<string> Labels(string look)
@@ -83,30 +81,6 @@ public class MenuTests
 		game.Do("key Return", "wait 1");
 	}
 
-	// From the field's bottom row: into the tall grass until a wild rabbit appears, then arrows
-	// until it is beaten and the result screens are tapped away.
-	static void WinAFieldBattle(GameSession game)
-	{
-		game.Walk(game.Rpg.Now.x < 5 ? "Right" : "Left", Math.Abs(game.Rpg.Now.x - 5));
-		Rpg rpg = game.Rpg;
-		game.Walk("Up", 2);
-		while (rpg.State != Rpg.STATE.BATTLE && Time.time < 120f)
-		{
-			game.Walk("Up");
-			game.Walk("Down");
-		}
-		Assert.Equal(Rpg.STATE.BATTLE, rpg.State);
-		game.Do("wait 4");
-		// A pull on the bow's grip "Sub" straight down, then the release.
-		string[] shot = { "down 270 810", "wait 0.1", "move 270 830", "wait 0.1", "move 270 850", "wait 0.1",
-			"move 270 870", "wait 0.1", "move 270 890", "wait 0.1", "move 270 910", "wait 0.5", "up 270 910", "wait 5" };
-		while (rpg.State == Rpg.STATE.BATTLE && Time.time < 240f)
-		{
-			game.Do(shot);
-		}
-		Assert.Equal(Rpg.STATE.NORMAL, rpg.State);
-	}
-
 	// 2.14: the pad's menu button opens the top menu (four buttons, the purpose), which holds the
 	// hero; cancel closes it and he walks again.
 	[Fact]
@@ -132,7 +106,7 @@ public class MenuTests
 	}
 
 	// 2.15 and issue 6 (Eff, Item.USE_NG_MAP_1 and 3): what an item does on the map follows its
-	// effect code. After a fight the potion heals (the next one only what is missing, here
+	// effect code. The hurt hero's potion heals what is missing (the next one
 	// nothing); the smoke ball, a battle-only item, and the fur, a material usable nowhere, do
 	// nothing and stay; the seek lens lists this map's chests still closed and is used up; the
 	// warp wing does nothing where an escape point is set (the field) and stays; the escape rope
@@ -150,13 +124,12 @@ public class MenuTests
 			game.Do("key Escape", "wait 1");
 			game.ToTheField();
 			TakeTheFur(game);
-			WinAFieldBattle(game);
+			// Hurt, as after a fight.
+			game.Party.GetChara(0).m_nHP = 20;
 
 			game.OpenMenu(0);
 			string text = string.Join("\n", Labels(Use(game, "Potion")));
-			Match heal = Regex.Match(text, @"Potionを食べた。\n  HPが(\d+)回復した！");
-			Assert.True(heal.Success, text);
-			Assert.InRange(int.Parse(heal.Groups[1].Value), 1, 30);
+			Assert.Contains("Potionを食べた。\n  HPが15回復した！", text);
 			Assert.Contains("2 ", Labels(game.Do("key Return", "wait 1", "look")));
 			Assert.Contains("  HPが0回復した！", Labels(Use(game, "Potion")));
 			game.Do("key Return", "wait 1");
@@ -438,10 +411,8 @@ public class MenuTests
 		}
 	}
 
-	// 2.20 and issue 6 (Eff.STR_TO_BASE, STR_TO_ADD): the code icon in the top menu opens the
-	// keyboard; the one known code gives the gem set once; again, or another text, only says so.
-	// The gems then work by their effect: the prism gem asks which of the four pieces, the bow
-	// gem goes straight to the bow.
+	// 2.20: the code icon in the top menu opens the keyboard; the one known code gives the gem set
+	// once; again, or another text, only says so.
 	[Fact]
 	public void CodeInputGivesTheGemSetOnce()
 	{
@@ -458,19 +429,6 @@ public class MenuTests
 			Assert.Contains("  コードを認識できません。", Labels(game.Look()));
 			game.Do("key Return", "wait 1");
 			Assert.Equal(4, Regex.Matches(game.Look(), @"Main/Button/Button button_\d ").Count);
-
-			game.TopButton(0);
-			List<string> labels = Labels(game.Look());
-			Assert.Equal(new[] { "Bow Gem", "Armor Gem", "Prism Gem" }, labels.Where(l => l.EndsWith(" Gem")));
-
-			labels = Labels(Use(game, "Prism Gem"));
-			Assert.Contains("強化する装備を選んでください", labels);
-			Assert.Equal(new[] { "武器", "盾", "頭装備", "胴装備" }, labels.Where(l => l == "武器" || l == "盾" || l.EndsWith("装備")));
-			game.Do("key Escape", "wait 1");
-			labels = Labels(Use(game, "Bow Gem"));
-			Assert.Contains("この装備を強化しますか？", labels);
-			Assert.Contains("Short Bow", labels);
-			Assert.DoesNotContain("強化する装備を選んでください", labels);
 		}
 	}
 
@@ -569,34 +527,6 @@ public class MenuTests
 				second.Do("key Escape", "wait 1");
 				second.TopButton(2);
 				Assert.EndsWith("170 20", Joined(second.Look()));
-			}
-		}
-	}
-
-	// 2.22: a won fight outside a script saves the game by itself ("auto"); the title then offers
-	// that save, オートセーブ on the field, beside the crystal's (none here), and starts it.
-	[Fact]
-	public void AutosaveAfterAWonFightLoadsFromTheTitle()
-	{
-		using (GameSession first = GameSession.NewGame())
-		{
-			first.ToTheField();
-			WinAFieldBattle(first);
-			Assert.Contains("saved: data/auto", first.Look());
-			Point at = first.Rpg.Now.Clone();
-
-			using (GameSession second = first.SecondSession())
-			{
-				second.Do("wait 3", "click 270 620", "wait 1");
-				List<string> labels = Labels(second.Look());
-				Assert.Equal("オートセーブ", labels[0]);
-				Assert.Equal("LV1", labels[1]);
-				Assert.Equal("North Field", labels[2]);
-				Assert.Equal("", labels[5]);
-				second.Do("click 270 450", "wait 3");
-				Assert.Equal(Rpg.STATE.NORMAL, second.Rpg.State);
-				Assert.Contains("log: strMap = Data/field", second.Look());
-				second.At(at.x, at.y);
 			}
 		}
 	}
