@@ -150,7 +150,7 @@ public class BattleTests
 		Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
 	}
 
-	// ---- 2.24 random encounters ----
+	// ---- random encounters ----
 
 	[Fact]
 	public void TallGrassFillsTheEncounterGaugeAndStartsABattle()
@@ -174,7 +174,7 @@ public class BattleTests
 		}
 	}
 
-	// ---- 2.26 battle start and hawkeye; issue 6, Game.MODE ----
+	// ---- battle start and hawkeye, Game.MODE ----
 
 	[Fact]
 	public void BattleStartsOverAHalfTransparentBlankAndRollsTheHawkeye()
@@ -210,7 +210,7 @@ public class BattleTests
 		}
 	}
 
-	// ---- 2.27 the bow ----
+	// ---- the bow ----
 
 	// The Battle scene alone: Prefabs/Game, a test hero, the hawkeye always, an enemy of 1000 HP,
 	// and Game.MODE.BATTLE set in Battle.Start (the Blank at half).
@@ -256,7 +256,7 @@ public class BattleTests
 		}
 	}
 
-	// ---- 2.28 rapid shot ----
+	// ---- rapid shot ----
 
 	[Fact]
 	public void RapidButtonShootsAtOnceWhileTheBowCharges()
@@ -283,7 +283,7 @@ public class BattleTests
 		}
 	}
 
-	// ---- 2.29 shield guard and counter chance ----
+	// ---- shield guard and counter chance ----
 
 	// A press on the shield; moves then drag its shadow, which guards while the press is held.
 	const string ShieldDown = "down 100 788";
@@ -342,7 +342,7 @@ public class BattleTests
 		}
 	}
 
-	// ---- 2.30 battle items and skills ----
+	// ---- battle items and skills ----
 
 	[Fact]
 	public void LeftStripOpensTheItemsAndAPotionHeals()
@@ -411,7 +411,7 @@ public class BattleTests
 		}
 	}
 
-	// ---- 2.31 running away ----
+	// ---- running away ----
 
 	[Fact]
 	public void RunAwayStripTriesEveryFiveSecondsUntilTheHeroGetsAway()
@@ -444,7 +444,7 @@ public class BattleTests
 		}
 	}
 
-	// ---- 2.33 victory results and level-up ----
+	// ---- victory results and level-up ----
 
 	// Shoots at the weak point (or near it) until the enemy falls; returns the looks.
 	static string Win(GameSession game)
@@ -514,7 +514,7 @@ public class BattleTests
 		}
 	}
 
-	// ---- 2.34 defeat and revival ----
+	// ---- defeat and revival ----
 
 	[Fact]
 	public void DefeatShowsTheLossThenRevivesInTownWithFullHP()
@@ -541,7 +541,7 @@ public class BattleTests
 		}
 	}
 
-	// ---- 2.25 scripted battles, 2.35 the last boss ----
+	// ---- scripted battles, the last boss ----
 
 	// From the field's entrance round the tall grass to (4, 2), beside the giant rabbit at (5, 2),
 	// talked to: its growl read, the battle begins.
@@ -634,7 +634,7 @@ public class BattleTests
 		}
 	}
 
-	// ---- 2.32 enemy skills and status effects ----
+	// ---- enemy skills and status effects ----
 
 	[Fact]
 	public void GiantRabbitAtFullTPStrikesWithBothPawsThenPoisons()
@@ -660,7 +660,7 @@ public class BattleTests
 		}
 	}
 
-	// ---- 2.45 the ending ----
+	// ---- the ending ----
 
 	[Fact]
 	public void ElderEndsTheJourneyOnTheEndScreenWithItsButtons()
@@ -695,7 +695,7 @@ public class BattleTests
 		}
 	}
 
-	// ---- 2.48 the Test component ----
+	// ---- the Test component ----
 
 	[Fact]
 	public void TestSceneLogsTheArrowKeysThatPushItsBody()

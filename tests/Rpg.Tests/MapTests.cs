@@ -9,9 +9,9 @@ using Xunit;
 // mini map, emotions, footprints, the topic slideshow, name entry, images, toggle, radio, party.
 public class MapTests
 {
-	// 2.7 and issue 3: a tap walks the hero by the route finder, around what blocks the straight
-	// line; a tap on a cell no route reaches leaves him where he is; the back key stops the walk;
-	// a tap on an adjacent event faces it and starts it.
+	// A tap walks the hero by the route finder, around what blocks the straight line; a tap on a
+	// cell no route reaches leaves him where he is; the back key stops the walk; a tap on an
+	// adjacent event faces it and starts it.
 	[Fact]
 	public void TapWalksAroundWhatBlocksTheLineAndStartsAnAdjacentEvent()
 	{
@@ -58,9 +58,9 @@ public class MapTests
 		}
 	}
 
-	// 2.36 and issue 3: a pinch out opens the mini map, a pinch in closes it; on it, a tap on a
-	// cell no route reaches (the islet in the pond at (1, 4)) shows a cross for a second and
-	// leaves the hero still; a tap on a reachable cell closes the map and walks him there.
+	// A pinch out opens the mini map, a pinch in closes it; on it, a tap on a cell no route reaches
+	// (the islet in the pond at (1, 4)) shows a cross for a second and leaves the hero still; a tap
+	// on a reachable cell closes the map and walks him there.
 	[Fact]
 	public void MiniMapOpensByPinchAndWalksToATappedCellItCanReach()
 	{
@@ -88,13 +88,12 @@ public class MapTests
 		}
 	}
 
-	// 2.8, 2.9, 2.10, 2.37, 2.41 and issue 6: the confirm key starts the talk event in front of
-	// the hero (RETURN_BOOT, the direction he faces); Mira turns to him; her text shows her name
-	// apart and two lines with her face; the name pad refuses an empty name, takes kana and a
-	// voicing mark, and the name replaces %n; her emotion holds the script; a choice picks its
-	// branch; talking again takes the branch her switch now gives. The opening's switch page,
-	// empty and without a sprite (RA_REPLACE, NORMAL), makes that event vanish, while Mira's page
-	// shown without a switch (NOT_EMERGE) stays.
+	// The confirm key starts the talk event in front of the hero (RETURN_BOOT, the direction he
+	// faces); Mira turns to him; her text shows her name apart and two lines with her face; the
+	// name pad refuses an empty name, takes kana and a voicing mark, and the name replaces %n; her
+	// emotion holds the script; a choice picks its branch; talking again takes the branch her
+	// switch now gives. The opening's switch page, empty and without a sprite (RA_REPLACE, NORMAL),
+	// makes that event vanish, while Mira's page shown without a switch (NOT_EMERGE) stays.
 	[Fact]
 	public void TalkReadChooseAndNameTheHero()
 	{
@@ -160,9 +159,9 @@ public class MapTests
 		}
 	}
 
-	// 2.12, 2.7 and issue 6: a tap on a chest away from the hero walks him to its free side, turns
-	// him to it and opens it, though its page has no sprite (RA_REPLACE) and no commands; the
-	// chest shows open and gives its money; an open chest gives nothing more.
+	// A tap on a chest away from the hero walks him to its free side, turns him to it and opens it,
+	// though its page has no sprite (RA_REPLACE) and no commands; the chest shows open and gives
+	// its money; an open chest gives nothing more.
 	[Fact]
 	public void TappedChestOpensOnceAndGivesItsMoney()
 	{
@@ -193,8 +192,8 @@ public class MapTests
 		}
 	}
 
-	// 2.12: a chest holding equipment the hero can wear offers to equip it after the loot text;
-	// yes puts it on and tells the gain.
+	// A chest holding equipment the hero can wear offers to equip it after the loot text; yes puts
+	// it on and tells the gain.
 	[Fact]
 	public void ChestWithEquipmentOffersToEquipIt()
 	{
@@ -222,9 +221,9 @@ public class MapTests
 		}
 	}
 
-	// 2.23 and issue 6: the town's exit, a step-on event, does not start by the confirm key
-	// (only RETURN_BOOT pages do); stepping on it moves the hero to the field, the field's exit
-	// brings him back, and the pad at (1, 11) teleports him within the town to (9, 2).
+	// The town's exit, a step-on event, does not start by the confirm key (only RETURN_BOOT pages
+	// do); stepping on it moves the hero to the field, the field's exit brings him back, and the
+	// pad at (1, 11) teleports him within the town to (9, 2).
 	[Fact]
 	public void StepOnWarpsToTheFieldAndBackAndThePadTeleports()
 	{
@@ -248,8 +247,8 @@ public class MapTests
 		}
 	}
 
-	// 2.38: the town has no encounter range, so no footprint button; on the field each step
-	// leaves a footprint, which a tap on the button shows and a second tap hides.
+	// The town has no encounter range, so no footprint button; on the field each step leaves a
+	// footprint, which a tap on the button shows and a second tap hides.
 	[Fact]
 	public void FootprintsOfTheFieldShowAndHideByTheirButton()
 	{
@@ -273,10 +272,10 @@ public class MapTests
 		}
 	}
 
-	// 2.40, 2.42 and issue 6: the sage's topic slideshow holds the game and waits for a click on
-	// each picture (the topic is idle in BEFORE, so the game runs before and after); his script
-	// shows, fades and erases an image, then gives the toggle, which makes a map step faster while
-	// on, and the radio, whose other button runs common event 9 and hands the walk to his twin.
+	// The sage's topic slideshow holds the game and waits for a click on each picture (the topic is
+	// idle in BEFORE, so the game runs before and after); his script shows, fades and erases an
+	// image, then gives the toggle, which makes a map step faster while on, and the radio, whose
+	// other button runs common event 9 and hands the walk to his twin.
 	[Fact]
 	public void TopicImagesToggleAndRadioFromTheSage()
 	{
@@ -336,9 +335,9 @@ public class MapTests
 		}
 	}
 
-	// 2.43, 2.10 and issue 6: Rob joins by a choice (which no back key, cancel icon or right click
-	// closes) and follows, each step taking the cell the hero left (the follower's direction read
-	// as Rpg.UP/RIGHT/DOWN/LEFT); his event's switch page (picked by its switch, a step-on page
+	// Rob joins by a choice (which no back key, cancel icon or right click closes) and follows,
+	// each step taking the cell the hero left (the follower's direction read as
+	// Rpg.UP/RIGHT/DOWN/LEFT); his event's switch page (picked by its switch, a step-on page
 	// without a sprite) takes his place, and stepping on it makes him leave and stand there again.
 	[Fact]
 	public void RobJoinsFollowsAndLeavesTheParty()

@@ -81,8 +81,8 @@ public class MenuTests
 		game.Do("key Return", "wait 1");
 	}
 
-	// 2.14: the pad's menu button opens the top menu (four buttons, the purpose), which holds the
-	// hero; cancel closes it and he walks again.
+	// The pad's menu button opens the top menu (four buttons, the purpose), which holds the hero;
+	// cancel closes it and he walks again.
 	[Fact]
 	public void TopMenuOpensOnThePadMenuButtonAndCancelGoesBackToWalking()
 	{
@@ -105,12 +105,11 @@ public class MenuTests
 		}
 	}
 
-	// 2.15 and issue 6 (Eff, Item.USE_NG_MAP_1 and 3): what an item does on the map follows its
-	// effect code. The hurt hero's potion heals what is missing (the next one
-	// nothing); the smoke ball, a battle-only item, and the fur, a material usable nowhere, do
-	// nothing and stay; the seek lens lists this map's chests still closed and is used up; the
-	// warp wing does nothing where an escape point is set (the field) and stays; the escape rope
-	// leads back to the town and is used up.
+	// What an item does on the map follows its effect code (Eff, Item.USE_NG_MAP_1 and 3). The hurt
+	// hero's potion heals what is missing (the next one nothing); the smoke ball, a battle-only
+	// item, and the fur, a material usable nowhere, do nothing and stay; the seek lens lists this
+	// map's chests still closed and is used up; the warp wing does nothing where an escape point is
+	// set (the field) and stays; the escape rope leads back to the town and is used up.
 	[Fact]
 	public void ItemsDoOnTheMapWhatTheirEffectSays()
 	{
@@ -162,8 +161,8 @@ public class MenuTests
 		}
 	}
 
-	// 2.11: a yes/no question stops the menu until it is answered; cancel answers no. Throwing an
-	// item away asks first: cancel keeps it, yes throws one away.
+	// A yes/no question stops the menu until it is answered; cancel answers no. Throwing an item
+	// away asks first: cancel keeps it, yes throws one away.
 	[Fact]
 	public void ThrowingAwayAsksFirstAndCancelAnswersNo()
 	{
@@ -191,10 +190,10 @@ public class MenuTests
 		}
 	}
 
-	// 2.13 and issue 6 (MSSYS.MINUS, PLUS): in the item shop the quantity is set by the minus and
-	// plus buttons (Menu/sys cells 16 and 17) or left and right, from 1 up to 10 owned; the price
-	// follows; the purchase takes the money. Selling quotes the sale price (5 G a potion); no keeps
-	// the item, yes pays.
+	// In the item shop the quantity is set by the minus and plus buttons (MSSYS.MINUS, PLUS:
+	// Menu/sys cells 16 and 17) or left and right, from 1 up to 10 owned; the price follows; the
+	// purchase takes the money. Selling quotes the sale price (5 G a potion); no keeps the item,
+	// yes pays.
 	[Fact]
 	public void ItemShopSellsByTheQuantityButtonsAndBuysBack()
 	{
@@ -255,8 +254,8 @@ public class MenuTests
 		}
 	}
 
-	// 2.13: sell-all buys the material items only (type 6), all at once, after a quote; with none
-	// it says so. The one material found without a fight lies in a chest on the field at (1, 11).
+	// Sell-all buys the material items only (type 6), all at once, after a quote; with none it says
+	// so. The one material found without a fight lies in a chest on the field at (1, 11).
 	[Fact]
 	public void SellAllBuysTheMaterialsOnly()
 	{
@@ -295,10 +294,10 @@ public class MenuTests
 		}
 	}
 
-	// 2.13, issue 6 (Eff.INC_ATK, INC_DEF, SKILL_TARGET.SEL_STATUS1, SEL_STATUS2): the smith's
-	// list compares attack and defence now and with the piece on (an accessory by its effect); a
-	// piece bought can be put on at once, with what it changed (an accessory by its effect);
-	// without the money there is no sale.
+	// The smith's list (Eff.INC_ATK, INC_DEF, SKILL_TARGET.SEL_STATUS1, SEL_STATUS2) compares
+	// attack and defence now and with the piece on (an accessory by its effect); a piece bought can
+	// be put on at once, with what it changed (an accessory by its effect); without the money there
+	// is no sale.
 	[Fact]
 	public void WeaponShopComparesAndEquipsWhatItSells()
 	{
@@ -346,8 +345,8 @@ public class MenuTests
 		}
 	}
 
-	// 2.16: the equipment menu lists the slots, previews a piece from the bag against what is on,
-	// and puts it on; the bow cannot be taken off.
+	// The equipment menu lists the slots, previews a piece from the bag against what is on, and
+	// puts it on; the bow cannot be taken off.
 	[Fact]
 	public void EquipmentMenuPreviewsAndPutsOnButKeepsTheBow()
 	{
@@ -380,10 +379,10 @@ public class MenuTests
 		}
 	}
 
-	// 2.17 and 2.18: the status screen has three pages, turned by left and right or by a tap on
-	// their tabs: the numbers (attack 20 = 12 + 8 from the bow, money, EXP to the next level), the
-	// skills learnt so far (at level 1 only Hawk Eye; skills are used in battle only), and the
-	// traits (none yet). Cancel goes back to the top menu.
+	// The status screen has three pages, turned by left and right or by a tap on their tabs: the
+	// numbers (attack 20 = 12 + 8 from the bow, money, EXP to the next level), the skills learnt so
+	// far (at level 1 only Hawk Eye; skills are used in battle only), and the traits (none yet).
+	// Cancel goes back to the top menu.
 	[Fact]
 	public void StatusShowsItsThreePagesByKeysAndTabs()
 	{
@@ -411,8 +410,8 @@ public class MenuTests
 		}
 	}
 
-	// 2.20: the code icon in the top menu opens the keyboard; the one known code gives the gem set
-	// once; again, or another text, only says so.
+	// The code icon in the top menu opens the keyboard; the one known code gives the gem set once;
+	// again, or another text, only says so.
 	[Fact]
 	public void CodeInputGivesTheGemSetOnce()
 	{
@@ -432,8 +431,8 @@ public class MenuTests
 		}
 	}
 
-	// 2.21: the system menu's rows are set by taps: the play mode after a yes/no (cancel keeps
-	// it), the walking speed; quitting asks, and yes saves the game as 中断データ and quits.
+	// The system menu's rows are set by taps: the play mode after a yes/no (cancel keeps it), the
+	// walking speed; quitting asks, and yes saves the game as 中断データ and quits.
 	[Fact]
 	public void SystemMenuSetsModeAndSpeedAndQuitSaves()
 	{
@@ -474,8 +473,7 @@ public class MenuTests
 		}
 	}
 
-	// 2.44: the volume row sets the volume of the music playing and of the sounds (1 = silent,
-	// 3 = half).
+	// The volume row sets the volume of the music playing and of the sounds (1 = silent, 3 = half).
 	[Fact]
 	public void VolumeSettingReachesTheMusic()
 	{
@@ -493,9 +491,9 @@ public class MenuTests
 		}
 	}
 
-	// 2.22: yes at the crystal saves the game ("user"); a second session on the same save folder
-	// starts it from the title's button: the hero beside the crystal, the potions and money he
-	// had, and his sound setting applied to the music.
+	// Yes at the crystal saves the game ("user"); a second session on the same save folder starts
+	// it from the title's button: the hero beside the crystal, the potions and money he had, and
+	// his sound setting applied to the music.
 	[Fact]
 	public void CrystalSaveLoadsFromTheTitleInASecondSession()
 	{
@@ -531,9 +529,9 @@ public class MenuTests
 		}
 	}
 
-	// 2.46: F opens the debug save menu: a test slot saved shows its date, level and place, and
-	// loading it puts the hero back; the area list counts in the page's 20 slots; an empty slot
-	// does not load.
+	// F opens the debug save menu: a test slot saved shows its date, level and place, and loading
+	// it puts the hero back; the area list counts in the page's 20 slots; an empty slot does not
+	// load.
 	[Fact]
 	public void DebugMenuOnFSavesAndLoadsTestSlots()
 	{
@@ -572,8 +570,8 @@ public class MenuTests
 		}
 	}
 
-	// 2.47: S opens the debug switch menu: each switch with its name, on or off; picking one
-	// turns it over, and the events see it (Mira greets one she has met).
+	// S opens the debug switch menu: each switch with its name, on or off; picking one turns it
+	// over, and the events see it (Mira greets one she has met).
 	[Fact]
 	public void DebugMenuOnSTurnsSwitches()
 	{
