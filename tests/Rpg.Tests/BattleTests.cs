@@ -61,24 +61,6 @@ public class BattleTests
 		return steps;
 	}
 
-	// Runs the game in steps of 0.1 s until a look shows the text (or the other one); returns
-	// all the looks.
-	static string Until(GameSession game, string text, float seconds, string other = null)
-	{
-		StringBuilder all = new StringBuilder();
-		for (float t = 0f; t < seconds; t += 0.1f)
-		{
-			string look = game.Do("wait 0.1", "look");
-			all.Append(look);
-			if (look.Contains(text) || (other != null && look.Contains(other)))
-			{
-				return all.ToString();
-			}
-		}
-		Assert.Fail("not seen in " + seconds + " s: " + text + (other != null ? " or " + other : ""));
-		return null;
-	}
-
 	// A bow shot: a press on GameBow/Sub, a pull of 79 px down (10 string steps of 7 px make it
 	// ready), the aim moved to (x, y), the release. (282, 890) flies straight up to the body,
 	// (275, 902) a little left and higher, to the weak point.
@@ -167,7 +149,7 @@ public class BattleTests
 			// Past the group's threshold a 25 % roll starts a battle; beyond 10 steps one is forced.
 			int steps = 1 + WalkToBattle(game);
 			Assert.InRange(steps, 1, 11);
-			string look = Until(game, "Wild Rabbitが現れた！", 3f);
+			string look = game.Until("Wild Rabbitが現れた！", 3f);
 			Assert.Contains(BattleStart, look);
 			Assert.Contains("Battle/Enemy rabbit_0", look);
 			Assert.Contains("battle36 1 loop", look);
@@ -183,7 +165,7 @@ public class BattleTests
 		{
 			Assert.Equal(1f, BlankAlpha());
 			WalkToBattle(game);
-			string look = Until(game, "Wild Rabbitが現れた！", 3f);
+			string look = game.Until("Wild Rabbitが現れた！", 3f);
 			// StartBattle switches Main off and Battle on, Game.SetMode(1): the Blank at half.
 			Assert.Null(GameObject.Find("Main"));
 			Assert.Equal(0.5f, BlankAlpha());
@@ -192,11 +174,11 @@ public class BattleTests
 
 			// 0.5 s after the message the hawkeye roll: the weak point is shown, or play starts at
 			// once; either way the bow charges and the rapid button lights.
-			look = Until(game, "Battle/Rapid (", 5f);
+			look = game.Until("Battle/Rapid (", 5f);
 			if (look.Contains(Hawkeye))
 			{
 				Assert.Contains("Battle/Message msg_0", look);
-				Until(game, "Battle/Enemy/Weak (", 3f);
+				game.Until("Battle/Enemy/Weak (", 3f);
 			}
 			else
 			{
@@ -219,7 +201,7 @@ public class BattleTests
 	{
 		using (GameSession game = new GameSession("Battle"))
 		{
-			string look = Until(game, "Battle/Enemy/Weak (", 5f);
+			string look = game.Until("Battle/Enemy/Weak (", 5f);
 			Assert.Contains("Battle/Bkgnd ice", look);
 			Assert.Equal(0.5f, BlankAlpha("Game(Clone)"));
 			int hp = 1000;
@@ -265,7 +247,7 @@ public class BattleTests
 		{
 			WalkToBattle(game);
 			// Play starts with the rapid button lit; the arrow takes 3.46 s to nock.
-			string look = Until(game, "Battle/Rapid (", 5f);
+			string look = game.Until("Battle/Rapid (", 5f);
 			int hp = Battle.EnemyHP();
 			int tp = TP(look);
 			look = game.Do("down 370 904", "move 382 904", "wait 0.1", "up 382 904", "wait 0.5", "look");
@@ -289,47 +271,36 @@ public class BattleTests
 	const string ShieldDown = "down 100 788";
 
 	[Fact]
-	public void ShieldHeldOnTheGuardCircleGuardsPerfectly()
-	{
-		using (GameSession game = OnTheField())
-		{
-			WalkToBattle(game);
-			Until(game, "Battle/Rapid (", 5f);
-			int hp = Battle.CharaHP();
-			// The guard circle's centre at the rush, (2.95, 3.30) in the world.
-			game.Do(ShieldDown, "move 160 600", "move 228 457");
-			string look = Until(game, PerfectGuard, 20f);
-			Assert.Contains("Battle/Message msg_4", look);
-			Assert.Contains("Battle/Shadow shield_0", look);
-			int damage = Number(look, "Battle", "num3", 10);
-			Assert.Equal(hp - damage, Battle.CharaHP());
-			game.Do("up 228 457");
-		}
-	}
-
-	[Fact]
-	public void OffCentreGuardIsPartialAndACounterHitStopsTheRush()
+	public void ShieldGuardsWhollyOnTheCircleInPartOffItAndACounterHitStopsTheRush()
 	{
 		using (GameSession game = OnTheField())
 		{
 			game.Party.m_nCounterPer = 100;
 			WalkToBattle(game);
-			Until(game, "Battle/Rapid (", 5f);
+			game.Until("Battle/Rapid (", 5f);
+			int hp = Battle.CharaHP();
+			// On the guard circle's centre at the rush, (2.95, 3.30) in the world: a perfect guard.
+			game.Do(ShieldDown, "move 160 600", "move 228 457");
+			string look = game.Until(PerfectGuard, 20f);
+			Assert.Contains("Battle/Message msg_4", look);
+			Assert.Contains("Battle/Shadow shield_0", look);
+			Assert.Equal(hp - Number(look, "Battle", "num3", 10), Battle.CharaHP());
+			game.Do("up 228 457");
 
-			// At the rush the counter chance: its target shows on the enemy while it winds up.
-			string look = Until(game, "Battle/Enemy/Counter (", 15f);
+			// At the next rush the counter chance: its target shows on the enemy while it winds up.
+			look = game.Until("Battle/Enemy/Counter (", 15f);
 			Assert.Contains("Battle/Message msg_1", look);
 			// Left alone, the rush comes: the shadow 0.7 from the guard circle's centre (radius
 			// 0.88 at the rush, perfect within 0.50) guards in part, 3/4 of the blow.
-			int hp = Battle.CharaHP();
+			hp = Battle.CharaHP();
 			game.Do(ShieldDown, "move 160 600", "move 282 457");
-			look = Until(game, "play: se_battle15", 5f);
+			look = game.Until("play: se_battle15", 5f);
 			Assert.Contains("Battle/Message msg_3", look);
 			Assert.Equal(hp - Number(look, "Battle", "num3", 10), Battle.CharaHP());
 			game.Do("up 282 457");
 
 			// The next rush: an arrow on the counter target calls it off, for 2.5 times the damage.
-			Until(game, "Battle/Enemy/Counter (", 15f);
+			game.Until("Battle/Enemy/Counter (", 15f);
 			hp = Battle.EnemyHP();
 			look = game.Do("wait 0.3") + Shot(game, 275, 909) + game.Do("wait 0.4", "look");
 			Assert.Contains("Battle/HitMsg hit_msg2_0", look);
@@ -350,9 +321,9 @@ public class BattleTests
 		using (GameSession game = OnTheField())
 		{
 			WalkToBattle(game);
-			Until(game, "Battle/Rapid (", 5f);
+			game.Until("Battle/Rapid (", 5f);
 			// A blow first, taken without the shield.
-			Until(game, MissedGuard, 15f);
+			game.Until(MissedGuard, 15f);
 			game.Do("wait 1.5");
 			int hp = Battle.CharaHP();
 			Assert.True(hp < 35);
@@ -362,11 +333,11 @@ public class BattleTests
 			Assert.Contains("\"Potion\"", look);
 			Assert.Contains("\"3 \"", look);
 			game.Do("click 200 140");
-			Until(game, "\"Robin drinks a potion.\"", 3f);
-			Until(game, "\"HP restored.\"", 5f);
+			game.Until("\"Robin drinks a potion.\"", 3f);
+			game.Until("\"HP restored.\"", 5f);
 			Assert.Equal(35, Battle.CharaHP());
 			// The item wait: 20 s counted down under the strip, which stays shut meanwhile.
-			look = Until(game, "label (2,640 ", 5f);
+			look = game.Until("label (2,640 ", 5f);
 			Assert.Matches(@"label \(2,640 \d+x25\) ""1\d(\.\d)?""", look);
 			look = game.Do("click 20 550", "wait 1", "look");
 			Assert.DoesNotContain("left_menu_0", look);
@@ -379,7 +350,7 @@ public class BattleTests
 		using (GameSession game = OnTheField())
 		{
 			WalkToBattle(game);
-			Until(game, "Battle/Rapid (", 5f);
+			game.Until("Battle/Rapid (", 5f);
 			// The right strip: Hawk Eye at TP 30, out of reach at the start.
 			string look = game.Do("click 520 550", "wait 1", "look");
 			Assert.Contains("Battle/Menu/Menu right_menu_0", look);
@@ -403,11 +374,11 @@ public class BattleTests
 			Assert.True(tp >= 30);
 			game.Do("wait 1");
 			tp = TP(game.Do("click 520 550", "wait 1", "click 300 140", "wait 0.1", "look"));
-			Until(game, "\"Robin takes aim...\"", 3f);
+			game.Until("\"Robin takes aim...\"", 3f);
 			// Its cost paid, the weak point is shown as at a hawkeye start.
-			look = Until(game, Hawkeye, 5f);
+			look = game.Until(Hawkeye, 5f);
 			Assert.Equal(tp - 30, TP(look));
-			Assert.Contains("Battle/Message msg_0", Until(game, "Battle/Message msg_0", 1f));
+			Assert.Contains("Battle/Message msg_0", game.Until("Battle/Message msg_0", 1f));
 		}
 	}
 
@@ -419,13 +390,13 @@ public class BattleTests
 		using (GameSession game = OnTheField())
 		{
 			WalkToBattle(game);
-			Until(game, "Battle/Rapid (", 5f);
+			game.Until("Battle/Rapid (", 5f);
 			string look = game.Do("click 100 930", "wait 0.5", "look");
 			for (int i = 0; i < 10 && !look.Contains("Robinは逃げ出した…"); i++)
 			{
 				// The try: the banner pulses for 3 s, then the roll (50 % + the speed levels).
 				Assert.Contains("Battle/System/System runaway_0", look);
-				look = Until(game, "\"まわりこまれてしまった！\"", 10f, "\"Robinは逃げ出した…\"");
+				look = game.Until("\"まわりこまれてしまった！\"", 10f, "\"Robinは逃げ出した…\"");
 				Assert.Contains("log: 逃げるの成功率 42％", look);
 				if (look.Contains("まわりこまれてしまった！"))
 				{
@@ -439,7 +410,7 @@ public class BattleTests
 				}
 			}
 			Assert.Contains(RunAway, look);
-			Until(game, "Main/Event/Event0 chara_", 5f);
+			game.Until("Main/Event/Event0 chara_", 5f);
 			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
 		}
 	}
@@ -451,7 +422,7 @@ public class BattleTests
 	{
 		string look = ShootUntil(game, "を倒した\"", 60f, 275, 902);
 		Assert.Contains(Victory, look);
-		return look + Until(game, "Battle/Result/Result battle_", 5f) + game.Do("wait 1", "look");
+		return look + game.Until("Battle/Result/Result battle_", 5f) + game.Do("wait 1", "look");
 	}
 
 	// The result page shows the spoils; back on the map the won fight saves by itself, and the
@@ -524,9 +495,9 @@ public class BattleTests
 			game.Party.GetChara(0).m_nHP = 1;
 			WalkToBattle(game);
 			// The rush, unguarded, takes the last HP.
-			string look = Until(game, MissedGuard, 20f);
+			string look = game.Until(MissedGuard, 20f);
 			Assert.Contains("Battle/Message msg_2", look);
-			look = Until(game, "Battle/Lose lose_0", 5f);
+			look = game.Until("Battle/Lose lose_0", 5f);
 			Assert.Contains(Defeat, look);
 			Assert.Contains("Battle/Lose lose_bg_0", look);
 
@@ -563,10 +534,10 @@ public class BattleTests
 		using (GameSession game = OnTheField())
 		{
 			FaceTheGiant(game);
-			string look = Until(game, "Battle/LastBoss boss_0", 3f);
+			string look = game.Until("Battle/LastBoss boss_0", 3f);
 			Assert.Contains("lastboss04 1 loop", look);
 			// The last boss always opens with the hawkeye; the weak point takes the arrows.
-			Until(game, "Battle/Enemy/Weak (", 8f);
+			game.Until("Battle/Enemy/Weak (", 8f);
 			// No running away from a scripted battle.
 			look = game.Do("click 100 930", "wait 1", "look");
 			Assert.DoesNotContain("runaway_0", look);
@@ -574,7 +545,7 @@ public class BattleTests
 			look = ShootUntil(game, BossDown, 40f, 275, 902);
 			Assert.Contains(Critical, look);
 			// Beaten, it fades for 5 s and the battle ends without a result page.
-			look = Until(game, "The giant rabbit runs off into the hills!", 10f);
+			look = game.Until("The giant rabbit runs off into the hills!", 10f);
 			Assert.DoesNotContain("Battle/Result", look);
 			Assert.DoesNotContain("を倒した", look);
 			game.ReadUntil(Rpg.STATE.NORMAL);
@@ -590,7 +561,7 @@ public class BattleTests
 		{
 			game.Party.GetChara(0).m_nHP = 1;
 			FaceTheGiant(game);
-			Until(game, "Battle/Enemy/Weak (", 11f);
+			game.Until("Battle/Enemy/Weak (", 11f);
 			// Arrows on its body fill its TP (15 a hit); at 100 a paw strikes: the battle is lost.
 			string look = ShootUntil(game, "Battle/Lose lose_0", 60f);
 			look = game.Do("wait 2", "click 270 480", "wait 2", "look");
@@ -612,7 +583,7 @@ public class BattleTests
 		using (GameSession game = OnTheField())
 		{
 			FaceTheGiant(game);
-			string look = Until(game, "Battle/Enemy/Weak (", 11f);
+			string look = game.Until("Battle/Enemy/Weak (", 11f);
 			Assert.Contains("Battle/Enemy/Left boss_left_0", look);
 			Assert.Contains("Battle/Enemy/Right boss_right_0", look);
 			// The paw gauges: a third of the 60 HP each.
@@ -629,7 +600,7 @@ public class BattleTests
 
 			// Its TP fills with the seconds and the hits (15 each); at 100 its first skill regrows it.
 			look = ShootUntil(game, "A paw grows back!", 60f);
-			look = Until(game, "Battle/Enemy/Left boss_left_0", 5f);
+			look = game.Until("Battle/Enemy/Left boss_left_0", 5f);
 			Assert.Equal(20, Battle.BossLeftHP());
 		}
 	}
@@ -642,16 +613,16 @@ public class BattleTests
 		using (GameSession game = OnTheField())
 		{
 			FaceTheGiant(game);
-			Until(game, "Battle/Enemy/Weak (", 11f);
+			game.Until("Battle/Enemy/Weak (", 11f);
 			string look = ShootUntil(game, "The right paw swipes!", 60f);
 			int hp = Battle.CharaHP();
-			look = Until(game, "The left paw swipes!", 5f);
+			look = game.Until("The left paw swipes!", 5f);
 			Assert.Contains("play: A5_04109", look);   // se034, the bite
 			Assert.True(Battle.CharaHP() < hp);
 			hp = Battle.CharaHP();
-			look = Until(game, "The giant rabbit bites!", 5f);
+			look = game.Until("The giant rabbit bites!", 5f);
 			Assert.True(Battle.CharaHP() < hp);
-			look = Until(game, "Robin is poisoned.", 5f);
+			look = game.Until("Robin is poisoned.", 5f);
 			// Poisoned: its icon under the gauge, 2 HP lost every 5 s of play.
 			Assert.Contains("Battle/Error/Error skill_10", look);
 			hp = Battle.CharaHP();

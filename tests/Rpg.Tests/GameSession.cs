@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -78,6 +79,22 @@ sealed class GameSession : IDisposable
 			Do("wait 0.1");
 		}
 		Assert.True(done(), "still waiting at " + Time.time);
+	}
+
+	/// <summary>Runs the game until a look shows the text, or the other one (at most the given
+	/// seconds); returns all the looks.</summary>
+	public string Until(string text, float seconds = 5f, string other = null)
+	{
+		StringBuilder all = new StringBuilder();
+		float end = Time.time + seconds;
+		string look = "";
+		while (!look.Contains(text) && (other == null || !look.Contains(other)))
+		{
+			Assert.True(Time.time < end, "not seen in " + seconds + " s: " + text);
+			look = Do("wait 0.1", "look");
+			all.Append(look);
+		}
+		return all.ToString();
 	}
 
 	/// <summary>Waits for a message to be typed out, then the confirm key.</summary>

@@ -138,8 +138,7 @@ public class MapTests
 			Assert.Equal(mira.Groups[1].Value, emotion.Groups[1].Value);
 			Assert.InRange(int.Parse(mira.Groups[2].Value) - int.Parse(emotion.Groups[2].Value), 92, 94);
 			Assert.Contains("アギ... what a fine name!", look);           // the script waits
-			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
-			Assert.Contains("Shall I tell you about the field?", game.Look());
+			game.Until("Shall I tell you about the field?");
 
 			game.Read();
 			Assert.Equal(Rpg.STATE.SELECT, game.Rpg.State);
@@ -154,8 +153,7 @@ public class MapTests
 			game.WaitFor(() => game.Rpg.State == Rpg.STATE.NORMAL);
 
 			game.Do("key Return");
-			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
-			Assert.Contains("Good luck, アギ!", game.Look());
+			game.Until("Good luck, アギ!");
 		}
 	}
 
@@ -205,17 +203,14 @@ public class MapTests
 			game.At(9, 2);
 			game.Do("key Return");
 			game.Read();
-			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
-			Assert.Contains("Leather Capを手にいれた。", game.Look());
+			game.Until("Leather Capを手にいれた。");
 			game.Read();
-			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
-			Assert.Contains("手に入れたアイテムを装備しますか？", game.Look());
+			game.Until("手に入れたアイテムを装備しますか？");
 			game.Read();
-			string look = "";
-			game.WaitFor(() => (look = game.Look()).Contains("\"はい\""));
+			game.Until("\"はい\"");
 			game.ClickLabel("はい");
 			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
-			look = game.Look();
+			string look = game.Look();
 			Assert.Contains("Leather Capを装備した。", look);
 			Assert.Contains("防御力が2上がった", look);
 		}
@@ -285,8 +280,7 @@ public class MapTests
 			game.Walk("Right", 4);
 			game.At(8, 5);
 			game.Do("key Return");
-			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
-			Assert.Contains("Listen to the tale of our town.", game.Look());
+			game.Until("Listen to the tale of our town.");
 			game.Read();
 			string look = game.Do("wait 2", "key UpArrow", "wait 1", "look");
 			Assert.Contains("Game/Topic story0", look);
@@ -298,8 +292,7 @@ public class MapTests
 			Assert.DoesNotContain("Game/Topic", look);
 			Assert.Contains("Main/Image crest_0", look);
 
-			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
-			Assert.Contains("This crest guards Willow.", game.Look());
+			game.Until("This crest guards Willow.");
 			game.Read();
 			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
 			look = game.Look();
@@ -355,8 +348,7 @@ public class MapTests
 			game.Do("key Escape", "wait 0.2", "click 255 365", "wait 0.2", "rclick 300 600", "wait 0.2");
 			Assert.Equal(Rpg.STATE.SELECT, game.Rpg.State);                 // a choice cannot be cancelled
 			game.ClickLabel("Yes");
-			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
-			Assert.Contains("Rob joined the party!", game.Look());
+			game.Until("Rob joined the party!");
 			game.Read();
 			game.WaitFor(() => game.Rpg.State == Rpg.STATE.NORMAL);
 
