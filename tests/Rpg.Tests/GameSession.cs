@@ -48,7 +48,7 @@ sealed class GameSession : IDisposable
 	public Rpg Rpg { get { return Engine.Roots.First(r => r.name == "Main").GetComponent<Rpg>(); } }
 
 	/// <summary>The Rpg's party data, reached from outside the game only to set up what a roll or a
-	/// long fight would otherwise decide (the hero's HP, the counter chance).</summary>
+	/// long fight would otherwise decide (the hero's HP and EXP, the counter chance).</summary>
 	public CharaCtr Party
 	{
 		get { return (CharaCtr)typeof(Rpg).GetField("m_CharaCtr", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Rpg); }
