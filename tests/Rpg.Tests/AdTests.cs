@@ -1,4 +1,3 @@
-using UnityEngine;
 using Xunit;
 
 // What the game asks of the ad plug-in, as look lists it. m_nCharge stays 0 (unpaid), so the
@@ -22,16 +21,10 @@ public class AdTests
 			Assert.DoesNotContain("show(", look);
 
 			game.Do("click 270 620", "wait 3");
-			while (game.Rpg.State != Rpg.STATE.NORMAL && Time.time < 60f)
-			{
-				game.Do("key Return", "wait 0.5");
-			}
+			game.ReadUntil(Rpg.STATE.NORMAL);
 			Assert.Contains("  ad: show(YOUR_BANNER_SPOT_ID, IMobileSdkAdsUnityPluginAdTypeBanner, ", game.Look());
 
-			for (int i = 0; i < 5; i++)
-			{
-				game.Do("key UpArrow", "wait 0.5");
-			}
+			game.Walk("Up", 5);
 			game.At(5, 3);
 			Assert.DoesNotContain("show(", Talk(game));       // before 120 s: no full-screen ad
 			game.Do("wait 120");

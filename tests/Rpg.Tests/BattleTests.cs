@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -425,13 +426,18 @@ public class BattleTests
 		return look + game.Until("Battle/Result/Result battle_", 5f) + game.Do("wait 1", "look");
 	}
 
-	// The result page shows the spoils; back on the map the won fight saves by itself, and the
-	// title then offers that save, オートセーブ on the field, and starts it.
+	// The result page shows the spoils; back on the map the won fight saves by itself. The title
+	// then shows both saves on their panels, the newest marked; each panel starts its own, and a
+	// panel whose save is gone says so and starts a new game.
 	[Fact]
-	public void WinShowsTheSpoilsAndTheAutosaveLoadsFromTheTitle()
+	public void WinShowsTheSpoilsAndTheTitleLoadsEachSave()
 	{
-		using (GameSession game = OnTheField())
+		using (GameSession game = GameSession.NewGame())
 		{
+			game.Walk("Right");
+			game.Do("key Return", "wait 1.5", "key Return", "wait 1", "key Return", "wait 2");
+			Assert.Contains("saved: data/user", game.Do("key Return", "wait 1", "look"));
+			game.ToTheField();
 			WalkToBattle(game);
 			string look = Win(game);
 			Assert.Contains("\"Wild Rabbitを倒した\"", look);
@@ -453,10 +459,27 @@ public class BattleTests
 				look = second.Do("wait 3", "click 270 620", "wait 1", "look");
 				Assert.Contains("\"オートセーブ\"", look);
 				Assert.Contains("\"North Field\"", look);
+				Assert.Contains("\"Willow Town\"", look);
+				Assert.Matches(@"System load_0 \(100,380 .*\n.*System load_0 \(100,570 .*\n.*System new_0 ", look);
 				second.Do("click 270 450", "wait 3");
 				Assert.Equal(Rpg.STATE.NORMAL, second.Rpg.State);
 				Assert.Contains("log: strMap = Data/field", second.Look());
 				second.At(at.x, at.y);
+			}
+			using (GameSession third = game.SecondSession())
+			{
+				third.Do("wait 3", "click 270 620", "wait 1", "click 270 640", "wait 3");
+				third.At(6, 8);
+			}
+			File.Delete(Path.Combine(game.SaveDir, "data", "user"));
+			using (GameSession fourth = game.SecondSession())
+			{
+				look = fourth.Do("wait 3", "click 270 620", "wait 1", "click 270 640", "wait 3", "look");
+				Assert.Contains("\"ロードに失敗しました\"", look);
+				Assert.Contains("You have come to the town of Willow.", look);
+				Assert.DoesNotContain("error:", look);
+				fourth.ReadUntil(Rpg.STATE.NORMAL);
+				fourth.At(5, 8);
 			}
 		}
 	}

@@ -92,7 +92,7 @@ public class MapTests
 	// faces); Mira turns to him; her text shows her name apart and two lines with her face; the
 	// name pad refuses an empty name, takes kana and a voicing mark, and the name replaces %n; her
 	// emotion holds the script; a choice picks its branch; talking again takes the branch her
-	// switch now gives. The opening's switch page, empty and without a sprite (RA_REPLACE, NORMAL),
+	// switch now gives; six steps later she faces down again. The opening's switch page, empty and without a sprite (RA_REPLACE, NORMAL),
 	// makes that event vanish, while Mira's page shown without a switch (NOT_EMERGE) stays.
 	[Fact]
 	public void TalkReadChooseAndNameTheHero()
@@ -154,6 +154,13 @@ public class MapTests
 
 			game.Do("key Return");
 			game.Until("Good luck, アギ!");
+
+			game.Read();
+			game.Walk("Right", 4);
+			game.Walk("Down");
+			Assert.Matches("^chara_1[5-7]$", SpriteOn(game, game.Look(), 3, 6));   // five steps away
+			game.Walk("Down");
+			Assert.Matches("^chara_2[7-9]$", SpriteOn(game, game.Look(), 3, 6));   // the sixth: down again
 		}
 	}
 

@@ -531,7 +531,7 @@ public class MenuTests
 
 	// F opens the debug save menu: a test slot saved shows its date, level and place, and loading
 	// it puts the hero back; the area list counts in the page's 20 slots; an empty slot does not
-	// load.
+	// load, and its list stays to be left.
 	[Fact]
 	public void DebugMenuOnFSavesAndLoadsTestSlots()
 	{
@@ -566,7 +566,11 @@ public class MenuTests
 			game.Do("key F", "wait 1");
 			game.ClickLabel("ロード");
 			game.ClickLabel("01:");
-			Assert.Contains("ロードに失敗しました", Labels(game.Look()));
+			List<string> labels = Labels(game.Look());
+			Assert.Contains("ロードに失敗しました", labels);
+			Assert.Contains("01:", labels);                                  // the list drawn again
+			game.Do("key Escape", "wait 0.5", "key Escape", "wait 0.5");
+			Assert.Equal(Rpg.STATE.NORMAL, game.Rpg.State);
 		}
 	}
 

@@ -18,6 +18,7 @@ public class StartTests
 			game.Do("click 270 620", "wait 3");
 			Assert.Contains("You have come to the town of Willow.", game.Look());
 			game.ReadUntil(Rpg.STATE.NORMAL);
+			Assert.Contains("village04 0.75 loop", game.Look());         // the sound setting 4 (SetVolume)
 			int x = game.HeroOnScreen().X;
 
 			game.Walk("Right");
