@@ -1036,10 +1036,10 @@ public partial class Rpg : Map
 			
 			s_LastCharaTime = newTime;
 			
-			// Events and encounters are checked only after the step completes and the position is
-			// committed.
 			m_UndoDirCtr.WalkCount();
 			m_UndoDirCtr.CheckUndo();
+			// Events and encounters are checked only after the step completes and the position is
+			// committed.
 			BootEvent(false);
 			CheckEmergeEnemy();
 

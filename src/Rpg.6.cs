@@ -210,10 +210,10 @@ public partial class Rpg : Map{
 			m_NowMapDot = m_MapDot;
 			m_Chara.SetNowPos( m_ptNow );
 			s_LastMapTime = now;
-			// Events run before the encounter check, and CheckEmergeEnemy returns unless m_State
-			// is NORMAL.
 			m_UndoDirCtr.WalkCount();
 			m_UndoDirCtr.CheckUndo();
+			// Events run before the encounter check, and CheckEmergeEnemy returns unless m_State
+			// is NORMAL.
 			BootEvent( false );
 			CheckEmergeEnemy();
 			Refresh();
