@@ -45,7 +45,7 @@ public class Balloon {
 
 		// Scales from the sprite's own size to the requested size. A sprite 2 units wide with
 		// size.cx 4 gives an x scale of 2.
-		Vector2 scale = new Vector2(size.cx / m_sptBalloon[0].bounds.size.x, size.cy / m_sptBalloon[0].bounds.size.y);
+		Vector2 scale = new Vector2(size.cx / m_sptBalloon[(int)m_Type].bounds.size.x, size.cy / m_sptBalloon[(int)m_Type].bounds.size.y);
 		// pos is the middle of one side. With bLeft the box extends left of pos, otherwise right,
 		// and its top sits half the height above pos.
 		if(m_bLeft) {
@@ -53,7 +53,7 @@ public class Balloon {
 		} else {
 			m_rcArea = new Rect(m_vtStart.x, m_vtStart.y + size.cy / 2.0f, size.cx, size.cy);
 		}
-		C.SetObject(m_GameObject, m_sptBalloon[0], m_rcArea.left, m_rcArea.top, 4);
+		C.SetObject(m_GameObject, m_sptBalloon[(int)m_Type], m_rcArea.left, m_rcArea.top, 4);
 		C.SetScale(m_GameObject, scale);
 		C.SetAlpha(m_GameObject, 0.8f);
 
