@@ -3361,7 +3361,7 @@ public class Battle : MonoBehaviour {
 		Debug.Log("m_Enemy.m_fItemPer = " + m_Enemy.m_fItemPer);
 		float fItemPer = m_Enemy.m_fItemPer * m_Chara.GetItemPer() / 100;
 		Debug.Log("fItemPer = " + fItemPer);
-		if(m_Enemy.m_nItem >= 0 && m_Enemy.m_fItemPer > 0 && Random.Range(0, 100) < m_Enemy.m_fItemPer)
+		if(m_Enemy.m_nItem >= 0 && m_Enemy.m_fItemPer > 0 && Random.Range(0, 100) < fItemPer)
 		{
 			iGetItem[0] = m_Enemy.m_nItem;
 			m_nItemNum++;
