@@ -640,12 +640,12 @@ public class C
                     case 'f':
                         // Precision defaults to 6 digits, but the value is turned into text with a
                         // plain ToString, so trailing zeros are not written: 1.5 prints as "1.5".
-                        string formattedDouble = ToFixed(System.Math.Abs((double)args[argCounter]), strPrecisionSpecifier != string.Empty ? int.Parse(strPrecisionSpecifier) : 6).ToString();
-                        if ((double)args[argCounter] < 0)
+                        string formattedDouble = ToFixed(System.Math.Abs(System.Convert.ToDouble(args[argCounter])), strPrecisionSpecifier != string.Empty ? int.Parse(strPrecisionSpecifier) : 6).ToString();
+                        if (System.Convert.ToDouble(args[argCounter]) < 0)
                         {
                             formattedDouble = "-" + formattedDouble;
                         }
-                        else if (isPlusSpecifier && ((double)args[argCounter] >= 0))
+                        else if (isPlusSpecifier && (System.Convert.ToDouble(args[argCounter]) >= 0))
                         {
                             formattedDouble = "+" + formattedDouble;
                         }
@@ -698,8 +698,8 @@ public class C
                         if (strPrecisionSpecifier != string.Empty)
                         {
                             // Precision cuts the string to that length; a string shorter than the
-                            // precision throws.
-                            formattedString = formattedString.Substring(0, int.Parse(strPrecisionSpecifier));
+                            // precision is kept whole.
+                            formattedString = formattedString.Substring(0, System.Math.Min(int.Parse(strPrecisionSpecifier), formattedString.Length));
                         }
 
                         //幅が指定されてるならパディングを実行
