@@ -17,7 +17,10 @@ public class Emerge {
 	}
 
 	public Emerge Clone( ) {
-		return (Emerge)MemberwiseClone( );
+		Emerge e = (Emerge)MemberwiseClone( );
+		e.nEnemyID = (int[])nEnemyID.Clone( );
+		e.nTemp = (int[])nTemp.Clone( );
+		return e;
 	}
 
 	public void Load( BinaryReader br ) {
