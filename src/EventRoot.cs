@@ -82,6 +82,7 @@ public class EventRoot
         for (int i = 0; i < m_nChildNum; i++)
         {
             m_Event[i] = new Event(eventRoot.m_Event[i]);
+            m_Event[i].Parent = this;
         }
 
         m_nType = eventRoot.m_nType;
