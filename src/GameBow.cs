@@ -1547,6 +1547,9 @@ public class GameBow : MonoBehaviour
         // ダメージ反映
         if( !m_EnemyAction.LastBoss ) {
             if( m_nArrowNum>1 ) {
+                if( m_nHit == 1 ) {
+                    nTotalDamage = 0;
+                }
                 for( int i=0; i<m_nArrowNum; i++ ) {
                     if( m_nHitTbl[i] == 1 ) {
                         nTotalDamage += nDamage;

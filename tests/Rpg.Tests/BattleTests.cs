@@ -383,6 +383,25 @@ public class BattleTests
 		}
 	}
 
+	// Triple Shot at level 2: each arrow on the body takes the damage it shows, once.
+	[Fact]
+	public void TripleShotTakesEachBodyHitOnce()
+	{
+		using (GameSession game = OnTheField())
+		{
+			game.Party.GetChara(0).m_nLV = 2;
+			game.Party.GetChara(0).m_nTP = 100;
+			WalkToBattle(game);
+			game.Until("Battle/Rapid (", 5f);
+			int hp = Battle.EnemyHP();
+			game.Do("wait 1", "click 520 550", "wait 1", "click 300 190");
+			Assert.Contains("\"Robin nocks three arrows!\"", game.Until("three arrows", 3f));
+			string look = game.Do("wait 3") + Shot(game) + game.Do("wait 0.5", "look");
+			Assert.Single(Regex.Matches(look, "Battle/Hit hit_0 "));
+			Assert.Equal(hp - Number(look, "Battle", "num3", 5), Battle.EnemyHP());
+		}
+	}
+
 	// ---- running away ----
 
 	[Fact]
