@@ -256,7 +256,8 @@ public class Menu {
 		
 		// Text is 80% of the row height, and the extra labels are 18/28 of it. With the default
 		// height of 28, that gives 22 and 18.
-		m_styleText.fontSize = m_nHeight * 8 / 10;
+		m_nTextFont = m_nHeight * 8 / 10;
+		m_styleText.fontSize = m_nTextFont;
 		m_styleDisable.fontSize = m_styleText.fontSize;
 		m_nAddHeight = m_nHeight * 18 / 28;
 		m_styleAddItem.fontSize = m_nAddHeight;
@@ -687,6 +688,7 @@ public class Menu {
 			m_styleMark.normal.textColor = m_clrMarkE;
 
 			// カーソル画像決定（比率で）
+			if(m_texCursor != null)
 			if(((float)m_rc.Width() / (float)m_nHeight) < 8.5f) {
 				// システムフレームが通常
 				m_styleCursor.normal.background = m_texCursor[0];
@@ -711,7 +713,7 @@ public class Menu {
 			C.SetColor(m_GameObject, new Color(0.8f, 0.8f, 0.8f, m_nTransPer / 100f));
 			m_clrMenu = new Color(0.25490198f, 0.3372549f, 0.7372549f);
 			m_clrLine = new Color(0.65882355f, 0.65882355f, 0.65882355f);
-			m_styleCursor.normal.background = m_texCursor[2];
+			if(m_texCursor != null) m_styleCursor.normal.background = m_texCursor[2];
 			m_clrLine2 = new Color(0, 0, 0);
 			
 			m_styleText.normal.textColor = new Color(m_clrFront.r, m_clrFront.g, m_clrFront.b, 0.7f);
@@ -1046,7 +1048,7 @@ public class Menu {
 						RECT rc;
 						int x = rcTemp.left;
 						for(int j=0; j<m_nPackWidth.Length; j++) {
-							rc = new RECT(x, rcTemp.top, m_nPackWidth[j], rcTemp.top + m_nHeight);
+							rc = new RECT(x, rcTemp.top, x + m_nPackWidth[j], rcTemp.top + m_nHeight);
 							if(m_nPackPos[j]!=0) {
 								Size sz = C.GetTextExtent(m_nTextFont, m_strPack[i][j]);
 								if(m_nPackPos[j]==1) {
