@@ -168,7 +168,7 @@ public class NamePad
 	void Push(Vector3 pos) {
 		// 入力部
 		int n = GetID( pos, 0 );
-		if( n >= 0 ) {
+		if( n >= 0 && n < m_strKana.Length ) {
 			string strWork = string.Empty;
 			if( m_nType == 0 ) {
 				strWork += m_strKana[n];

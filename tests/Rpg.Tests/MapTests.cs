@@ -89,11 +89,12 @@ public class MapTests
 	}
 
 	// The confirm key starts the talk event in front of the hero (RETURN_BOOT, the direction he
-	// faces); Mira turns to him; her text shows her name apart and two lines with her face; the
-	// name pad refuses an empty name, takes kana and a voicing mark, and the name replaces %n; her
-	// emotion holds the script; a choice picks its branch; talking again takes the branch her
-	// switch now gives; six steps later she faces down again. The opening's switch page, empty and without a sprite (RA_REPLACE, NORMAL),
-	// makes that event vanish, while Mira's page shown without a switch (NOT_EMERGE) stays.
+	// faces); Mira turns to him; her text shows her name apart and two lines with her face; the name
+	// pad refuses an empty name, takes kana and a voicing mark, passes over the blank cells at the end
+	// of its last row, and the name replaces %n; her emotion holds the script; a choice picks its
+	// branch; talking again takes the branch her switch now gives; six steps later she faces down
+	// again. The opening's switch page, empty and without a sprite (RA_REPLACE, NORMAL), makes that
+	// event vanish, while Mira's page shown without a switch (NOT_EMERGE) stays.
 	[Fact]
 	public void TalkReadChooseAndNameTheHero()
 	{
@@ -121,9 +122,10 @@ public class MapTests
 			string pad = "NamePad name_0";
 			string confirm = "click 413 704";
 			Assert.Contains(pad, game.Do(confirm, "look"));                 // nothing typed yet
-			look = game.Do("click 76 245", "click 121 287", "click 76 709", "look");   // ア キ ゛
+			look = game.Do("click 76 245", "click 121 287", "click 76 709", "click 166 709", "look");   // ア キ ゛ blank
 			Assert.Contains("\"ア\"", look);
 			Assert.Contains("\"ギ\"", look);
+			Assert.DoesNotContain("error:", look);
 			game.Do(confirm);
 			game.WaitFor(() => game.Rpg.State == Rpg.STATE.WAIT);
 			look = game.Look();
