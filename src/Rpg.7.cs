@@ -1164,7 +1164,8 @@ public partial class Rpg : Map
         int		nTreasure	= 0;
         string	strPage		= "「";
         float	fStart	= Time.realtimeSinceStartup;
-        for( int j = 0; j < m_sizeMap.cy; j++ )
+        bool	bFull	= false;
+        for( int j = 0; j < m_sizeMap.cy && !bFull; j++ )
         {
             for( int i = 0; i < m_sizeMap.cx; i++ )
             {
@@ -1233,14 +1234,15 @@ public partial class Rpg : Map
                     nRow++;
                     continue;
                 }
+                if( nPage + 1 >= 10 )
+                {
+                    bFull	= true;
+                    break;
+                }
                 strPage		+= "……」";
                 m_strLeftPage[nPage]	= strPage;
 
                 nPage++;
-                if( nPage >= 10 )
-                {
-                    break;
-                }
                 nRow	= 1;
                 strPage	= "「" + strTreasure;
             }
