@@ -489,11 +489,12 @@ public partial class Rpg : Map
 		user.m_bLimitWarp = m_bLimitWarp;
 		user.m_nNullCell = m_nNullCell;
 		user.m_strUnderImage = m_strUnderImage;
-		// m_nLastSave changes only on save point saves; other saves leave the default value in the
+		// m_nLastSave changes only on save point saves; other saves keep the current value in the
 		// new record.
 		if (nSavePoint >= 0) {
-			user.m_nLastSave = nSavePoint;
+			m_nLastSave = nSavePoint;
 		}
+		user.m_nLastSave = m_nLastSave;
 
 		user.m_bRadio = m_bRadio;
 		user.m_strRadio = m_strRadio;
