@@ -287,6 +287,7 @@ public class MagicCtr{
 		m.clrAnime = new COLOR();
 		// コメント
 		m.strComment = null;
+		m_MagicList[number] = m;
 	}
 	public MAGIC GetMagic(int number) {
 		C.ASSERT((number >= 0) && (number < MAX_MAGIC));
