@@ -66,6 +66,7 @@ public class Shield:MonoBehaviour
 	public void Reset()
 	{
 		m_bIdle = true;
+		m_bPush = false;
 	}
 	
 	//---------------------------------------------------
@@ -103,6 +104,7 @@ public class Shield:MonoBehaviour
 	public void Idle()
 	{
 		m_bIdle = true;
+		m_bPush = false;
 		C.SetColor(gameObject, new Color(0.1f, 0.1f, 0.1f));
 		InitShadow();
 	}
