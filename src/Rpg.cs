@@ -136,9 +136,9 @@ public partial class Rpg : Map
     private int m_nSelRadio;
     private Event[] m_ElsePT = new Event[2];
     private int m_nCodeNum;                     //!< 改行CODE数
-    private string[] m_strCode = new string[50];
-    private int[] m_nReserved = new int[100];
-    private string[] m_strReserved = new string[20];
+    private string[] m_strCode = new string[C.MAX_CODE];
+    private int[] m_nReserved = new int[C.RESERVED_NUM];
+    private string[] m_strReserved = new string[C.RESERVED_STR];
     // ピンチ状態管理用
     bool m_bPinch;
     float m_fPinchTime;
@@ -189,7 +189,7 @@ public partial class Rpg : Map
     /// Equal to the length of m_strLeftPage.
     /// </summary>
     const int MAX_LEFT_PAGE = 10;
-    private string[] m_strLeftPage = new string[10];
+    private string[] m_strLeftPage = new string[MAX_LEFT_PAGE];
     private int m_nLeftPageNum;
     private int m_nNowLeftPage;
     private Button m_Button;
@@ -232,7 +232,7 @@ public partial class Rpg : Map
     private int m_nNextMinFree;         //!< 獲得可能ステータスポイント残数の次の最小値
     private int m_nFreePlus;            //!< 最小値-残数のプラス値(減る時の数値処理に使う為)
     private int[] m_StoreItemTbl = new int[MAX_STORE_ITEM];
-    private NumSPT[] m_NumSPT = new NumSPT[5];
+    private NumSPT[] m_NumSPT = new NumSPT[MAX_NUM_SPT];
     private Sprite[][] m_sptNum;
 
     private bool m_bStatus;                 //!< ステータスページ
