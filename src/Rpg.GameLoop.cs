@@ -77,7 +77,7 @@ public partial class Rpg : Map {
 		for (int i = 0; i < 100; i++) {
 			m_nReserved[i] = 0;
 		}
-		for (int i = 0; i < VIEW_FUNC_NUM; i++) {
+		for (int i = 0; i < C.RESERVED_STR; i++) {
 			m_strReserved[i] = string.Empty;
 		}
 		m_bPinch		= false;
@@ -118,7 +118,7 @@ public partial class Rpg : Map {
 		m_bToggle		= false;
 		m_bToggleON		= false;
 		m_strNowBgm		= string.Empty;
-		for (int i = 0; i < MAX_LEFT_PAGE; i++) {
+		for (int i = 0; i < 10; i++) {
 			m_Count[i] = 0;
 		}
 		m_bBattleWin	= true;
@@ -133,10 +133,10 @@ public partial class Rpg : Map {
 		m_bDontResetImage = false;
 		// スタイル
 		for (int i = 0; i < 5; i++) {
-			m_styleText[i].fontSize = VIEW_FUNC_NUM;
+			m_styleText[i].fontSize = 20;
 			m_styleText[i].normal.textColor = Color.white;
 		}
-		m_styleMenuTopic.fontSize = VIEW_FUNC_NUM;
+		m_styleMenuTopic.fontSize = 20;
 		m_styleMenuTopic.normal.textColor = Color.white;
 		// 描画
 		ResetNullCell();
@@ -196,16 +196,16 @@ public partial class Rpg : Map {
 	IEnumerator AddBattle() {
 		// シーン追加
 		m_NumSPT[0].Ready(m_sptNum[4]);
-		m_NumSPT[0].SetOrder(LABEL_NUM);
+		m_NumSPT[0].SetOrder(26);
 		Vector2 pos  = new Vector2(5.85f, 1.13f);
 		Vector2 size = new Vector2(0.22f, 0.3f);
 
 		Sprite[] sprite = Resources.LoadAll<Sprite>("System/load");
-		C.SetObject(m_System[0], sprite[0], 4.4f, 1.2f, LABEL_NUM, true);
-		C.SetObject(m_System[1], sprite[1], 6.15f, 1.13f, LABEL_NUM, true);
+		C.SetObject(m_System[0], sprite[0], 4.4f, 1.2f, 26, true);
+		C.SetObject(m_System[1], sprite[1], 6.15f, 1.13f, 26, true);
 
 		Sprite sprite2 = Resources.Load<Sprite>("Enemy/rabbit");
-		C.SetObject(m_System[2], sprite2, 5, -1, LABEL_NUM, true);
+		C.SetObject(m_System[2], sprite2, 5, -1, 26, true);
 
 		m_Async = Application.LoadLevelAdditiveAsync("Battle");
 		m_Async.allowSceneActivation = true;
@@ -228,14 +228,14 @@ public partial class Rpg : Map {
 		PaintImage(new Point(270, 480), "Image/fillter2", 0, 1.0f, 25);
 
 		// 背景
-		PaintImage(new Point(0, 0), "Image/title", 1, 1.0f, LABEL_NUM);
+		PaintImage(new Point(0, 0), "Image/title", 1, 1.0f, 26);
 
 		// 各ボタン
 		Vector2 pos;
 
 		Sprite[] pSprite = Resources.LoadAll<Sprite>("Image/title2") as Sprite[];
 
-		pos = C.ConvertWorldPos(MAX_LEFT_PAGE, 100);
+		pos = C.ConvertWorldPos(10, 100);
 		C.SetObject(m_System[0], pSprite[0],  pos.x, pos.y, 27, false);
 
 		pos = C.ConvertWorldPos(280, 65);
@@ -662,7 +662,7 @@ public partial class Rpg : Map {
 		// have no save to describe.
 		if (m_nStep < 4)	return;	// ロード未完了
 		if (m_FileInfo.nType == 0 || m_FileInfo.nType == -1)	return;
-		for (int i = 0; i < MAX_LEFT_PAGE; i++) {
+		for (int i = 0; i < 10; i++) {
 			GUI.Label(m_TextGUI[i].Area, m_TextGUI[i].Text, m_TextGUI[i].Style);
 		}
 	}
@@ -679,7 +679,7 @@ public partial class Rpg : Map {
 				}
 			}
 		}
-		if (m_DepthTbl[0] == MAX_LEFT_PAGE) {
+		if (m_DepthTbl[0] == 10) {
 			// 装備チェンジ
 			if (m_DepthTbl[1] == 0 && m_nDepth >= 1) {
 				nEnd = 4;
@@ -916,7 +916,7 @@ public partial class Rpg : Map {
 				m_nNextMinFree = nMin + Random.Range(0, (nMax-nMin)/2+1);
 			}
 			
-			C.SetObject(m_Gage[0],  m_sptGage[0],  0.43f, 8.3f-fPos, MAX_MAP_ENEMY, true);
+			C.SetObject(m_Gage[0],  m_sptGage[0],  0.43f, 8.3f-fPos, 15, true);
 			C.SetObject(m_Gage[2],  m_sptGage[2],  0.43f, 8.3f-fPos, 16, true);
 			if (m_bAsiatoON) {
 				C.SetObject(m_Asiato,  m_sptAsiato[1],  5.95f, 8.08f-fPos, 16, true);
@@ -952,7 +952,7 @@ public partial class Rpg : Map {
 		// The remaining part gets the complementary width. Its x is shifted left in proportion to
 		// the width, so its right end stays at 6.57 however long it grows.
 		float fScaleX = 1.2f*((1-fRateMin)/0.5f);
-		C.SetObject(m_Gage[1], m_sptGage[1], 6.57f-fScaleX*2.564f,  8.3f-fPos, MAX_MAP_ENEMY, true);
+		C.SetObject(m_Gage[1], m_sptGage[1], 6.57f-fScaleX*2.564f,  8.3f-fPos, 15, true);
 		C.SetScale(m_Gage[1], new Vector2(fScaleX, 0.8f));
 
 		if (m_bNormalGage) {
