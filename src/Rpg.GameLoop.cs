@@ -28,7 +28,7 @@ public partial class Rpg : Map {
 		m_bCharaMove = false;
 		m_MapMove = STOP;
 		m_bAutoMoveMap = false;
-		m_OldDir = 2;		// 踏んだ場所の方向
+		m_OldDir = DOWN;		// 踏んだ場所の方向
 		m_nTempPt = 0;
 		m_nPattern	= 0;
 		for (int i = 0; i < 2; i++) {
@@ -51,11 +51,11 @@ public partial class Rpg : Map {
 		m_bInitLoad		= true;
 		m_nRevivalType	= 0;
 		m_nRevivalID	= 0;
-		m_nRevivalDIR	= 2;
+		m_nRevivalDIR	= DOWN;
 		m_ptRevivalDiff	= new Point(0, 0);
 		m_strPurpose	= string.Empty;
 		m_nEscapeID		= -1;
-		m_nEscapeDIR	= 2;
+		m_nEscapeDIR	= DOWN;
 		m_nWarpNum		= 0;
 		m_bLimitWarp	= false;
 		m_nNullCell		= 0;
@@ -71,10 +71,10 @@ public partial class Rpg : Map {
 			m_ElsePT[i] = new Event();
 		}
 		m_nCodeNum		= 0;
-		for (int i = 0; i < 50; i++) {
+		for (int i = 0; i < C.MAX_CODE; i++) {
 			m_strCode[i] = string.Empty;
 		}
-		for (int i = 0; i < 100; i++) {
+		for (int i = 0; i < C.RESERVED_NUM; i++) {
 			m_nReserved[i] = 0;
 		}
 		for (int i = 0; i < C.RESERVED_STR; i++) {
@@ -123,7 +123,7 @@ public partial class Rpg : Map {
 		}
 		m_bBattleWin	= true;
 		// イメージ
-		for (int i = 0; i < 4; i++) {
+		for (int i = 0; i < MAX_IMAGE; i++) {
 			m_GameImage[i] = null;
 			m_nFadeAlpha[i] = 100;
 			m_nFadeAlpha2[i] = 100;
@@ -330,7 +330,7 @@ public partial class Rpg : Map {
 				m_ptLeftup = m_ptStartLeftup.Clone();
 			}
 			m_Chara.SetNowPos(m_ptNow);
-			m_Chara.Dir	= 3;
+			m_Chara.Dir	= LEFT;
 			m_Chara.Chara= -1;
 			Refresh();
 		}
@@ -352,7 +352,7 @@ public partial class Rpg : Map {
 	public void GameRevival() {
 		// 復活
 		m_State		= STATE.NORMAL;
-		for (int i = 0; i < 50; i++) {
+		for (int i = 0; i < C.MAX_LOCAL_SWITCH; i++) {
 			m_bLocalSwitch[i] = false;
 		}
 		string	strMap;		// マップ
@@ -440,7 +440,7 @@ public partial class Rpg : Map {
 			for (int i = 0; i < m_nPartyNum; i++) {
 				m_ptPartyDiff[i].x = 0;
 				m_ptPartyDiff[i].y = 0;
-				m_Party[i].Dir	 = 2;
+				m_Party[i].Dir	 = DOWN;
 				m_ptParty[i]	 = m_ptNow.Clone();
 				m_Party[i].SetNowPos(m_ptParty[i]);
 				m_ptPartySlip[i] = new Point2(0, 0);
@@ -592,11 +592,11 @@ public partial class Rpg : Map {
 		TickMoveEvent();
 		if (m_State == STATE.NORMAL) {
 			TickTap();
-			// A new step starts only when m_Move holds 8.0, the value Ready sets. GetDir returning
-			// 8 means no direction was given.
-			if (m_Move == 8.0f) {
+			// A new step starts only when m_Move holds STOP, the value Ready sets. GetDir returning
+			// STOP means no direction was given.
+			if (m_Move == STOP) {
 				int nDir = GetDir();
-				if (nDir != 8) {
+				if (nDir != STOP) {
 					CharacterScroll(nDir);
 				}
 			}
@@ -735,7 +735,7 @@ public partial class Rpg : Map {
 		m_CharaCtr.SetPlace(m_strAreaName);
 		// Local switches are cleared only on an initial load.
 		if (bInit) {
-			for (int i = 0; i < 50; i++) {
+			for (int i = 0; i < C.MAX_LOCAL_SWITCH; i++) {
 				m_bLocalSwitch[i] = false;
 			}
 		}
@@ -766,7 +766,7 @@ public partial class Rpg : Map {
 		m_nLocalCount= 0;
 		m_bBattleWin = true;
 		m_nStoreItem = 0;
-		for (int i = 0; i < 50; i++) {
+		for (int i = 0; i < MAX_STORE_ITEM; i++) {
 			m_StoreItemTbl[i] = -1;
 		}
 		m_MoveEventCtr.Clear();
