@@ -233,7 +233,7 @@ public partial class Rpg : Map {
 		// 各ボタン
 		Vector2 pos;
 
-		Sprite[] pSprite = Resources.LoadAll<Sprite>("Image/title2") as Sprite[];
+		Sprite[] pSprite = Resources.LoadAll<Sprite>("Image/title2");
 
 		pos = C.ConvertWorldPos(10, 100);
 		C.SetObject(m_System[0], pSprite[0],  pos.x, pos.y, 27, false);
@@ -722,8 +722,7 @@ public partial class Rpg : Map {
 		}
 	}
 	public void Reset(string str) {
-		string strMap = str;
-		Load(strMap, m_bInitLoad);
+		Load(str, m_bInitLoad);
 		Ready();
 		m_State			= STATE.NORMAL;
 		m_Event			= null;
