@@ -1109,15 +1109,15 @@ public partial class Rpg : Map
             //レベル
             m_TextGUI[a * 5 + 0].Text = sz[0];
             m_TextGUI[a * 5 + 0].SetArea(pt.x, pt.y, id, m_styleText[0]);
-            // Rows are spaced by MAX_SYSTEM, and each slot block is offset by a further 120 units.
-            pt.y += MAX_SYSTEM;
+            // Rows are spaced by 35 units, and each slot block is offset by a further 120 units.
+            pt.y += 35;
             //ゴールド
             m_TextGUI[a * 5 + 1].Text = sz[1];
             m_TextGUI[a * 5 + 1].SetArea(pt.x + 8, pt.y, id, m_styleText[0]);
             //パーティ名
             m_TextGUI[a * 5 + 2].Text = sz[2];
             m_TextGUI[a * 5 + 2].SetArea(pt.x + 90 + 5, pt.y, id, m_styleText[0]);
-            pt.y += MAX_SYSTEM;
+            pt.y += 35;
             //ストーリーID
             m_TextGUI[a * 5 + 3].Text = sz[3];
             m_TextGUI[a * 5 + 3].SetArea(pt.x + 5, pt.y, id, m_styleText[0]);
