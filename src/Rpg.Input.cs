@@ -469,19 +469,19 @@ public partial class Rpg : Map
         int c = 0;
         if (m_KeyState[0] > 0)
         {
-            n[c++] = 0;
+            n[c++] = UP;
         }
         if (m_KeyState[1] > 0)
         {
-            n[c++] = 1;
+            n[c++] = RIGHT;
         }
         if (m_KeyState[2] > 0)
         {
-            n[c++] = 2;
+            n[c++] = DOWN;
         }
         if (m_KeyState[3] > 0)
         {
-            n[c++] = 3;
+            n[c++] = LEFT;
         }
         if (c > 0)
         {
@@ -519,23 +519,23 @@ public partial class Rpg : Map
                 int dy = pGoal.y - pBase.y;
                 int ax = (dx > 0) ? dx : -dx;
                 int ay = (dy > 0) ? dy : -dy;
-                int xDir = 8;
-                int yDir = 8;
+                int xDir = STOP;
+                int yDir = STOP;
                 if (dx < 0)
                 {
-                    xDir = 3;
+                    xDir = LEFT;
                 }
                 else
                 {
-                    xDir = 1;
+                    xDir = RIGHT;
                 }
                 if (dy < 0)
                 {
-                    yDir = 0;
+                    yDir = UP;
                 }
                 else
                 {
-                    yDir = 2;
+                    yDir = DOWN;
                 }
                 // A tap on a tile directly next to the player only turns the character to face it
                 // and tries an event there; if no event fires, routing still continues below.
@@ -551,7 +551,7 @@ public partial class Rpg : Map
                     }
                     if (BootEvent())
                     {
-                        return 8;
+                        return STOP;
                     }
                 }
                 // A tap two tiles away in a straight line faces that way, and only when the first
@@ -571,7 +571,7 @@ public partial class Rpg : Map
                     {
                         if (BootEvent())
                         {
-                            return 8;
+                            return STOP;
                         }
                     }
                 }
@@ -596,24 +596,24 @@ public partial class Rpg : Map
             {
                 // Later checks override earlier ones, so if the next point differs on both axes
                 // the vertical direction wins.
-                s_Dir = 8;
+                s_Dir = STOP;
                 if (po.x > m_ptNow.x)
                 {
-                    s_Dir = 1;
+                    s_Dir = RIGHT;
                 }
                 if (po.x < m_ptNow.x)
                 {
-                    s_Dir = 3;
+                    s_Dir = LEFT;
                 }
                 if (po.y > m_ptNow.y)
                 {
-                    s_Dir = 2;
+                    s_Dir = DOWN;
                 }
                 if (po.y < m_ptNow.y)
                 {
-                    s_Dir = 0;
+                    s_Dir = UP;
                 }
-                if (s_Dir != 8)
+                if (s_Dir != STOP)
                 {
                     return s_Dir;
                 }
@@ -637,24 +637,24 @@ public partial class Rpg : Map
         float v = Input.GetAxisRaw("Vertical");
         if (v > 0)
         {
-            n[c++] = 0;
+            n[c++] = UP;
         }
         if (h > 0)
         {
-            n[c++] = 1;
+            n[c++] = RIGHT;
         }
         if (v < 0)
         {
-            n[c++] = 2;
+            n[c++] = DOWN;
         }
         if (h < 0)
         {
-            n[c++] = 3;
+            n[c++] = LEFT;
         }
 
         if (c == 0)
         {
-            s_Dir = 8;
+            s_Dir = STOP;
         }
         else if (c == 1)
         {
