@@ -1074,8 +1074,8 @@ public partial class Rpg : Map
         }
         string[] sz;
         string info;
-        int id = 28;
-        const int n = 120;
+        int nFontSize = 28;
+        const int nSlotGap = 120;
         Point pt = new Point(130, 405);
 
         m_styleText[0].normal.textColor = Color.yellow;
@@ -1108,23 +1108,23 @@ public partial class Rpg : Map
             }
             //レベル
             m_TextGUI[a * 5 + 0].Text = sz[0];
-            m_TextGUI[a * 5 + 0].SetArea(pt.x, pt.y, id, m_styleText[0]);
+            m_TextGUI[a * 5 + 0].SetArea(pt.x, pt.y, nFontSize, m_styleText[0]);
             // Rows are spaced by 35 units, and each slot block is offset by a further 120 units.
             pt.y += 35;
             //ゴールド
             m_TextGUI[a * 5 + 1].Text = sz[1];
-            m_TextGUI[a * 5 + 1].SetArea(pt.x + 8, pt.y, id, m_styleText[0]);
+            m_TextGUI[a * 5 + 1].SetArea(pt.x + 8, pt.y, nFontSize, m_styleText[0]);
             //パーティ名
             m_TextGUI[a * 5 + 2].Text = sz[2];
-            m_TextGUI[a * 5 + 2].SetArea(pt.x + 90 + 5, pt.y, id, m_styleText[0]);
+            m_TextGUI[a * 5 + 2].SetArea(pt.x + 90 + 5, pt.y, nFontSize, m_styleText[0]);
             pt.y += 35;
             //ストーリーID
             m_TextGUI[a * 5 + 3].Text = sz[3];
-            m_TextGUI[a * 5 + 3].SetArea(pt.x + 5, pt.y, id, m_styleText[0]);
+            m_TextGUI[a * 5 + 3].SetArea(pt.x + 5, pt.y, nFontSize, m_styleText[0]);
             //ゲームをプレイした時間
             m_TextGUI[a * 5 + 4].Text = string.Empty;
-            m_TextGUI[a * 5 + 4].SetArea(pt.x + 5, pt.y, id, m_styleText[0]);
-            pt.y += n;
+            m_TextGUI[a * 5 + 4].SetArea(pt.x + 5, pt.y, nFontSize, m_styleText[0]);
+            pt.y += nSlotGap;
         }
     }
     /// <summary>
