@@ -371,7 +371,7 @@ public partial class Rpg : Map {
 			int number = m_Menu[m_nDepth].Update(m_KeyState);
 
 			//-----------------------------------
-			if(m_DepthTbl[0] == MAX_MAP_ENEMY)
+			if(m_DepthTbl[0] == 15)
 			{
 				UpdateMenuShop(number);
 				return;
@@ -422,7 +422,7 @@ public partial class Rpg : Map {
 					MenuTopic(2);
 				}
 
-				if(m_nDepth == 2 && m_DepthTbl[0] == MAX_LEFT_PAGE)
+				if(m_nDepth == 2 && m_DepthTbl[0] == 10)
 				{
 					m_nStoreSelNum = 1;
 					if(m_DepthTbl[1] == 0)
@@ -439,7 +439,7 @@ public partial class Rpg : Map {
 			}
 			//-------------------------
 			// ショップで個数変更可能場合の処理
-				if(m_nDepth == 2 && m_DepthTbl[0] == MAX_LEFT_PAGE && m_bChangeNum)
+				if(m_nDepth == 2 && m_DepthTbl[0] == 10 && m_bChangeNum)
 				{
 					if(m_KeyState[LEFT] == 1)
 					{
@@ -1193,7 +1193,7 @@ public partial class Rpg : Map {
 			if(number >= 0)
 			{
 				int file_num = number + m_nTestArea * VIEW_FUNC_NUM;
-				C.ASSERT(file_num >= 0 && file_num < MAX_EVENT);
+				C.ASSERT(file_num >= 0 && file_num < C.MAX_SWITCH);
 				int sw_num = m_nSwitchID[file_num];
 				m_SelMenu.EraseMenu();
 				// The selected row is mapped through m_nSwitchID to the real switch number before
