@@ -28,11 +28,11 @@ public partial class Rpg : Map {
 					pre_pt = new Point(m_ptNow.x+m_ptPartyDiff[i-1].x,m_ptNow.y+m_ptPartyDiff[i-1].y);
 				}
 
-				// 8 marks a follower that shares its leader's cell and therefore does not move
+				// STOP marks a follower that shares its leader's cell and therefore does not move
 				// this step. Its facing is left as it was.
 				if(pre_pt.x == pt.x && pre_pt.y == pt.y)
 				{
-					m_PartyMove[i] = 8;
+					m_PartyMove[i] = STOP;
 				}else
 				{
 					// The checks are not exclusive. If both axes differ, the later y checks
@@ -114,10 +114,10 @@ public partial class Rpg : Map {
 				break;
 		}
 
-		// 8 is also the "no move" value here. When neither the hero nor the map ended up moving,
+		// STOP is also the "no move" value here. When neither the hero nor the map ended up moving,
 		// the pending move is cleared so it is not replayed next frame.
-		if(!m_bCharaMove && m_MapMove == 8)
-			m_Move = 8;
+		if(!m_bCharaMove && m_MapMove == STOP)
+			m_Move = STOP;
 	}
 
 	// マップが動く
@@ -1226,7 +1226,7 @@ public partial class Rpg : Map {
 
 		// Four image slots are checked. When all are empty the method returns without touching
 		// m_bStopExec.
-		for(int i = 0;i < 4;i ++)
+		for(int i = 0;i < MAX_IMAGE;i ++)
 		{
 			if(m_GameImage[i] != null)
 				exist = true;
@@ -1237,7 +1237,7 @@ public partial class Rpg : Map {
 
 		// フェードイン処理
 		bool image_change = false;
-		for(int image = 0;image < 4;image ++)
+		for(int image = 0;image < MAX_IMAGE;image ++)
 		{
 			if(m_GameImage[image] != null && m_StartImageTime[image] > 0)
 			{
