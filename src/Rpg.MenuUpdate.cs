@@ -464,13 +464,13 @@ public partial class Rpg : Map {
 						
 						if(col)
 						{
-				            string tagName = col.gameObject.name;
-							if(tagName == "Minus")
+				            string objName = col.gameObject.name;
+							if(objName == "Minus")
 							{
 								MenuBuy(false,-1);
 							}
 
-							if(tagName == "Plus")
+							if(objName == "Plus")
 							{
 								MenuBuy(false,+1);
 							}
@@ -815,14 +815,14 @@ public partial class Rpg : Map {
 
 		Rect rc;
 
-		int num;
-		int num2 = 0;
+		int row;
+		int column = 0;
 
-		for(num = 0;num < 5;num ++)
+		for(row = 0;row < 5;row ++)
 		{
-			for(num2 = 0;num2 < m_rcSysWorld[num].Length;num2 ++)
+			for(column = 0;column < m_rcSysWorld[row].Length;column ++)
 			{
-				rc = m_rcSysWorld[num][num2];
+				rc = m_rcSysWorld[row][column];
 
 				// The world rects are anchored at their top-left with y going up, so a hit lies
 				// below rc.y.
@@ -844,22 +844,22 @@ public partial class Rpg : Map {
 
 		// Row 4 is the quit button and has no cursor row, so the menu cursor moves only for rows
 		// 0-3.
-		if(num < 4)
+		if(row < 4)
 		{
-			m_Menu[m_nDepth].Now = num;
+			m_Menu[m_nDepth].Now = row;
 		}
 
-		if(num == 0)
+		if(row == 0)
 		{
 			int play_mode = m_CharaCtr.m_nPlayMode;
 			bool select_flag = false;
 
-			if(num2 == 0 && play_mode == 1)
+			if(column == 0 && play_mode == 1)
 			{
 				select_flag = true;
 			}
 
-			if(num2 == 1 && play_mode == 0)
+			if(column == 1 && play_mode == 0)
 			{
 				select_flag = true;
 			}
@@ -887,35 +887,35 @@ public partial class Rpg : Map {
 		}
 
 		// 移動速度
-		if(num == 1)
+		if(row == 1)
 		{
 			m_nPreSmooth = m_CharaCtr.m_nSmooth;
 			// The touched column maps straight to the setting: column 0 gives 1 and column 4 gives
 			// 5.
-			m_CharaCtr.m_nSmooth = num2 + 1;
+			m_CharaCtr.m_nSmooth = column + 1;
 			MenuSystem(false);
 		}
 
 		// 効果音の音量
-		if(num == 2)
+		if(row == 2)
 		{
-			m_CharaCtr.m_nSound = num2 + 1;
+			m_CharaCtr.m_nSound = column + 1;
 			MenuSystem(false);
 			SetVolume();
 		}
 
 		// ターゲットタイプ
-		if(num == 3)
+		if(row == 3)
 		{
 			int target = m_CharaCtr.m_nTarget;
 			bool select_flag = false;
 
-			if(num2 == 0 && target == 1)
+			if(column == 0 && target == 1)
 			{
 				select_flag = true;
 			}
 
-			if(num2 == 1 && target == 0)
+			if(column == 1 && target == 0)
 			{
 				select_flag = true;
 			}
@@ -941,7 +941,7 @@ public partial class Rpg : Map {
 			}
 		}
 
-		if(num == 4 && num2 == 0)
+		if(row == 4 && column == 0)
 		{
 			PlaySE("se015");
 			// m_bGameEnd marks that the following confirmation is for quitting rather than for a
