@@ -317,7 +317,7 @@ public partial class Rpg : Map {
 					// 255 in m_UpperData means no upper tile at that cell. Cells whose upper tile
 					// is always passable skip the event lookup and are registered directly in the
 					// else branch.
-					if(type == 255 || m_CellTbl2[(int)type].move != (int)Map.Move.MOVE_ALWAYS)
+					if(type == 255 || m_CellTbl2[type].move != (int)Map.Move.MOVE_ALWAYS)
 					{
 						//１つ１つのセルから順次番号を取り出して．．．
 						int number = m_EventCtr.GetNumber(pt.x,pt.y);
@@ -341,18 +341,18 @@ public partial class Rpg : Map {
 							if(actor.Type == Event.TYPE.MOVE_PASS)
 							{
 								if(type != 255)
-									m_ThroughManager.AddThrough(1,pt.x,pt.y,(int)type);
+									m_ThroughManager.AddThrough(1,pt.x,pt.y,type);
 								else
 								{
 									// 上層レイヤーが存在せず通行判定だけ必要な場合は仮でマップを作る
 									type = m_MapData[pt.y*2,pt.x*2] % 5000;
-									m_ThroughManager.AddThrough(0,pt.x,pt.y,(int)type);
+									m_ThroughManager.AddThrough(0,pt.x,pt.y,type);
 								}
 							}
 						}
 					}else
 					{
-						m_ThroughManager.AddThrough(1,pt.x,pt.y,(int)type);
+						m_ThroughManager.AddThrough(1,pt.x,pt.y,type);
 					}
 				}
 			}
