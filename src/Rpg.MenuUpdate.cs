@@ -314,10 +314,10 @@ public partial class Rpg : Map {
 						continue;
 
 					int type = m_UpperData[pt.y,pt.x];
-					// 255 in m_UpperData means no upper tile at that cell. Cells whose upper tile
+					// NO_UPPER in m_UpperData means no upper tile at that cell. Cells whose upper tile
 					// is always passable skip the event lookup and are registered directly in the
 					// else branch.
-					if(type == 255 || m_CellTbl2[type].move != (int)Map.Move.MOVE_ALWAYS)
+					if(type == NO_UPPER || m_CellTbl2[type].move != (int)Map.Move.MOVE_ALWAYS)
 					{
 						//１つ１つのセルから順次番号を取り出して．．．
 						int number = m_EventCtr.GetNumber(pt.x,pt.y);
@@ -340,7 +340,7 @@ public partial class Rpg : Map {
 							}
 							if(actor.Type == Event.TYPE.MOVE_PASS)
 							{
-								if(type != 255)
+								if(type != NO_UPPER)
 									m_ThroughManager.AddThrough(1,pt.x,pt.y,type);
 								else
 								{
