@@ -361,7 +361,7 @@ public partial class Rpg : Map {
 		// Each source has its own ID range, checked by the asserts: 100 revival points, 50 save
 		// points, 30 warps.
 		if (m_nRevivalType == 0 || m_nRevivalType == 2) {
-			C.ASSERT(m_nRevivalID >= 0 && m_nRevivalID < 100);
+			C.ASSERT(m_nRevivalID >= 0 && m_nRevivalID < RevivalPointCtr.MAX_REVIVAL);
 			REVIVAL_POINT revival = new REVIVAL_POINT();
 			revival = m_RevivalPointCtr.GetRevivalPoint(m_nRevivalID);
 			strMap		= revival.strMapName;
@@ -369,7 +369,7 @@ public partial class Rpg : Map {
 			ptLeftup	= revival.ptLeftup;
 		}
 		else if (m_nRevivalType == 1) {
-			C.ASSERT(m_nRevivalID >= 0 && m_nRevivalID < 50);
+			C.ASSERT(m_nRevivalID >= 0 && m_nRevivalID < SavePointCtr.MAX_SAVE);
 			SAVE_POINT save = new SAVE_POINT();
 			save = m_SavePointCtr.GetSavePoint(m_nRevivalID);
 			strMap	= save.strMapName;
@@ -381,7 +381,7 @@ public partial class Rpg : Map {
 			ptPos.y += m_ptRevivalDiff.y;
 		}
 		else {
-			C.ASSERT(m_nRevivalID >= 0 && m_nRevivalID < 30);
+			C.ASSERT(m_nRevivalID >= 0 && m_nRevivalID < WarpCtr.MAX_WARP);
 			Warp warp = new Warp();
 			warp = m_WarpCtr.GetRealWarp(m_nRevivalID);
 			strMap		= warp.strMapName;
