@@ -85,9 +85,9 @@ public partial class Rpg : Map
 		pos = new Point( ad.right-2, ad.top-18 );
 		pos2 = new Point( bd.right-2, bd.top-18 );
 		m_NumSPT[1].Ready( m_sptNum[0] );
-		m_NumSPT[1].SetNumRight( chara.MaxHP(), pos, new Size( 18, LABEL_NUM) );
+		m_NumSPT[1].SetNumRight( chara.MaxHP(), pos, new Size( 18, 26) );
 		m_NumSPT[2].Ready( m_sptNum[0] );
-		m_NumSPT[2].SetNumRight( 100, pos2, new Size( 18, LABEL_NUM) );
+		m_NumSPT[2].SetNumRight( 100, pos2, new Size( 18, 26) );
 
 		v = C.ConvertWorldPos( pos.x-89, pos.y );
 		C.SetObject( m_System[7], m_sptSystem[13], v.x, v.y, 15, true );
@@ -98,9 +98,9 @@ public partial class Rpg : Map
 		pos2 = new Point( bd.right-2-90, bd.top-18 );
 
 		m_NumSPT[3].Ready( m_sptNum[0] );
-		m_NumSPT[3].SetNumRight( chara.m_nHP, new Point( pos.x-1, pos.y ), new Size( 18, LABEL_NUM) );
+		m_NumSPT[3].SetNumRight( chara.m_nHP, new Point( pos.x-1, pos.y ), new Size( 18, 26) );
 		m_NumSPT[4].Ready( m_sptNum[0] );
-		m_NumSPT[4].SetNumRight( chara.m_nTP, new Point( pos2.x-1, pos2.y ), new Size( 18, LABEL_NUM) );
+		m_NumSPT[4].SetNumRight( chara.m_nTP, new Point( pos2.x-1, pos2.y ), new Size( 18, 26) );
 
 		pos = new Point( rcRect.left+30, rcRect.top+205 );
 
@@ -164,25 +164,25 @@ public partial class Rpg : Map
 		// At level 99 there is no next entry, so the experience still needed stays 0.
 		if( chara.m_nLV < 99 ){
 			nNext = chara.m_Ability[chara.m_nLV+1].nExp - chara.m_nExp;
-			// From level 42 on, the remaining experience is shown multiplied by MAX_LEFT_PAGE
-			// (10); for example 350 left is shown as 3500.
+			// From level 42 on, the remaining experience is shown multiplied by 10; for example
+			// 350 left is shown as 3500.
 			if( chara.m_nLV >= 42 ){
-				nNext *= MAX_LEFT_PAGE;
+				nNext *= 10;
 			}
 		}
 		// nKeta and nKeta2 count decimal digits, giving 1 for values 0 to 9, 2 for 10 to 99, and
 		// so on, up to 10.
 		int	nKeta, nKeta2;
 		int	nWk = nMoney;
-		for( nKeta = 1; nKeta <= MAX_LEFT_PAGE; nKeta++ ){
-			nWk /= MAX_LEFT_PAGE;
+		for( nKeta = 1; nKeta <= 10; nKeta++ ){
+			nWk /= 10;
 			if( nWk == 0 ){
 				break;
 			}
 		}
 		nWk = nNext;
-		for( nKeta2 = 1; nKeta2 <= MAX_LEFT_PAGE; nKeta2++ ){
-			nWk /= MAX_LEFT_PAGE;
+		for( nKeta2 = 1; nKeta2 <= 10; nKeta2++ ){
+			nWk /= 10;
 			if( nWk == 0 ){
 				break;
 			}
@@ -208,9 +208,9 @@ public partial class Rpg : Map
 		// The stats page uses TextGUI slots 0 to 25, which is 24 attribute labels plus money and
 		// next-level, so the label count is LABEL_NUM.
 		m_nLabelNum = LABEL_NUM;
-		// The five number sprites are raised to MAX_MAP_ENEMY (15) so they draw above the frame.
+		// The five number sprites are raised to 15 so they draw above the frame.
 		for( i = 0; i < 5; i++ ){
-			m_NumSPT[i].SetOrder( (int)MAX_MAP_ENEMY );
+			m_NumSPT[i].SetOrder( 15 );
 		}
 	}
 
@@ -229,7 +229,7 @@ public partial class Rpg : Map
 			// The skills tab (index 1) becomes active and is raised to the top order so it
 			// overlaps its neighbours.
 			if( i == 1 ){
-				m_System[17+i].GetComponent<SpriteRenderer>().sortingOrder = MAX_MAP_ENEMY;
+				m_System[17+i].GetComponent<SpriteRenderer>().sortingOrder = 15;
 				C.SetAlpha( m_System[17+i], 0.8f );
 			} else {
 				m_System[17+i].GetComponent<SpriteRenderer>().sortingOrder = 14;
@@ -262,7 +262,7 @@ public partial class Rpg : Map
 			m_TextGUI[ nCnt*2 ].Text = skill.m_strName;
 			// Each entry takes 62 units of height: the name, then the comment 30 units lower in
 			// the tinted style.
-			m_TextGUI[ nCnt*2 ].SetArea( pos.x, pos.y+62*nCnt, LABEL_NUM, m_styleText[0] );
+			m_TextGUI[ nCnt*2 ].SetArea( pos.x, pos.y+62*nCnt, 26, m_styleText[0] );
 			m_TextGUI[ nCnt*2+1 ].Text = skill.m_strComment;
 			m_TextGUI[ nCnt*2+1 ].SetArea( pos.x, pos.y+62*nCnt+30, 18, m_styleText[1] );
 			nCnt++;
@@ -284,12 +284,12 @@ public partial class Rpg : Map
 
 		for( i = 0; i < 3; i++ ){
 			if( i == 2 ){
-				m_System[17+i].GetComponent<SpriteRenderer>().sortingOrder = MAX_MAP_ENEMY;
+				m_System[17+i].GetComponent<SpriteRenderer>().sortingOrder = 15;
 				C.SetAlpha( m_System[17+i], 0.8f );
 			} else {
 				// Inactive tabs are stepped down in sorting order, so tab 0 sits above tab 1 and
 				// both sit below the active tab.
-				m_System[17+i].GetComponent<SpriteRenderer>().sortingOrder = MAX_MAP_ENEMY-i;
+				m_System[17+i].GetComponent<SpriteRenderer>().sortingOrder = 15-i;
 				C.SetAlpha( m_System[17+i], 0.4f );
 			}
 		}
@@ -323,7 +323,7 @@ public partial class Rpg : Map
 				continue;
 			}
 			m_TextGUI[ nCnt*2 ].Text = charatic.m_strName;
-			m_TextGUI[ nCnt*2 ].SetArea( pos.x, pos.y+62*nCnt, LABEL_NUM, m_styleText[0] );
+			m_TextGUI[ nCnt*2 ].SetArea( pos.x, pos.y+62*nCnt, 26, m_styleText[0] );
 			m_TextGUI[ nCnt*2+1 ].Text = charatic.m_strComment;
 			m_TextGUI[ nCnt*2+1 ].SetArea( pos.x, pos.y+62*nCnt+30, 18, m_styleText[1] );
 			nCnt++;
@@ -713,10 +713,10 @@ public partial class Rpg : Map
 
 			RECT rcRect = new RECT( 40, 130, 350, 500 );
 			m_Menu[m_nDepth].SetSize( 32, new Size( 18, 18 ), new Size( 5, 5 ) );
-			m_Menu[m_nDepth].ResetSystem( MAX_LEFT_PAGE );
-			// A page shows at most MAX_LEFT_PAGE (10) rows, fewer when the store has fewer items.
-			int	nMax = MAX_LEFT_PAGE;
-			if( m_nStoreItem < MAX_LEFT_PAGE ){
+			m_Menu[m_nDepth].ResetSystem( 10 );
+			// A page shows at most 10 rows, fewer when the store has fewer items.
+			int	nMax = 10;
+			if( m_nStoreItem < 10 ){
 				nMax = m_nStoreItem;
 			}
 			m_Menu[m_nDepth].SetPack( aaStr, anPack, null, anType );
