@@ -22,7 +22,7 @@ public partial class Rpg : Map
 		// earlier widths, so the tabs start at offsets 0, 145 and 255 with widths 145, 110 and
 		// 100.
 		for( i = 0; i < 3; i++ ){
-			nWidth += (int)anWidth[ i ];
+			nWidth += anWidth[ i ];
 			rcTop.left = rcRect.left + nWidth;
 			// The tabs are placed above the menu frame, using the frame gap so they stay attached
 			// to the border.
@@ -136,25 +136,25 @@ public partial class Rpg : Map
 
 			pos2 = new Point( 260, pos.y-1 );
 			m_TextGUI[ i*6 ].Text = string.Empty + anNum[i];
-			m_TextGUI[ i*6 ].SetAreaRight( pos2.x, pos2.y, (int)nAttWid, m_styleText[0] );
+			m_TextGUI[ i*6 ].SetAreaRight( pos2.x, pos2.y, nAttWid, m_styleText[0] );
 			m_TextGUI[ i*6+1 ].Text = "(";
-			m_TextGUI[ i*6+1 ].SetArea( pos2.x+15, pos2.y-3, (int)nAttWid, m_styleText[0] );
+			m_TextGUI[ i*6+1 ].SetArea( pos2.x+15, pos2.y-3, nAttWid, m_styleText[0] );
 
 			// Each width step shifts the base value and "+" right by 16 units; with a 1000+ stat
 			// the shift is 32.
 			nItem = nSmooth*16;
 			m_TextGUI[ i*6+2 ].Text = string.Empty + anVal[i];
-			m_TextGUI[ i*6+2 ].SetAreaRight( pos2.x+63+nItem, pos2.y, (int)nAttWid, m_styleText[0] );
+			m_TextGUI[ i*6+2 ].SetAreaRight( pos2.x+63+nItem, pos2.y, nAttWid, m_styleText[0] );
 			m_TextGUI[ i*6+3 ].Text = "+";
-			m_TextGUI[ i*6+3 ].SetArea( pos2.x+63+8+nItem, pos2.y-1, (int)nAttWid, m_styleText[0] );
+			m_TextGUI[ i*6+3 ].SetArea( pos2.x+63+8+nItem, pos2.y-1, nAttWid, m_styleText[0] );
 
 			// The bonus column moves by both offsets, so a wide base value and a wide bonus add
 			// up; for example nSmooth 1 and nSmoothItem 2 give 16+32 = 48.
 			nItemItem = nSmoothItem*16;
 			m_TextGUI[ i*6+4 ].Text = string.Empty + anItem[i];
-			m_TextGUI[ i*6+4 ].SetAreaRight( pos2.x+125+nItem+nItemItem, pos2.y, (int)nAttWid, m_styleText[0] );
+			m_TextGUI[ i*6+4 ].SetAreaRight( pos2.x+125+nItem+nItemItem, pos2.y, nAttWid, m_styleText[0] );
 			m_TextGUI[ i*6+5 ].Text = ")";
-			m_TextGUI[ i*6+5 ].SetArea( pos2.x+125+5+nItem+nItemItem, pos2.y-3, (int)nAttWid, m_styleText[0] );
+			m_TextGUI[ i*6+5 ].SetArea( pos2.x+125+5+nItem+nItemItem, pos2.y-3, nAttWid, m_styleText[0] );
 
 			pos.y += 42;
 		}
@@ -192,7 +192,7 @@ public partial class Rpg : Map
 		C.SetObject( m_System[13], m_sptSystem[11], v.x, v.y, 13, true );
 
 		m_TextGUI[ 24 ].Text = string.Empty + nMoney;
-		m_TextGUI[ 24 ].SetAreaRight( pos.x+280+0, pos.y+1, (int)nAttWid, m_styleText[0] );
+		m_TextGUI[ 24 ].SetAreaRight( pos.x+280+0, pos.y+1, nAttWid, m_styleText[0] );
 		v = C.ConvertWorldPos( pos.x+280+8, pos.y+1+1 );
 		C.SetObject( m_System[14], m_sptSystem[14], v.x, v.y, 13, true );
 
@@ -200,7 +200,7 @@ public partial class Rpg : Map
 		v = C.ConvertWorldPos( pos.x, pos.y );
 		C.SetObject( m_System[15], m_sptSystem[10], v.x, v.y, 13, true );
 		m_TextGUI[ 25 ].Text = string.Empty + nNext;
-		m_TextGUI[ 25 ].SetAreaRight( pos.x+280, pos.y+1, (int)nAttWid, m_styleText[0] );
+		m_TextGUI[ 25 ].SetAreaRight( pos.x+280, pos.y+1, nAttWid, m_styleText[0] );
 
 		v = C.ConvertWorldPos( pos.x+280+8, pos.y+4 );
 		C.SetObject( m_System[16], m_sptSystem[15], v.x, v.y, 13, true );
