@@ -254,7 +254,7 @@ public partial class Rpg : Map
 			if( nSkill == -1 ){
 				continue;
 			}
-			C.ASSERT( nSkill >= 0 && nSkill < 64 );
+			C.ASSERT( nSkill >= 0 && nSkill < SkillCtr.MAX_SKILL );
 			skill = m_SkillCtr.GetSkill( nSkill );
 			if( skill.m_strName.Length <= 0 ){
 				continue;
@@ -309,7 +309,7 @@ public partial class Rpg : Map
 			if( nCharatic == -1 ){
 				continue;
 			}
-			C.ASSERT( nCharatic >= 0 && nCharatic < 50 );
+			C.ASSERT( nCharatic >= 0 && nCharatic < CharaticCtr.MAX_CHARATIC );
 			charatic = m_CharaticCtr.GetCharatic( nCharatic );
 			if( charatic.m_strName.Length <= 0 ){
 				continue;
