@@ -324,7 +324,7 @@ public partial class Rpg : Map{
 			m_Image[0].GetComponent<SpriteRenderer>().enabled = true;
 		}
 
-		Vector2 pos = C.ConvertWorldPos( MAX_LEFT_PAGE, 190 );
+		Vector2 pos = C.ConvertWorldPos( 10, 190 );
 		C.SetObject( m_System[0], m_sptSystem[40], pos.x, pos.y, 13, true );
 		C.SetAlpha( m_System[0], 0.8f );
 		MenuTopic( 4 );	// メニュー
@@ -891,8 +891,8 @@ Debug.Log( "セーブ時間 " + (Time.realtimeSinceStartup-fSaveTime) );
 			}else{
 				center = C.ConvertWorldPos( x+i*110-15, 415 );	// 5を表示するときだけ15ドット左にずらす
 			}
-			C.SetObject( m_System[MAX_LEFT_PAGE+i], m_sptEnhance2[nID], center.x, center.y, 15, true );
-			C.SetAlpha( m_System[MAX_LEFT_PAGE+i], 1.0f );
+			C.SetObject( m_System[10+i], m_sptEnhance2[nID], center.x, center.y, 15, true );
+			C.SetAlpha( m_System[10+i], 1.0f );
 			PlaySE( "se014" );
 			yield return new WaitForSeconds( 0.15f );
 		}
@@ -903,7 +903,7 @@ Debug.Log( "セーブ時間 " + (Time.realtimeSinceStartup-fSaveTime) );
 			PlaySE( "se024" );
 			yield return new WaitForSeconds( 3.0f );
 		}
-		for( i = MAX_LEFT_PAGE; i <= 15; i ++ ){
+		for( i = 10; i <= 15; i ++ ){
 			m_System[i].GetComponent<SpriteRenderer>().enabled = false;
 			C.SetAlpha( m_System[i], 1.0f );
 		}
