@@ -8,7 +8,7 @@ public partial class Rpg : Map{
 	/// each adding to m_ptView on both axes.
 	/// </summary>
 	void TickMoveMap(){
-		if( m_MapMove == 8 ){ return; }
+		if( m_MapMove == STOP ){ return; }
 
 		if( s_PassMapTime == 0.0f ){
 			s_PassMapTime = Time.time;
@@ -204,8 +204,8 @@ public partial class Rpg : Map{
 			// Resetting to 8 ends the step, so TickMoveMap does nothing until a new direction is
 			// set; the view and slips are zeroed first so the next step starts from the tile
 			// origin.
-			m_Move = 8;
-			m_MapMove = 8;
+			m_Move = STOP;
+			m_MapMove = STOP;
 			m_bAutoMoveMap = false;
 			m_NowMapDot = m_MapDot;
 			m_Chara.SetNowPos( m_ptNow );
@@ -243,7 +243,7 @@ public partial class Rpg : Map{
 		
 		// エンカウント地点チェック
 		if( nEmerge == 0xff ){ return; }
-		C.ASSERT( nEmerge >= 0 && nEmerge < 200 );
+		C.ASSERT( nEmerge >= 0 && nEmerge < EmergeCtr.MAX_EMERGE );
 
 		Emerge emerge = m_EmergeCtr.GetRealEmerge( 0, nEmerge );
 		C.ASSERT( emerge.nEnemy > 0 );
