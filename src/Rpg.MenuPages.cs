@@ -441,7 +441,7 @@ public partial class Rpg : Map
         m_Menu[m_nDepth].ResetSystem(2);
         m_Menu[m_nDepth].SetScroll( m_sptScroll, m_System );
         // The list shows 100 entries in 2 columns by 12 rows and scrolls.
-        m_Menu[m_nDepth].SetMultiMenu( new Point(LABEL_NUM,140), 100, m_strMenu, new Size(2,12), 225, new Size(8,8) );
+        m_Menu[m_nDepth].SetMultiMenu( new Point(26,140), 100, m_strMenu, new Size(2,12), 225, new Size(8,8) );
         m_Menu[m_nDepth].SetIcon( m_sptMenuIcon, m_System );
         m_Menu[m_nDepth].SetAddItem( m_strMenuAdd, new Color(220.0f/255.0f,1.0f,1.0f) );
         m_Menu[m_nDepth].SetMark( 100, m_nMenuMark );
@@ -853,7 +853,7 @@ public partial class Rpg : Map
         {
             m_TextGUI[1].SetArea( rect.left+360, rect.top+14, 25, m_styleText[1] );
         }
-        else if( nWidth < MAX_EVENT )
+        else if( nWidth < 1000 )
         {
             m_TextGUI[1].SetArea( rect.left+370, rect.top+14, 25, m_styleText[1] );
         }
@@ -931,7 +931,7 @@ public partial class Rpg : Map
         m_Menu[m_nDepth].SetSize( 32, new Size(18,18), new Size(5,5) );
         m_Menu[m_nDepth].ResetSystem(12);
         m_Menu[m_nDepth].SetPack( strSet, nSize );
-        int nView	= VIEW_FUNC_NUM;
+        int nView	= 20;
         m_Menu[m_nDepth].SetMenu( new Point(82,120+nView), nNum, strEquip1 );
         m_Menu[m_nDepth].SetIcon( m_sptMenuIcon, m_System, 0, 1 );
         m_Menu[m_nDepth].DrawMenu();
