@@ -1234,7 +1234,7 @@ public partial class Rpg : Map
                     nRow++;
                     continue;
                 }
-                if( nPage + 1 >= 10 )
+                if( nPage + 1 >= MAX_LEFT_PAGE )
                 {
                     bFull	= true;
                     break;
