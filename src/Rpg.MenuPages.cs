@@ -939,15 +939,15 @@ public partial class Rpg : Map
         // The check box names the item that started the enhancement. It uses 501 in the shield to
         // body case and 502 otherwise. In the first case the box is also raised by 32.
         int			nID			= 502;
-        int			nXmove		= 330;
+        int			nTop		= 330;
         if( m_nEnhance == 1 )
         {
             nID		= 501;
-            nXmove	-= 32;
+            nTop	-= 32;
         }
         Item		itemCheck	= m_ItemCtr.GetItem(nID);
         strCheck[1]	= itemCheck.m_strName;
-        DrawEnhanceCheck( strCheck, itemCheck, nXmove+nView );
+        DrawEnhanceCheck( strCheck, itemCheck, nTop+nView );
         MenuTopic( 1 );
     }
     //========================================
