@@ -770,7 +770,7 @@ public partial class Rpg : Map
 			return false;
 		}
 		else if (e.Type == Event.TYPE.UPPER) {
-			C.ASSERT( e.TypeData >= 0 && e.TypeData < 256 );
+			C.ASSERT( e.TypeData >= 0 && e.TypeData < CELL_MAX2 );
 			if (e.TypeData == 0xff) {
 				return bRet;
 			}
@@ -1029,7 +1029,7 @@ public partial class Rpg : Map
 			// m_ptNow must be updated after the party offsets, which are computed from the old
 			// m_ptNow.
 			m_ptNow = m_ptNew.Clone();
-			m_Move = 8;
+			m_Move = STOP;
 			m_bCharaMove = false;
 			
 			m_Chara.SetNowPos( m_ptNow );
