@@ -441,7 +441,7 @@ public partial class Rpg : Map
         m_Menu[m_nDepth].ResetSystem(2);
         m_Menu[m_nDepth].SetScroll( m_sptScroll, m_System );
         // The list shows 100 entries in 2 columns by 12 rows and scrolls.
-        m_Menu[m_nDepth].SetMultiMenu( new Point(LABEL_NUM,140), 100, m_strMenu, new Size(2,12), 225, new Size(8,8) );
+        m_Menu[m_nDepth].SetMultiMenu( new Point(26,140), 100, m_strMenu, new Size(2,12), 225, new Size(8,8) );
         m_Menu[m_nDepth].SetIcon( m_sptMenuIcon, m_System );
         m_Menu[m_nDepth].SetAddItem( m_strMenuAdd, new Color(220.0f/255.0f,1.0f,1.0f) );
         m_Menu[m_nDepth].SetMark( 100, m_nMenuMark );
@@ -853,7 +853,7 @@ public partial class Rpg : Map
         {
             m_TextGUI[1].SetArea( rect.left+360, rect.top+14, 25, m_styleText[1] );
         }
-        else if( nWidth < MAX_EVENT )
+        else if( nWidth < 1000 )
         {
             m_TextGUI[1].SetArea( rect.left+370, rect.top+14, 25, m_styleText[1] );
         }
@@ -931,7 +931,7 @@ public partial class Rpg : Map
         m_Menu[m_nDepth].SetSize( 32, new Size(18,18), new Size(5,5) );
         m_Menu[m_nDepth].ResetSystem(12);
         m_Menu[m_nDepth].SetPack( strSet, nSize );
-        int nView	= VIEW_FUNC_NUM;
+        int nView	= 20;
         m_Menu[m_nDepth].SetMenu( new Point(82,120+nView), nNum, strEquip1 );
         m_Menu[m_nDepth].SetIcon( m_sptMenuIcon, m_System, 0, 1 );
         m_Menu[m_nDepth].DrawMenu();
@@ -939,15 +939,15 @@ public partial class Rpg : Map
         // The check box names the item that started the enhancement. It uses 501 in the shield to
         // body case and 502 otherwise. In the first case the box is also raised by 32.
         int			nID			= 502;
-        int			nXmove		= 330;
+        int			nTop		= 330;
         if( m_nEnhance == 1 )
         {
             nID		= 501;
-            nXmove	-= 32;
+            nTop	-= 32;
         }
         Item		itemCheck	= m_ItemCtr.GetItem(nID);
         strCheck[1]	= itemCheck.m_strName;
-        DrawEnhanceCheck( strCheck, itemCheck, nXmove+nView );
+        DrawEnhanceCheck( strCheck, itemCheck, nTop+nView );
         MenuTopic( 1 );
     }
     //========================================
@@ -1234,7 +1234,7 @@ public partial class Rpg : Map
                     nRow++;
                     continue;
                 }
-                if( nPage + 1 >= 10 )
+                if( nPage + 1 >= MAX_LEFT_PAGE )
                 {
                     bFull	= true;
                     break;
