@@ -33,7 +33,7 @@ public partial class Rpg : Map
 	//=========================================================
 	private void PaintImage(Point point, string str)
 	{
-		PaintImage(point, str, 0, 1.0f, VIEW_FUNC_NUM);
+		PaintImage(point, str, 0, 1.0f, 20);
 	}
 
 	//=========================================================
@@ -41,7 +41,7 @@ public partial class Rpg : Map
 	//=========================================================
 	private void PaintImage(Point point, string str, int nID)
 	{
-		PaintImage(point, str, nID, 1.0f, VIEW_FUNC_NUM);
+		PaintImage(point, str, nID, 1.0f, 20);
 	}
 
 	//=========================================================
@@ -49,7 +49,7 @@ public partial class Rpg : Map
 	//=========================================================
 	private void PaintImage(Point point, string str, int nID, float alpha)
 	{
-		PaintImage(point, str, nID, alpha, VIEW_FUNC_NUM);
+		PaintImage(point, str, nID, alpha, 20);
 	}
 
 	//=========================================================
@@ -88,7 +88,7 @@ public partial class Rpg : Map
 			strMenu [4] = "キャンセル";
 
 			Point ptMenu = new Point (70, 125);
-			m_SelMenu.SetSize (30, new Size (VIEW_FUNC_NUM, VIEW_FUNC_NUM), new Size (2, 6));
+			m_SelMenu.SetSize (30, new Size (20, 20), new Size (2, 6));
 			m_SelMenu.SetMenu (ptMenu, 5, strMenu);
 
 			m_State = STATE.MENU_TEST;
@@ -145,8 +145,8 @@ public partial class Rpg : Map
 				m_SelMenu.TextColor = new Color (1.0f, 0.5f, 0.5f);
 			}
 
-			m_SelMenu.SetSize (24, new Size (MAX_MAP_ENEMY, VIEW_FUNC_NUM), new Size (8, 7));
-			m_SelMenu.SetMultiMenu (new Point (MAX_SYSTEM, 75), VIEW_FUNC_NUM, strAddPattern,
+			m_SelMenu.SetSize (24, new Size (15, 20), new Size (8, 7));
+			m_SelMenu.SetMultiMenu (new Point (35, 75), VIEW_FUNC_NUM, strAddPattern,
 				new Size (1, VIEW_FUNC_NUM), 470, new Size (8, 7));
 			m_SelMenu.DrawMenu ();
 		}
@@ -156,16 +156,16 @@ public partial class Rpg : Map
 		//------------------------------------------------------
 		else {
 			int				i;
-			string[]		strMenu = new string[MAX_MAP_ENEMY];
+			string[]		strMenu = new string[15];
 
-			for (i=0; i<MAX_MAP_ENEMY; i++) {
+			for (i=0; i<15; i++) {
 			strMenu [i] = C.sprintf ("エリア%2d: %5d ～ %2d",
 				new object[]{i, i * VIEW_FUNC_NUM, (i + 1) * VIEW_FUNC_NUM - 1});
 			}
 
 			Point ptMenu = new Point (70, 110);
-			m_SelMenu.SetSize (30, new Size (VIEW_FUNC_NUM, VIEW_FUNC_NUM), new Size (2, 6));
-			m_SelMenu.SetMenu (ptMenu, MAX_MAP_ENEMY, strMenu);
+			m_SelMenu.SetSize (30, new Size (20, 20), new Size (2, 6));
+			m_SelMenu.SetMenu (ptMenu, 15, strMenu);
 			m_SelMenu.DrawMenu ();
 		}
 	}
@@ -300,7 +300,7 @@ public partial class Rpg : Map
 		
 		m_bStopScroll = user.m_bStopScroll;
 		
-		for (i=0; i<MAX_LEFT_PAGE; i++) {
+		for (i=0; i<10; i++) {
 			m_Count [i] = user.m_Count [i];
 		}
 		for (i=0; i<MAX_EVENT; i++) {
@@ -438,7 +438,7 @@ public partial class Rpg : Map
 		user.m_bStopScroll = m_bStopScroll;
 
 		user.m_nTopicID = -1;
-		for(i = 0 ; i < MAX_LEFT_PAGE ; i++) user.m_Count[i] = m_Count[i];
+		for(i = 0 ; i < 10 ; i++) user.m_Count[i] = m_Count[i];
 		for(i = 0 ; i < MAX_EVENT ; i++) user.m_Switch[i] = m_bSwitch[i] ? (byte)1 : (byte)0;
 		for(i = 0 ; i < 50 ; i++) user.m_LocalSwitch[i] = m_bLocalSwitch[i] ? (byte)1 : (byte)0;
 		// All 256 route rows are cleared first so rows past the current map height never keep old
@@ -742,7 +742,7 @@ public partial class Rpg : Map
 			strMenu [1] = "エリア選択";
 
 			Point ptMenu = new Point (70, 125);
-			m_SelMenu.SetSize (30, new Size(VIEW_FUNC_NUM, VIEW_FUNC_NUM), new Size(2, 6));
+			m_SelMenu.SetSize (30, new Size(20, 20), new Size(2, 6));
 			m_SelMenu.SetMenu (ptMenu, 2, strMenu);
 
 			// 今から呼び出すからや
@@ -771,8 +771,8 @@ public partial class Rpg : Map
 				}
 			}
 
-			m_SelMenu.SetSize (24, new Size (MAX_MAP_ENEMY, VIEW_FUNC_NUM), new Size (8, 7));
-			m_SelMenu.SetMultiMenu (new Point (MAX_SYSTEM, 75), VIEW_FUNC_NUM, strAddPattern,
+			m_SelMenu.SetSize (24, new Size (15, 20), new Size (8, 7));
+			m_SelMenu.SetMultiMenu (new Point (35, 75), VIEW_FUNC_NUM, strAddPattern,
 				new Size (1, VIEW_FUNC_NUM), 470, new Size (8, 7));
 			m_SelMenu.DrawMenu ();
 		}
@@ -782,17 +782,17 @@ public partial class Rpg : Map
 		//------------------------------------------------------
 		if (m_nMenuTest == 2) {
 			int				i;
-			string[]		strMenu = new string[MAX_MAP_ENEMY];
+			string[]		strMenu = new string[15];
 
-			for (i=0; i<MAX_MAP_ENEMY; i++) {
+			for (i=0; i<15; i++) {
 				strMenu [i] = C.sprintf ("エリア%2d: %5d ～ %2d",
 					new object[] { i, i * VIEW_FUNC_NUM, (i + 1) * VIEW_FUNC_NUM - 1 });
 			}
 
 			Point ptMenu = new Point (70, 110);
 			
-			m_SelMenu.SetSize (30, new Size (VIEW_FUNC_NUM, VIEW_FUNC_NUM), new Size (2, 6));
-			m_SelMenu.SetMenu (ptMenu, MAX_MAP_ENEMY, strMenu);
+			m_SelMenu.SetSize (30, new Size (20, 20), new Size (2, 6));
+			m_SelMenu.SetMenu (ptMenu, 15, strMenu);
 			
 			m_SelMenu.DrawMenu ();
 		}
