@@ -246,9 +246,9 @@ public partial class Rpg : Map
 
 		m_strGuid = userFile.m_strGuid;
 		m_nCodeNum = userFile.m_nCodeNum;
-		for(i = 0 ; i < 50 ; i++) m_strCode[i] = userFile.m_strCode[i] ;
-		for(i = 0 ; i < 100 ; i++) m_nReserved[i] = userFile.m_nReserved[i] ;
-		for(i = 0 ; i < VIEW_FUNC_NUM ; i++) m_strReserved[i] = userFile.m_strReserved[i] ;
+		for(i = 0 ; i < C.MAX_CODE ; i++) m_strCode[i] = userFile.m_strCode[i] ;
+		for(i = 0 ; i < C.RESERVED_NUM ; i++) m_nReserved[i] = userFile.m_nReserved[i] ;
+		for(i = 0 ; i < C.RESERVED_STR ; i++) m_strReserved[i] = userFile.m_strReserved[i] ;
 
 		m_CharaCtr.Load(userFile);
 
@@ -263,7 +263,7 @@ public partial class Rpg : Map
 			SAVE_POINT	savePoint;
 
 			// Save point IDs must be 0 to 49.
-			C.ASSERT(user.m_nSavePoint >= 0 && user.m_nSavePoint < 50);
+			C.ASSERT(user.m_nSavePoint >= 0 && user.m_nSavePoint < SavePointCtr.MAX_SAVE);
 			savePoint = m_SavePointCtr.GetSavePoint(user.m_nSavePoint);
 
 			m_strMapName = savePoint.strMapName;
@@ -286,7 +286,7 @@ public partial class Rpg : Map
 			ev.Chara = user.m_nPartyID[i];
 			// Party members always face down after loading, because their directions are not
 			// saved.
-			ev.Dir = 2;  // m_ptParty非対応
+			ev.Dir = DOWN;  // m_ptParty非対応
 
 			m_ptPartyDiff[i] = new Point(0, 0);
 			// 複製パーティのチラつきを防ぐ
@@ -303,10 +303,10 @@ public partial class Rpg : Map
 		for (i=0; i<10; i++) {
 			m_Count [i] = user.m_Count [i];
 		}
-		for (i=0; i<MAX_EVENT; i++) {
+		for (i=0; i<C.MAX_SWITCH; i++) {
 			m_bSwitch [i] = user.m_Switch [i] != 0 ? true : false;
 		}
-		for (i=0; i<50; i++) {
+		for (i=0; i<C.MAX_LOCAL_SWITCH; i++) {
 			m_bLocalSwitch [i] = user.m_LocalSwitch [i] != 0 ? true : false;
 		}
 
@@ -387,9 +387,9 @@ public partial class Rpg : Map
 		userFile.m_dVersion = m_Game.Version;
 		userFile.m_nCodeNum = m_nCodeNum;
 
-		for(i = 0 ; i < 50 ; i++) userFile.m_strCode[i] = m_strCode[i];
-		for(i = 0 ; i < 100 ; i++) userFile.m_nReserved[i] = m_nReserved[i];
-		for(i = 0 ; i < VIEW_FUNC_NUM ; i++) userFile.m_strReserved[i] = m_strReserved[i];
+		for(i = 0 ; i < C.MAX_CODE ; i++) userFile.m_strCode[i] = m_strCode[i];
+		for(i = 0 ; i < C.RESERVED_NUM ; i++) userFile.m_nReserved[i] = m_nReserved[i];
+		for(i = 0 ; i < C.RESERVED_STR ; i++) userFile.m_strReserved[i] = m_strReserved[i];
 
 		User user = userFile.m_User[0];
 		if(m_CharaCtr.m_nWorld==1) user = userFile.m_User[1];
@@ -439,11 +439,11 @@ public partial class Rpg : Map
 
 		user.m_nTopicID = -1;
 		for(i = 0 ; i < 10 ; i++) user.m_Count[i] = m_Count[i];
-		for(i = 0 ; i < MAX_EVENT ; i++) user.m_Switch[i] = m_bSwitch[i] ? (byte)1 : (byte)0;
-		for(i = 0 ; i < 50 ; i++) user.m_LocalSwitch[i] = m_bLocalSwitch[i] ? (byte)1 : (byte)0;
+		for(i = 0 ; i < C.MAX_SWITCH ; i++) user.m_Switch[i] = m_bSwitch[i] ? (byte)1 : (byte)0;
+		for(i = 0 ; i < C.MAX_LOCAL_SWITCH ; i++) user.m_LocalSwitch[i] = m_bLocalSwitch[i] ? (byte)1 : (byte)0;
 		// All 256 route rows are cleared first so rows past the current map height never keep old
 		// data; the map height must not go above 256.
-		for (i=0; i<256; i++) {
+		for (i=0; i<MAP_HEIGHT_LIMIT; i++) {
 			user.m_strRoute[i] = string.Empty;
 		}
 		if (m_AsiatoData != null) {
@@ -705,7 +705,7 @@ public partial class Rpg : Map
 	private bool AddCode(string str)
 	{
 		// At most 50 codes are kept; anything past that is refused with false.
-		if (m_nCodeNum >= 50)
+		if (m_nCodeNum >= C.MAX_CODE)
 			return false;
 
 		m_strCode[m_nCodeNum] = str;
@@ -760,9 +760,9 @@ public partial class Rpg : Map
 
 			for (i=0; i<VIEW_FUNC_NUM; i++) {
 				nNum = i + m_nTestArea * VIEW_FUNC_NUM;
-				// Switch numbers must be less than MAX_EVENT; m_nSwitchID maps the list position
+				// Switch numbers must be less than C.MAX_SWITCH; m_nSwitchID maps the list position
 				// to the real switch index.
-				C.ASSERT(nNum >= 0 && nNum < MAX_EVENT);
+				C.ASSERT(nNum >= 0 && nNum < C.MAX_SWITCH);
 				int id = m_nSwitchID[nNum];
 				if (m_bSwitch[id]) {
 					strAddPattern [i] = C.sprintf ("%02d: ON   %s", new object[] { nNum, m_SwitchText.GetText (id) });
@@ -1113,7 +1113,7 @@ public partial class Rpg : Map
 
 		// Common event IDs are 0 to 49; a root that is missing is logged and not started. Child 0
 		// is always the one run.
-		C.ASSERT(nID >= 0 && nID < 50);
+		C.ASSERT(nID >= 0 && nID < CommonEventCtr.MAX_COMMON_EVENT);
 		EventRoot	root = m_CommonEventCtr.GetEventRoot (nID);
 		if (root == null) {
 			Debug.Log ("指定されたコモンイベントが存在しない <Rpg.BootCommonEvent>");
