@@ -394,18 +394,18 @@ public partial class Rpg : Map
 		User user = userFile.m_User[0];
 		if(m_CharaCtr.m_nWorld==1) user = userFile.m_User[1];
 
-		Point ptCantor = new Point();
+		Point ptSave = new Point();
 
 		//セーブポイントに止まった時のみ
 		if (nSavePoint >= 0) {
-			Point diff;
+			Point ptSavePos;
 			SAVE_POINT savepoint;
 			savepoint = m_SavePointCtr.GetSavePoint(nSavePoint);
-			diff = savepoint.ptPos;
-			ptCantor.x = m_ptNow.x - diff.x;
-			ptCantor.y = m_ptNow.y - diff.y;
+			ptSavePos = savepoint.ptPos;
+			ptSave.x = m_ptNow.x - ptSavePos.x;
+			ptSave.y = m_ptNow.y - ptSavePos.y;
 			user.m_nSavePoint = nSavePoint;
-			user.m_ptSave = ptCantor;
+			user.m_ptSave = ptSave;
 			// スペースが足りないので、もともとの場所を登録しない。ロード時に補てんする
 			user.m_strMapName = string.Empty;
 			user.m_ptNow = new Point(0, 0);
@@ -475,7 +475,7 @@ public partial class Rpg : Map
 			m_nRevivalType = 1;
 			m_nRevivalID = nSavePoint;
 			m_nRevivalDIR = m_Chara.Dir;
-			m_ptRevivalDiff = ptCantor;
+			m_ptRevivalDiff = ptSave;
 		} else {
 			user.m_nRevivalType = m_nRevivalType;
 			user.m_nRevivalID = m_nRevivalID;
