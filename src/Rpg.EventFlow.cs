@@ -547,7 +547,7 @@ public partial class Rpg : Map {
 // 文章枠　変数記述
 //==========================================================================
 			if(str2[i].IndexOf("%c") >= 0){
-				for(int j = 0; j < MAX_LEFT_PAGE; j++){
+				for(int j = 0; j < 10; j++){
 					if(str2[i].IndexOf("%c"+j) >= 0){
 						str2[i] = str2[i].Replace("%c"+j, m_Count[j].ToString());	// 変数記述
 						break;
@@ -582,7 +582,7 @@ public partial class Rpg : Map {
 		y += 36;
 
 		// 文章枠エリア決定
-		int[] size = new int[]{0, MAX_MAP_ENEMY, VIEW_FUNC_NUM, 25, 32, 45};
+		int[] size = new int[]{0, 15, 20, 25, 32, 45};
 		for(int i = 0; i < str2.Length; i++){
 			if(i > 2){
 				break;
@@ -674,7 +674,7 @@ public partial class Rpg : Map {
 			C.ASSERT(id >= 0 && id <= 99);
 			C.ASSERT(suffix >= 0 );
 			Face fc = m_FaceCtr.GetRealFace(id);
-			C.ASSERT(fc.nPos >= 0 && fc.nPos < MAX_LEFT_PAGE);
+			C.ASSERT(fc.nPos >= 0 && fc.nPos < 10);
 			this.m_Face.GetComponent<SpriteRenderer>().sprite = m_FaceSpriteTbl[fc.nPos][suffix];
 			m_Face.GetComponent<SpriteRenderer>().enabled = true;
 			m_FaceFrame.GetComponent<SpriteRenderer>().enabled = true;
@@ -910,7 +910,7 @@ public partial class Rpg : Map {
 			word[i] = jmp.Text();
 		}
 		Point pt = m_Now.Point();
-		m_SelMenu.SetSize(MAX_SYSTEM, new Size(25, 25), new Size(2,8));
+		m_SelMenu.SetSize(35, new Size(25, 25), new Size(2,8));
 		m_SelMenu.SetSystem(true , 1 , 7 );
 		m_SelMenu.SetMenu(pt, i, word);
 		m_State = STATE.NORMAL;
@@ -987,7 +987,7 @@ public partial class Rpg : Map {
 		int pageno =  m_Now.Data2();
 		if(pageno < 0) pageno = 0;
 
-		C.ASSERT(pageno >= 0 && pageno < MAX_LEFT_PAGE );
+		C.ASSERT(pageno >= 0 && pageno < 10 );
 		// The true and false tests overlap when the values are equal, so an exact match counts as
 		// both. A negative page is clamped to 0.
 		HelpJudge(m_Count[pageno] >= num , m_Count[pageno] <= num);
@@ -1000,7 +1000,7 @@ public partial class Rpg : Map {
 		int pageno =  m_Now.Data2();
 		if(pageno < 0) pageno = 0;
 
-		C.ASSERT(pageno >= 0 && pageno < MAX_LEFT_PAGE );
+		C.ASSERT(pageno >= 0 && pageno < 10 );
 		HelpJudge(m_Count[pageno] == num , m_Count[pageno] != num);
 	}
 
