@@ -355,7 +355,7 @@ public partial class Rpg : Map {
 	//------------------------
 	private void SwitchON() {
 		int n = m_Now.Data();
-		C.ASSERT(n != -1 && n<MAX_EVENT);
+		C.ASSERT(n != -1 && n<C.MAX_SWITCH);
 		m_bSwitch[n] = true;
 	}
 
@@ -363,7 +363,7 @@ public partial class Rpg : Map {
 	//-------------------------
 	private void SwitchOFF() {
 		int n = m_Now.Data();
-		C.ASSERT(n != -1 && n<MAX_EVENT);
+		C.ASSERT(n != -1 && n<C.MAX_SWITCH);
 		m_bSwitch[n] = false;
 	}
 
@@ -371,7 +371,7 @@ public partial class Rpg : Map {
 	//--------------------------------
 	private void LocalSwitchON() {
 		int n = m_Now.Data();
-		C.ASSERT(n != -1 && n < 50);
+		C.ASSERT(n != -1 && n < C.MAX_LOCAL_SWITCH);
 		m_bLocalSwitch[n] = true;
 	}
 
@@ -379,7 +379,7 @@ public partial class Rpg : Map {
 	//---------------------------------
 	private void LocalSwitchOFF() {
 		int n = m_Now.Data();
-		C.ASSERT(n != -1 && n < 50);
+		C.ASSERT(n != -1 && n < C.MAX_LOCAL_SWITCH);
 		m_bLocalSwitch[n] = false;
 	}
 
@@ -797,9 +797,9 @@ public partial class Rpg : Map {
 					num++;
 					// The jump table holds 100 entries. On overflow the last slot is overwritten,
 					// so later jumps share slot 99 and earlier ones lose their binding.
-					if(num >= 100) {
+					if(num >= EventCtr.MAX_JUMP) {
 						C.Trace("１つのリスト内のジャンプ命令が最大数をオーバーしました ＜Rpg.MovePosition＞");
-						num = 99;
+						num = EventCtr.MAX_JUMP - 1;
 					}
 				}
 			}
@@ -967,7 +967,7 @@ public partial class Rpg : Map {
 	//-----------------------
 	private void JudgeSwitchON() {
 		int num = m_Now.Data();
-		C.ASSERT(num >= 0 && num < MAX_EVENT );
+		C.ASSERT(num >= 0 && num < C.MAX_SWITCH );
 
 		HelpJudge(m_bSwitch[num], !m_bSwitch[num]);
 	}
@@ -976,7 +976,7 @@ public partial class Rpg : Map {
 	//---------------------------
 	private void JudgeLocalSwitchON() {
 		int num = m_Now.Data();
-		C.ASSERT(num >= 0 && num < 50);
+		C.ASSERT(num >= 0 && num < C.MAX_LOCAL_SWITCH);
 		HelpJudge(m_bLocalSwitch[num], !m_bLocalSwitch[num]);
 	}
 
