@@ -844,16 +844,16 @@ public partial class Rpg : Map {
 		}
 
 		// 移動先の座標で計算を行う
-		Point prost = new Point(m_Now.Data(), m_Now.Data2());
+		Point ptDest = new Point(m_Now.Data(), m_Now.Data2());
 		// A coordinate of -1 is passed through without the offset, so that axis keeps its meaning
 		// for Calculate.
-		if(prost.x != -1) {
-			prost.x += m_ptReferModify.x;
+		if(ptDest.x != -1) {
+			ptDest.x += m_ptReferModify.x;
 		}
-		if(prost.y != -1) {
-			prost.y += m_ptReferModify.y;
+		if(ptDest.y != -1) {
+			ptDest.y += m_ptReferModify.y;
 		}
-		Calculate( prost.x, prost.y );
+		Calculate( ptDest.x, ptDest.y );
 
 
 		if(m_nPartyNum > 0){
