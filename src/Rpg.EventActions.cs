@@ -588,10 +588,10 @@ public partial class Rpg : Map
     private void Shopping()
     {
         this.m_nStoreItem = this.m_Now.Data();
-        // Data2 packs two values: the quotient by MAX_EVENT says whether the shop sells weapons,
+        // Data2 packs two values: the quotient by 1000 says whether the shop sells weapons,
         // and the remainder is the price percentage, asserted to be between 100 and 500.
-        this.m_bStoreWeapon = ((this.m_Now.Data2() / MAX_EVENT) != 0) ? true : false;
-        this.m_nPricePer = this.m_Now.Data2() % MAX_EVENT;
+        this.m_bStoreWeapon = ((this.m_Now.Data2() / 1000) != 0) ? true : false;
+        this.m_nPricePer = this.m_Now.Data2() % 1000;
         C.ASSERT((this.m_nPricePer >= 100) && (this.m_nPricePer <= 500));
 
         this.m_nStoreSelNum = 1;
@@ -612,7 +612,7 @@ public partial class Rpg : Map
 
         this.EraseEncountGage();
 
-        this.SelectMenu(MAX_LEFT_PAGE);
+        this.SelectMenu(10);
     }
 
     private void SetTopic()
@@ -1287,7 +1287,7 @@ public partial class Rpg : Map
         // SE のロード!!
         for (int i = 4; i <= 11; i++)
         {
-            if (i < MAX_LEFT_PAGE) { strFile = "se00" + i; } 
+            if (i < 10) { strFile = "se00" + i; } 
             else if (i <= 99) { strFile = "se0" + i; }
 
             this.PlaySE(strFile, false);
