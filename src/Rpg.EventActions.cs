@@ -227,7 +227,7 @@ public partial class Rpg : Map
     {
         // There are at most 3 followers, which is the size of the m_Party, m_ptParty,
         // m_ptPartyDiff and m_ptPartySlip slots.
-        if (this.m_nPartyNum >= 3)
+        if (this.m_nPartyNum >= MAX_PARTY_NUM)
         {
             Debug.Log("これ以上仲間は増やせません <Rpg.JoinParty>");
             return;
@@ -440,10 +440,10 @@ public partial class Rpg : Map
             if (nEvent == -1)
             {
                 pt = this.m_ptNow.Clone();
-                if (this.m_Chara.Dir == 0) { pt.y--; }
-                if (this.m_Chara.Dir == 1) { pt.x++; }
-                if (this.m_Chara.Dir == 2) { pt.y++; }
-                if (this.m_Chara.Dir == 3) { pt.x--; }
+                if (this.m_Chara.Dir == UP) { pt.y--; }
+                if (this.m_Chara.Dir == RIGHT) { pt.x++; }
+                if (this.m_Chara.Dir == DOWN) { pt.y++; }
+                if (this.m_Chara.Dir == LEFT) { pt.x--; }
                 nEvent = this.m_EventCtr.GetNumber(pt.x, pt.y);
                 if (nEvent == -1)
                 {
@@ -550,10 +550,10 @@ public partial class Rpg : Map
 
         int nDir = this.m_Party[0].Dir;
 
-        if (nDir == 0) { this.ChrUp(); }
-        if (nDir == 1) { this.ChrRight(); }
-        if (nDir == 2) { this.ChrDown(); }
-        if (nDir == 3) { this.ChrLeft(); }
+        if (nDir == UP) { this.ChrUp(); }
+        if (nDir == RIGHT) { this.ChrRight(); }
+        if (nDir == DOWN) { this.ChrDown(); }
+        if (nDir == LEFT) { this.ChrLeft(); }
     }
 
     private void TurnToParty()
@@ -617,7 +617,7 @@ public partial class Rpg : Map
 
     private void SetTopic()
     {
-        C.ASSERT((this.m_Now.Data() >= 0) && (this.m_Now.Data() < 50));
+        C.ASSERT((this.m_Now.Data() >= 0) && (this.m_Now.Data() < MAX_SCENE));
 
         // A topic starts only for scenes of Type 0. For any other type this command does nothing.
         if (this.m_Scene[this.m_Now.Data()].Type == 0)
@@ -903,7 +903,7 @@ public partial class Rpg : Map
         int i;
         // Empty slots have nID -1. Only a stack with nPlus 0 matches, and i stays 100 when nothing
         // matches.
-        for(i = 0;i < 100;i ++)
+        for(i = 0;i < Chara.MAX_OWN_ITEM;i ++)
         {
             if(itme[i].nID == -1)
                 continue;
@@ -915,7 +915,7 @@ public partial class Rpg : Map
         Item item = this.m_ItemCtr.GetItem(this.m_Now.Data());
         C.ASSERT(item.m_strName.Length > 0);
         // The assert requires the item to exist in the item table even when none is owned.
-        if(i == 100)
+        if(i == Chara.MAX_OWN_ITEM)
         {
             Debug.Log("削除しようとしたアイテム[" + item.m_strName + "]を所有していない <Rpg.EvDeleteOwnItem>");
         }
@@ -930,7 +930,7 @@ public partial class Rpg : Map
         Chara chara = this.m_CharaCtr.GetChara(this.m_nNowChara);
         ITEM_UNIT[] itme = chara.m_OwnItemTbl;
 
-        for(int i = 0;i < 100;i ++)
+        for(int i = 0;i < Chara.MAX_OWN_ITEM;i ++)
         {
             if(itme[i].nID == -1)
                 return false;
@@ -967,7 +967,7 @@ public partial class Rpg : Map
         Chara chara = this.m_CharaCtr.GetChara(this.m_nNowChara);
         ITEM_UNIT[] itme = chara.m_OwnItemTbl;
 
-        for(int i = 0;i < 100;i ++)
+        for(int i = 0;i < Chara.MAX_OWN_ITEM;i ++)
         {
             if(itme[i].nID == unit.nID && itme[i].nPlus == unit.nPlus)
                 return i;
@@ -981,7 +981,7 @@ public partial class Rpg : Map
         Chara chara = this.m_CharaCtr.GetChara(this.m_nNowChara);
         ITEM_UNIT[] itme = chara.m_OwnItemTbl;
 
-        for(int i = 0;i < 100;i ++)
+        for(int i = 0;i < Chara.MAX_OWN_ITEM;i ++)
         {
             if(itme[i].nID == -1) { continue; }
             // True when any single stack with ID 497 to 499 holds at least 5. Smaller stacks are
@@ -997,7 +997,7 @@ public partial class Rpg : Map
         Chara chara = this.m_CharaCtr.GetChara(this.m_nNowChara);
         ITEM_UNIT[] itme = chara.m_OwnItemTbl;
 
-        for(int i = 0;i < 100;i ++)
+        for(int i = 0;i < Chara.MAX_OWN_ITEM;i ++)
         {
             if(itme[i].nID == -1) { continue; }
 
@@ -1035,7 +1035,7 @@ public partial class Rpg : Map
     private void EvSave()
     {
         int nFile = this.m_Now.Data();
-        C.ASSERT((nFile >= 0) && (nFile < 50));
+        C.ASSERT((nFile >= 0) && (nFile < SavePointCtr.MAX_SAVE));
 
         this.SaveData(nFile);
     }
@@ -1043,7 +1043,7 @@ public partial class Rpg : Map
     private void EvInsertCommonEvent()
     {
         int nEvent = this.m_Now.Data();
-        C.ASSERT((nEvent >= 0) && (nEvent < 50));
+        C.ASSERT((nEvent >= 0) && (nEvent < CommonEventCtr.MAX_COMMON_EVENT));
 
         EventRoot root = this.m_CommonEventCtr.GetEventRoot(nEvent);
         if (root == null)
@@ -1074,10 +1074,10 @@ public partial class Rpg : Map
                 nJumpNum++;
                 // m_JumpTbl holds 100 entries. Past that, the count is pinned at 99, so each
                 // further jump overwrites the last slot and only that last one gets relinked.
-                if (nJumpNum >= 100)
+                if (nJumpNum >= EventCtr.MAX_JUMP)
                 {
                     C.Trace("１つのリスト内のジャンプ命令が最大数をオーバーしました ＜Rpg.EvInsertCommonEvent＞");
-                    nJumpNum = 99;
+                    nJumpNum = EventCtr.MAX_JUMP - 1;
                 }
             }
 
@@ -1137,12 +1137,12 @@ public partial class Rpg : Map
         C.ASSERT((nDir >= 0) && (nDir < 4));
         if (bAumonn == true)
         {
-            C.ASSERT((nEvent >= 0) && (nEvent < 100));
+            C.ASSERT((nEvent >= 0) && (nEvent < RevivalPointCtr.MAX_REVIVAL));
             this.m_nRevivalType = 0;
         }
         else
         {
-            C.ASSERT((nEvent >= 0) && (nEvent < 50));
+            C.ASSERT((nEvent >= 0) && (nEvent < SavePointCtr.MAX_SAVE));
             this.m_nRevivalType = 1;
         }
 
@@ -1156,7 +1156,7 @@ public partial class Rpg : Map
         this.m_nEscapeID = this.m_Now.Data();
         this.m_nEscapeDIR = this.m_Now.Data2();
 
-        C.ASSERT((this.m_nEscapeID >= 0) && (this.m_nEscapeID < 100));
+        C.ASSERT((this.m_nEscapeID >= 0) && (this.m_nEscapeID < RevivalPointCtr.MAX_REVIVAL));
         C.ASSERT((this.m_nEscapeDIR >= 0) && (this.m_nEscapeDIR < 4));
     }
 
@@ -1184,7 +1184,7 @@ public partial class Rpg : Map
     private void EvWarpON()
     {
         int nID = this.m_Now.Data();
-        C.ASSERT((nID >= 0) && (nID < 30));
+        C.ASSERT((nID >= 0) && (nID < WarpCtr.MAX_WARP));
 
         this.m_CharaCtr.m_bWarp[nID] = true;
     }
@@ -1192,7 +1192,7 @@ public partial class Rpg : Map
     private void EvWarpOFF()
     {
         int nID = this.m_Now.Data();
-        C.ASSERT((nID >= 0) && (nID < 30));
+        C.ASSERT((nID >= 0) && (nID < WarpCtr.MAX_WARP));
 
         this.m_CharaCtr.m_bWarp[nID] = false;
     }
@@ -1212,8 +1212,8 @@ public partial class Rpg : Map
         // If both free bounds are zero, no enemies are loaded for this map.
         if ((this.m_nMinFree == 0) && (this.m_nMaxFree == 0)) { return; }
 
-        bool[] bFlag = new bool[200];
-        for (int i = 0; i < 200; i++)
+        bool[] bFlag = new bool[EmergeCtr.MAX_EMERGE];
+        for (int i = 0; i < EmergeCtr.MAX_EMERGE; i++)
         {
             bFlag[i] = false;
         }
@@ -1224,18 +1224,18 @@ public partial class Rpg : Map
             {
                 byte data = this.m_EmergeData[nY, nX];
                 // 255 marks a tile with no encounter. Other bytes index the 200 encounter groups.
-                if (data == 255) { continue; }
+                if (data == NO_EMERGE) { continue; }
                 bFlag[data] = true;
             }
         }
 
-        bool[] bFlag2 = new bool[256];
-        for (int i = 0; i < 256; i++)
+        bool[] bFlag2 = new bool[EnemyCtr.MAX_ENEMY];
+        for (int i = 0; i < EnemyCtr.MAX_ENEMY; i++)
         {
             bFlag2[i] = false;
         }
 
-        for (int i = 0; i < 200; i++)
+        for (int i = 0; i < EmergeCtr.MAX_EMERGE; i++)
         {
             if (bFlag[i] == true)
             {
@@ -1254,7 +1254,7 @@ public partial class Rpg : Map
         int nCount2 = 0;
         // Prefabs are collected in enemy-ID order into at most MAX_MAP_ENEMY slots. File
         // extensions are stripped because Resources.Load takes names without them.
-        for (int i = 0; i < 256; i++)
+        for (int i = 0; i < EnemyCtr.MAX_ENEMY; i++)
         {
             if (bFlag2[i] == true)
             {
@@ -1325,7 +1325,7 @@ public partial class Rpg : Map
         for (int i = 0; i < 2; i++)
         {
             this.m_ElsePT[i].Chara = nEvent[i];
-            this.m_ElsePT[i].Dir = 0;
+            this.m_ElsePT[i].Dir = UP;
             this.m_ElsePT[i].SetNowPos(pt);
         }
 
