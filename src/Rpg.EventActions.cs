@@ -898,17 +898,17 @@ public partial class Rpg : Map
     private void EvDeleteOwnItem()
     {
         Chara chara = this.m_CharaCtr.GetChara(this.m_nNowChara);
-        ITEM_UNIT[] itme = chara.m_OwnItemTbl;
+        ITEM_UNIT[] ItemTbl = chara.m_OwnItemTbl;
 
         int i;
         // Empty slots have nID -1. Only a stack with nPlus 0 matches, and i stays 100 when nothing
         // matches.
         for(i = 0;i < Chara.MAX_OWN_ITEM;i ++)
         {
-            if(itme[i].nID == -1)
+            if(ItemTbl[i].nID == -1)
                 continue;
 
-            if(this.m_Now.Data() == itme[i].nID && itme[i].nPlus == 0)
+            if(this.m_Now.Data() == ItemTbl[i].nID && ItemTbl[i].nPlus == 0)
                 break;
         }
 
@@ -928,11 +928,11 @@ public partial class Rpg : Map
     private bool IsFullItemSlot()
     {
         Chara chara = this.m_CharaCtr.GetChara(this.m_nNowChara);
-        ITEM_UNIT[] itme = chara.m_OwnItemTbl;
+        ITEM_UNIT[] ItemTbl = chara.m_OwnItemTbl;
 
         for(int i = 0;i < Chara.MAX_OWN_ITEM;i ++)
         {
-            if(itme[i].nID == -1)
+            if(ItemTbl[i].nID == -1)
                 return false;
         }
 
@@ -951,25 +951,25 @@ public partial class Rpg : Map
     private void MinusOwnItem(int nPos)
     {
         Chara chara = this.m_CharaCtr.GetChara(this.m_nNowChara);
-        ITEM_UNIT[] itme = chara.m_OwnItemTbl;
+        ITEM_UNIT[] ItemTbl = chara.m_OwnItemTbl;
         
-        itme[nPos].nNum--;
+        ItemTbl[nPos].nNum--;
 
-        if(itme[nPos].nNum <= 0)
+        if(ItemTbl[nPos].nNum <= 0)
         {
-            itme[nPos].nID = -1;
-            itme[nPos].nNum = 0;
+            ItemTbl[nPos].nID = -1;
+            ItemTbl[nPos].nNum = 0;
         }
     }
 
     private int GetOwnItemPos(ITEM_UNIT unit)
     {
         Chara chara = this.m_CharaCtr.GetChara(this.m_nNowChara);
-        ITEM_UNIT[] itme = chara.m_OwnItemTbl;
+        ITEM_UNIT[] ItemTbl = chara.m_OwnItemTbl;
 
         for(int i = 0;i < Chara.MAX_OWN_ITEM;i ++)
         {
-            if(itme[i].nID == unit.nID && itme[i].nPlus == unit.nPlus)
+            if(ItemTbl[i].nID == unit.nID && ItemTbl[i].nPlus == unit.nPlus)
                 return i;
         }
 
@@ -979,14 +979,14 @@ public partial class Rpg : Map
     private bool IsEnoughPiece()
     {
         Chara chara = this.m_CharaCtr.GetChara(this.m_nNowChara);
-        ITEM_UNIT[] itme = chara.m_OwnItemTbl;
+        ITEM_UNIT[] ItemTbl = chara.m_OwnItemTbl;
 
         for(int i = 0;i < Chara.MAX_OWN_ITEM;i ++)
         {
-            if(itme[i].nID == -1) { continue; }
+            if(ItemTbl[i].nID == -1) { continue; }
             // True when any single stack with ID 497 to 499 holds at least 5. Smaller stacks are
             // not added together.
-            if((itme[i].nID >= 497 && itme[i].nID <= 499) && (itme[i].nNum >= 5)) { return true; }
+            if((ItemTbl[i].nID >= 497 && ItemTbl[i].nID <= 499) && (ItemTbl[i].nNum >= 5)) { return true; }
         }
 
         return false;
@@ -995,13 +995,13 @@ public partial class Rpg : Map
     private void ExchangePiece()
     {
         Chara chara = this.m_CharaCtr.GetChara(this.m_nNowChara);
-        ITEM_UNIT[] itme = chara.m_OwnItemTbl;
+        ITEM_UNIT[] ItemTbl = chara.m_OwnItemTbl;
 
         for(int i = 0;i < Chara.MAX_OWN_ITEM;i ++)
         {
-            if(itme[i].nID == -1) { continue; }
+            if(ItemTbl[i].nID == -1) { continue; }
 
-            if((itme[i].nID >= 497 && itme[i].nID <= 499))
+            if((ItemTbl[i].nID >= 497 && ItemTbl[i].nID <= 499))
             {
                 // The exchange stops as soon as the slots are full, so stacks after this one are
                 // left unconverted.
@@ -1014,10 +1014,10 @@ public partial class Rpg : Map
 
                 // Every 5 pieces become one item with ID + 3. Example: 12 of ID 497 become 2 of ID
                 // 500, with 2 pieces left. It stops early if AddOwnItem returns a negative slot.
-                while(itme[i].nNum >= 5)
+                while(ItemTbl[i].nNum >= 5)
                 {
                     ITEM_UNIT unit;
-                    unit.nID = itme[i].nID + 3;
+                    unit.nID = ItemTbl[i].nID + 3;
                     unit.nNum = 1;
                     unit.nPlus = 0;
 
@@ -1056,16 +1056,16 @@ public partial class Rpg : Map
 
         // The EV_WAIT node is a fixed head, so the copy can be linked in front of m_Now even when
         // the common event has no commands after its first node.
-        Node umn = new Node(ID.EV_WAIT, 0);
-        Node pml = umn;
-        pml.Next = null;
+        Node head = new Node(ID.EV_WAIT, 0);
+        Node tail = head;
+        tail.Next = null;
 
         int nJumpNum = 0;
         // Nodes are copied, not shared, so retargeting the jumps below does not change the common
         // event itself. Copying starts after ev.First.
-        for (Node nu = ev.First.Next; nu != null; nu = nu.Next)
+        for (Node src = ev.First.Next; src != null; src = src.Next)
         {
-            Node n = new Node(nu);
+            Node n = new Node(src);
             ID id = n.Exec();
 
             if ((id == ID.EV_JUMP) || (id == ID.EV_JUDGE_JUMP) || (id == ID.EV_JUDGE_NOT_JUMP))
@@ -1081,9 +1081,9 @@ public partial class Rpg : Map
                 }
             }
 
-            pml.Next = n;
-            pml = pml.Next;
-            pml.Next = null;
+            tail.Next = n;
+            tail = tail.Next;
+            tail.Next = null;
         }
 
         // Every jump first points at the first copied node. Then each label found in the copy
@@ -1091,7 +1091,7 @@ public partial class Rpg : Map
         // the start of the inserted list.
         if (nJumpNum > 0)
         {
-            Node pre = umn;
+            Node pre = head;
             for (int i = 0; i < nJumpNum; i++)
             {
                 Node jumper = this.m_JumpTbl[i];
@@ -1121,9 +1121,9 @@ public partial class Rpg : Map
         // Splices the copy in between m_Pre and the rest of the current list. m_Now becomes the
         // leading EV_WAIT node, so the copied commands run next and the original list continues
         // after them.
-        this.m_Pre.Next = umn;
-        pml.Next = this.m_Now.Next;
-        this.m_Now = umn;
+        this.m_Pre.Next = head;
+        tail.Next = this.m_Now.Next;
+        this.m_Now = head;
     }
 
     private void EvSetRevivalSpot()
