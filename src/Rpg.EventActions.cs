@@ -145,7 +145,7 @@ public partial class Rpg : Map
 
                 this.m_bGoalIn = false;
                 
-                ((SpriteRenderer)this.m_Tap.GetComponent<SpriteRenderer>()).enabled = false;
+                this.m_Tap.GetComponent<SpriteRenderer>().enabled = false;
             }
 
             // Hit mode 0 only records the start corner and queues no movement. Non-zero modes move
@@ -801,7 +801,7 @@ public partial class Rpg : Map
         this.m_strUnderImage = string.Empty;
 
         this.m_UnderImage.GetComponent<SpriteRenderer>().sprite = null;
-        ((SpriteRenderer)this.m_UnderImage.GetComponent<SpriteRenderer>()).enabled = false;
+        this.m_UnderImage.GetComponent<SpriteRenderer>().enabled = false;
     }
 
     private void SetUnderImage()
@@ -809,7 +809,7 @@ public partial class Rpg : Map
         this.m_strUnderImage = this.m_Now.Text();
         Sprite sprite = Resources.Load<Sprite>("Image/" + this.m_strUnderImage);
         this.m_UnderImage.GetComponent<SpriteRenderer>().sprite = sprite;
-        ((SpriteRenderer)this.m_UnderImage.GetComponent<SpriteRenderer>()).enabled = true;
+        this.m_UnderImage.GetComponent<SpriteRenderer>().enabled = true;
     }
 
     private void EvRecover()
@@ -943,9 +943,7 @@ public partial class Rpg : Map
     {
         Chara chara = this.m_CharaCtr.GetChara(this.m_nNowChara);
 
-        int nPos = chara.AddItem(unit);
-
-        return nPos;
+        return chara.AddItem(unit);
     }
 
     private void MinusOwnItem(int nPos)
