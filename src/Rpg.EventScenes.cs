@@ -457,7 +457,7 @@ public partial class Rpg : Map
 		if ( nIndex < 0 ){
 			nIndex = 0;
 		}
-		C.ASSERT( nIndex >= 0 && nIndex < MAX_LEFT_PAGE );
+		C.ASSERT( nIndex >= 0 && nIndex < 10 );
 		m_Count[nIndex] = 0;
 	}
 	// カウント[+1]
@@ -467,7 +467,7 @@ public partial class Rpg : Map
 		if ( nIndex < 0 ){
 			nIndex = 0;
 		}
-		C.ASSERT( nIndex >= 0 && nIndex < MAX_LEFT_PAGE );
+		C.ASSERT( nIndex >= 0 && nIndex < 10 );
 		m_Count[nIndex]++;
 	}
 	// カウント[-1]
@@ -477,7 +477,7 @@ public partial class Rpg : Map
 		if ( nIndex < 0 ){
 			nIndex = 0;
 		}
-		C.ASSERT( nIndex >= 0 && nIndex < MAX_LEFT_PAGE );
+		C.ASSERT( nIndex >= 0 && nIndex < 10 );
 		m_Count[nIndex]--;
 	}
 	// カウントに指定値を加算
@@ -487,7 +487,7 @@ public partial class Rpg : Map
 		if ( nIndex < 0 ){
 			nIndex = 0;
 		}
-		C.ASSERT( nIndex >= 0 && nIndex < MAX_LEFT_PAGE );
+		C.ASSERT( nIndex >= 0 && nIndex < 10 );
 		m_Count[nIndex] += m_Now.Data();
 	}
 	
