@@ -197,7 +197,7 @@ public partial class Rpg : Map
 	{
 		string[] strText = m_Now.Text().Split('\n');
 		int nNum = m_Now.Data();
-		C.ASSERT( nNum >= 0 && nNum < 4 );
+		C.ASSERT( nNum >= 0 && nNum < MAX_IMAGE );
 		int nOrder = m_Now.Data2() ;
 		// sortingOrder is nNum + nOrder and must stay below 30, the order used by toggles and
 		// radio buttons so they draw on top.
@@ -237,7 +237,7 @@ public partial class Rpg : Map
 	void SetGameImage()
 	{
 		int nNum = m_Now.Data();
-		C.ASSERT( nNum >= 0 && nNum < 4 );
+		C.ASSERT( nNum >= 0 && nNum < MAX_IMAGE );
 		if ( m_GameImage[nNum] == null ){
 			return;
 		}
@@ -258,7 +258,7 @@ public partial class Rpg : Map
 	void FadeGameImage()
 	{
 		int nNum = m_Now.Data();
-		C.ASSERT( nNum >= 0 && nNum < 4 );
+		C.ASSERT( nNum >= 0 && nNum < MAX_IMAGE );
 		if ( m_GameImage[nNum] == null ){
 			return;
 		}
@@ -278,7 +278,7 @@ public partial class Rpg : Map
 	void EraseGameImage()
 	{
 		int nNum = m_Now.Data();
-		C.ASSERT( nNum >= 0 && nNum < 4 );
+		C.ASSERT( nNum >= 0 && nNum < MAX_IMAGE );
 		if ( m_GameImage[nNum] == null ){
 			return;
 		}
@@ -296,7 +296,7 @@ public partial class Rpg : Map
 			m_bDontResetImage = false;
 			return;
 		}
-		for( int i = 0; i < 4; i++ ){
+		for( int i = 0; i < MAX_IMAGE; i++ ){
 			if ( m_GameImage[i] == null ){
 				continue;
 			}
@@ -835,7 +835,7 @@ public partial class Rpg : Map
 		bool bCounter = m_Now.Point().y / 10 % 10 != 0 ? true : false;
 		bool bEnemyAttack = m_Now.Point().y % 10 != 0 ? true : false;
 
-		if ( nNum < 0 || nNum >= 256 ){
+		if ( nNum < 0 || nNum >= EnemyCtr.MAX_ENEMY ){
 			Debug.Log("敵の番号がおかしい <Rpg.Battle>");
 			return;
 		}
