@@ -13,7 +13,7 @@ public partial class Rpg : Map {
 		strMenu[0] = new string[2];
 		strMenu[0][0] = "" + m_CharaCtr.GetMoney();
 		strMenu[0][1] = "Ｇ";
-		m_Menu[3].SetSize(32, new Size(12, MAX_MAP_ENEMY), new Size(8, 4));
+		m_Menu[3].SetSize(32, new Size(12, 15), new Size(8, 4));
 		m_Menu[3].SetSystem(false);
 		m_Menu[3].SetPack(strMenu, nWidth, null, nAlign);
 		m_Menu[3].SetMenu(point, 1, strNull, bFirst);
@@ -46,7 +46,7 @@ public partial class Rpg : Map {
 		int[] nWidth = {80, 70, 50, 45};
 		int[] nAlign = {0, 1, 2, 1};
 		GetEquipState(item, strMenu, clrMenu);
-		m_Menu[4].SetSize(30, new Size(MAX_MAP_ENEMY, MAX_MAP_ENEMY), new Size(5, 5));
+		m_Menu[4].SetSize(30, new Size(15, 15), new Size(5, 5));
 		m_Menu[4].SetSystem(false);
 		m_Menu[4].SetPack(strMenu, nWidth, clrMenu, nAlign);
 		m_Menu[4].SetMenu(new Point(36, 550), 2, strMenu[0], bFirst);
@@ -59,8 +59,8 @@ public partial class Rpg : Map {
 		int[] nWidth = {80, 70, 50, 45};
 		int[] nAlign = {0, 1, 2, 1};
 		GetEquipState(item, strMenu, clrMenu);
-		m_CheckMenu.SetSize(32, new Size(VIEW_FUNC_NUM, VIEW_FUNC_NUM), new Size(8, 8));
-		m_CheckMenu.SetFrameGap(new RECT(VIEW_FUNC_NUM, 70, VIEW_FUNC_NUM, VIEW_FUNC_NUM));
+		m_CheckMenu.SetSize(32, new Size(20, 20), new Size(8, 8));
+		m_CheckMenu.SetFrameGap(new RECT(20, 70, 20, 20));
 		m_CheckMenu.SetSystem(false);
 		m_CheckMenu.SetPack(strMenu, nWidth, clrMenu, nAlign);
 		m_CheckMenu.SetMenu(new RECT(105, 180, 530 - 105, 425 - 170), 2, strMenu[0]);
@@ -81,7 +81,7 @@ public partial class Rpg : Map {
 		}
 		strPackName[0] = new string[1];
 		strPackName[0][0] = strName[0];
-		Sub.SetSize(32, new Size(VIEW_FUNC_NUM, VIEW_FUNC_NUM), new Size(8, 8));
+		Sub.SetSize(32, new Size(20, 20), new Size(8, 8));
 		Sub.SetPack(strPackName, nWidth2, null, nAlign2);
 		Sub.SetMenu(new RECT(105, 136, 530 - 105, 171), 1, strName);
 		Sub.SetIcon(m_sptMenuIcon, m_System);
@@ -221,7 +221,7 @@ public partial class Rpg : Map {
 
 	/// <summary>
 	/// nChange is the step from the minus or plus button (0 just redraws). The count stays between
-	/// 1 and MAX_LEFT_PAGE minus the amount already owned.
+	/// 1 and 10 minus the amount already owned.
 	/// </summary>
 	private void PaintBuyItem(bool bFirst, int nChange) {
 		string[] strMenu = {"購入数", "所持数"};
@@ -252,7 +252,7 @@ public partial class Rpg : Map {
 			if (m_nStoreSelNum <= 0) {
 				m_nStoreSelNum = nBef;
 			}
-			if (m_nStoreSelNum + nOwnNum > MAX_LEFT_PAGE) {
+			if (m_nStoreSelNum + nOwnNum > 10) {
 				m_nStoreSelNum = nBef;
 			}
 			//売値変更分を表示
@@ -276,7 +276,7 @@ public partial class Rpg : Map {
 		}
 		// Flags that the quantity buttons are shown, so their input is handled.
 		m_bChangeNum = true;
-		m_Menu[4].SetSize(30, new Size(MAX_MAP_ENEMY, MAX_MAP_ENEMY), new Size(5, 5));
+		m_Menu[4].SetSize(30, new Size(15, 15), new Size(5, 5));
 		m_Menu[4].SetSystem(false);
 		m_Menu[4].SetPack(strPackMenu, nWidth, null, nAlign);
 		m_Menu[4].SetMenu(new Point(36, 550), 2, strPackMenu[0], bFirst);
@@ -318,7 +318,7 @@ public partial class Rpg : Map {
 			collider.enabled = true;
 		}
 		collider = m_ChangeNum[1].GetComponent<CircleCollider2D>();
-		if (m_nStoreSelNum + nOwnNum >= MAX_LEFT_PAGE) {
+		if (m_nStoreSelNum + nOwnNum >= 10) {
 			C.SetAlpha(m_ChangeNum[1], 0.2f);
 			collider.enabled = false;
 		}
@@ -364,10 +364,10 @@ public partial class Rpg : Map {
 				}
 			}
 		}
-		m_Menu[m_nDepth].SetSize(31, new Size(MAX_MAP_ENEMY, VIEW_FUNC_NUM), new Size(8, 8));
+		m_Menu[m_nDepth].SetSize(31, new Size(15, 20), new Size(8, 8));
 		m_Menu[m_nDepth].ResetSystem(11);
 		m_Menu[m_nDepth].SetScroll(m_sptScroll, m_System);
-		m_Menu[m_nDepth].SetMultiMenu(new Point(LABEL_NUM, 140), 100, m_strMenu, new Size(2, MAX_LEFT_PAGE), 225,
+		m_Menu[m_nDepth].SetMultiMenu(new Point(26, 140), 100, m_strMenu, new Size(2, 10), 225,
 												new Size(8, 8));
 		m_Menu[m_nDepth].SetIcon(m_sptMenuIcon, m_System);
 		m_Menu[m_nDepth].SetAddItem(m_strMenuAdd, new Color(220.0f / 255.0f, 255.0f / 255.0f, 255.0f / 255.0f));
@@ -541,13 +541,13 @@ public partial class Rpg : Map {
 		Point point = new Point(rect.right + 28, rect.top - 18);
 		// Entries 0 and 1 form the top row; the popup is moved down there.
 		if (nNow / 2 == 0) {
-			point.y += MAX_MAP_ENEMY;
+			point.y += 15;
 		}
 		// Odd indices are in the right column, so the popup opens to the left of the entry.
 		if ((nNow % 2) == 1) {
 			point.x = rect.left - 192;
 		}
-		m_Menu[ m_nDepth ].SetSize(32, new Size(VIEW_FUNC_NUM, VIEW_FUNC_NUM), new Size(6, 6));
+		m_Menu[ m_nDepth ].SetSize(32, new Size(20, 20), new Size(6, 6));
 		m_Menu[ m_nDepth ].ResetSystem(6);
 		m_Menu[ m_nDepth ].SetMenu(point, 2, strFunc);
 		m_Menu[ m_nDepth ].SetOrder(14);
@@ -772,7 +772,7 @@ public partial class Rpg : Map {
 			MenuSystem();
 		}
 		//購入ウインドウ
-		if (m_DepthTbl[0] == MAX_LEFT_PAGE && m_nDepth == 2) {
+		if (m_DepthTbl[0] == 10 && m_nDepth == 2) {
 			// Store steps: 0 asks about equipping, 1 asks if anything else is needed, 2 returns to
 			// the store, 3 shows the equip preview, 4 and 5 show the sell confirmation, 6 gives
 			// the bulk-sale quote.
@@ -849,7 +849,7 @@ public partial class Rpg : Map {
 				clrCheck[1][0] = new Color(255.0f / 255.0f, 128.0f / 255.0f, 128.0f / 255.0f);
 				int[] nWidth2 = { 300 };
 				int[] nAlign2 = { 2 };
-				m_CheckMenu.SetSize(32, new Size(VIEW_FUNC_NUM, VIEW_FUNC_NUM), new Size(8, 8));
+				m_CheckMenu.SetSize(32, new Size(20, 20), new Size(8, 8));
 				m_CheckMenu.SetSystem(false);
 				m_CheckMenu.SetPack(strCheck, nWidth2, clrCheck, nAlign2);
 				m_CheckMenu.SetMenu(new RECT(105, 180, 530 - 105, 425 - 170), 2, strCheck1);
