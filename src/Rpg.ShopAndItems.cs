@@ -237,7 +237,7 @@ public partial class Rpg : Map {
 		ITEM_UNIT[] ItemTbl = chara.m_OwnItemTbl;
 		int ItemS = m_StoreItemTbl[m_Menu[2].Now]; //選択したアイテム
 		// Owned items live in a fixed table of 100 slots; a missing item leaves nOwnNum at 0.
-		for (int i = 0; i < 100; i++) {
+		for (int i = 0; i < Chara.MAX_OWN_ITEM; i++) {
 			if (ItemS == ItemTbl[i].nID) {
 				nOwnNum = ItemTbl[i].nNum;
 				break;
@@ -335,7 +335,7 @@ public partial class Rpg : Map {
 		int i;
 		// Empty slots (nID -1) clear all four parallel arrays so stale entries from an earlier
 		// list are not drawn.
-		for (i = 0; i < 100; i++) {
+		for (i = 0; i < Chara.MAX_OWN_ITEM; i++) {
 			if (ItemTbl[i].nID == -1) {
 				m_strMenu[i] = null;
 				m_sptMenuIcon[i] = null;
@@ -403,7 +403,7 @@ public partial class Rpg : Map {
 		m_nSellKind = 0;
 		m_nSellNum = 0;
 		m_nSellMoney = 0;
-		for (int i = 0; i < 100; i++) {
+		for (int i = 0; i < Chara.MAX_OWN_ITEM; i++) {
 			if (ItemTbl[i].nID == -1) {
 				continue;
 			}
@@ -728,7 +728,7 @@ public partial class Rpg : Map {
 		ITEM_UNIT[] ItemTbl = chara.m_OwnItemTbl;
 		// The inventory entry is matched by both ID and enhancement level, so a copy with a
 		// different plus stays.
-		for (int i = 0; i < 100; i++) {
+		for (int i = 0; i < Chara.MAX_OWN_ITEM; i++) {
 			if (ItemTbl[i].nID == select.nID
 					&& ItemTbl[i].nPlus == select.nPlus) {
 				MinusOwnItem(i);
