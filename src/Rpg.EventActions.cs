@@ -145,7 +145,7 @@ public partial class Rpg : Map
 
                 this.m_bGoalIn = false;
                 
-                ((SpriteRenderer)this.m_Tap.GetComponent<SpriteRenderer>()).enabled = false;
+                this.m_Tap.GetComponent<SpriteRenderer>().enabled = false;
             }
 
             // Hit mode 0 only records the start corner and queues no movement. Non-zero modes move
@@ -227,7 +227,7 @@ public partial class Rpg : Map
     {
         // There are at most 3 followers, which is the size of the m_Party, m_ptParty,
         // m_ptPartyDiff and m_ptPartySlip slots.
-        if (this.m_nPartyNum >= 3)
+        if (this.m_nPartyNum >= MAX_PARTY_NUM)
         {
             Debug.Log("これ以上仲間は増やせません <Rpg.JoinParty>");
             return;
@@ -440,10 +440,10 @@ public partial class Rpg : Map
             if (nEvent == -1)
             {
                 pt = this.m_ptNow.Clone();
-                if (this.m_Chara.Dir == 0) { pt.y--; }
-                if (this.m_Chara.Dir == 1) { pt.x++; }
-                if (this.m_Chara.Dir == 2) { pt.y++; }
-                if (this.m_Chara.Dir == 3) { pt.x--; }
+                if (this.m_Chara.Dir == UP) { pt.y--; }
+                if (this.m_Chara.Dir == RIGHT) { pt.x++; }
+                if (this.m_Chara.Dir == DOWN) { pt.y++; }
+                if (this.m_Chara.Dir == LEFT) { pt.x--; }
                 nEvent = this.m_EventCtr.GetNumber(pt.x, pt.y);
                 if (nEvent == -1)
                 {
@@ -550,10 +550,10 @@ public partial class Rpg : Map
 
         int nDir = this.m_Party[0].Dir;
 
-        if (nDir == 0) { this.ChrUp(); }
-        if (nDir == 1) { this.ChrRight(); }
-        if (nDir == 2) { this.ChrDown(); }
-        if (nDir == 3) { this.ChrLeft(); }
+        if (nDir == UP) { this.ChrUp(); }
+        if (nDir == RIGHT) { this.ChrRight(); }
+        if (nDir == DOWN) { this.ChrDown(); }
+        if (nDir == LEFT) { this.ChrLeft(); }
     }
 
     private void TurnToParty()
@@ -588,10 +588,10 @@ public partial class Rpg : Map
     private void Shopping()
     {
         this.m_nStoreItem = this.m_Now.Data();
-        // Data2 packs two values: the quotient by MAX_EVENT says whether the shop sells weapons,
+        // Data2 packs two values: the quotient by 1000 says whether the shop sells weapons,
         // and the remainder is the price percentage, asserted to be between 100 and 500.
-        this.m_bStoreWeapon = ((this.m_Now.Data2() / MAX_EVENT) != 0) ? true : false;
-        this.m_nPricePer = this.m_Now.Data2() % MAX_EVENT;
+        this.m_bStoreWeapon = ((this.m_Now.Data2() / 1000) != 0) ? true : false;
+        this.m_nPricePer = this.m_Now.Data2() % 1000;
         C.ASSERT((this.m_nPricePer >= 100) && (this.m_nPricePer <= 500));
 
         this.m_nStoreSelNum = 1;
@@ -612,12 +612,12 @@ public partial class Rpg : Map
 
         this.EraseEncountGage();
 
-        this.SelectMenu(MAX_LEFT_PAGE);
+        this.SelectMenu(10);
     }
 
     private void SetTopic()
     {
-        C.ASSERT((this.m_Now.Data() >= 0) && (this.m_Now.Data() < 50));
+        C.ASSERT((this.m_Now.Data() >= 0) && (this.m_Now.Data() < MAX_SCENE));
 
         // A topic starts only for scenes of Type 0. For any other type this command does nothing.
         if (this.m_Scene[this.m_Now.Data()].Type == 0)
@@ -801,7 +801,7 @@ public partial class Rpg : Map
         this.m_strUnderImage = string.Empty;
 
         this.m_UnderImage.GetComponent<SpriteRenderer>().sprite = null;
-        ((SpriteRenderer)this.m_UnderImage.GetComponent<SpriteRenderer>()).enabled = false;
+        this.m_UnderImage.GetComponent<SpriteRenderer>().enabled = false;
     }
 
     private void SetUnderImage()
@@ -809,7 +809,7 @@ public partial class Rpg : Map
         this.m_strUnderImage = this.m_Now.Text();
         Sprite sprite = Resources.Load<Sprite>("Image/" + this.m_strUnderImage);
         this.m_UnderImage.GetComponent<SpriteRenderer>().sprite = sprite;
-        ((SpriteRenderer)this.m_UnderImage.GetComponent<SpriteRenderer>()).enabled = true;
+        this.m_UnderImage.GetComponent<SpriteRenderer>().enabled = true;
     }
 
     private void EvRecover()
@@ -898,24 +898,24 @@ public partial class Rpg : Map
     private void EvDeleteOwnItem()
     {
         Chara chara = this.m_CharaCtr.GetChara(this.m_nNowChara);
-        ITEM_UNIT[] itme = chara.m_OwnItemTbl;
+        ITEM_UNIT[] ItemTbl = chara.m_OwnItemTbl;
 
         int i;
         // Empty slots have nID -1. Only a stack with nPlus 0 matches, and i stays 100 when nothing
         // matches.
-        for(i = 0;i < 100;i ++)
+        for(i = 0;i < Chara.MAX_OWN_ITEM;i ++)
         {
-            if(itme[i].nID == -1)
+            if(ItemTbl[i].nID == -1)
                 continue;
 
-            if(this.m_Now.Data() == itme[i].nID && itme[i].nPlus == 0)
+            if(this.m_Now.Data() == ItemTbl[i].nID && ItemTbl[i].nPlus == 0)
                 break;
         }
 
         Item item = this.m_ItemCtr.GetItem(this.m_Now.Data());
         C.ASSERT(item.m_strName.Length > 0);
         // The assert requires the item to exist in the item table even when none is owned.
-        if(i == 100)
+        if(i == Chara.MAX_OWN_ITEM)
         {
             Debug.Log("削除しようとしたアイテム[" + item.m_strName + "]を所有していない <Rpg.EvDeleteOwnItem>");
         }
@@ -928,11 +928,11 @@ public partial class Rpg : Map
     private bool IsFullItemSlot()
     {
         Chara chara = this.m_CharaCtr.GetChara(this.m_nNowChara);
-        ITEM_UNIT[] itme = chara.m_OwnItemTbl;
+        ITEM_UNIT[] ItemTbl = chara.m_OwnItemTbl;
 
-        for(int i = 0;i < 100;i ++)
+        for(int i = 0;i < Chara.MAX_OWN_ITEM;i ++)
         {
-            if(itme[i].nID == -1)
+            if(ItemTbl[i].nID == -1)
                 return false;
         }
 
@@ -943,33 +943,31 @@ public partial class Rpg : Map
     {
         Chara chara = this.m_CharaCtr.GetChara(this.m_nNowChara);
 
-        int nPos = chara.AddItem(unit);
-
-        return nPos;
+        return chara.AddItem(unit);
     }
 
     private void MinusOwnItem(int nPos)
     {
         Chara chara = this.m_CharaCtr.GetChara(this.m_nNowChara);
-        ITEM_UNIT[] itme = chara.m_OwnItemTbl;
+        ITEM_UNIT[] ItemTbl = chara.m_OwnItemTbl;
         
-        itme[nPos].nNum--;
+        ItemTbl[nPos].nNum--;
 
-        if(itme[nPos].nNum <= 0)
+        if(ItemTbl[nPos].nNum <= 0)
         {
-            itme[nPos].nID = -1;
-            itme[nPos].nNum = 0;
+            ItemTbl[nPos].nID = -1;
+            ItemTbl[nPos].nNum = 0;
         }
     }
 
     private int GetOwnItemPos(ITEM_UNIT unit)
     {
         Chara chara = this.m_CharaCtr.GetChara(this.m_nNowChara);
-        ITEM_UNIT[] itme = chara.m_OwnItemTbl;
+        ITEM_UNIT[] ItemTbl = chara.m_OwnItemTbl;
 
-        for(int i = 0;i < 100;i ++)
+        for(int i = 0;i < Chara.MAX_OWN_ITEM;i ++)
         {
-            if(itme[i].nID == unit.nID && itme[i].nPlus == unit.nPlus)
+            if(ItemTbl[i].nID == unit.nID && ItemTbl[i].nPlus == unit.nPlus)
                 return i;
         }
 
@@ -979,14 +977,14 @@ public partial class Rpg : Map
     private bool IsEnoughPiece()
     {
         Chara chara = this.m_CharaCtr.GetChara(this.m_nNowChara);
-        ITEM_UNIT[] itme = chara.m_OwnItemTbl;
+        ITEM_UNIT[] ItemTbl = chara.m_OwnItemTbl;
 
-        for(int i = 0;i < 100;i ++)
+        for(int i = 0;i < Chara.MAX_OWN_ITEM;i ++)
         {
-            if(itme[i].nID == -1) { continue; }
+            if(ItemTbl[i].nID == -1) { continue; }
             // True when any single stack with ID 497 to 499 holds at least 5. Smaller stacks are
             // not added together.
-            if((itme[i].nID >= 497 && itme[i].nID <= 499) && (itme[i].nNum >= 5)) { return true; }
+            if((ItemTbl[i].nID >= 497 && ItemTbl[i].nID <= 499) && (ItemTbl[i].nNum >= 5)) { return true; }
         }
 
         return false;
@@ -995,13 +993,13 @@ public partial class Rpg : Map
     private void ExchangePiece()
     {
         Chara chara = this.m_CharaCtr.GetChara(this.m_nNowChara);
-        ITEM_UNIT[] itme = chara.m_OwnItemTbl;
+        ITEM_UNIT[] ItemTbl = chara.m_OwnItemTbl;
 
-        for(int i = 0;i < 100;i ++)
+        for(int i = 0;i < Chara.MAX_OWN_ITEM;i ++)
         {
-            if(itme[i].nID == -1) { continue; }
+            if(ItemTbl[i].nID == -1) { continue; }
 
-            if((itme[i].nID >= 497 && itme[i].nID <= 499))
+            if((ItemTbl[i].nID >= 497 && ItemTbl[i].nID <= 499))
             {
                 // The exchange stops as soon as the slots are full, so stacks after this one are
                 // left unconverted.
@@ -1014,10 +1012,10 @@ public partial class Rpg : Map
 
                 // Every 5 pieces become one item with ID + 3. Example: 12 of ID 497 become 2 of ID
                 // 500, with 2 pieces left. It stops early if AddOwnItem returns a negative slot.
-                while(itme[i].nNum >= 5)
+                while(ItemTbl[i].nNum >= 5)
                 {
                     ITEM_UNIT unit;
-                    unit.nID = itme[i].nID + 3;
+                    unit.nID = ItemTbl[i].nID + 3;
                     unit.nNum = 1;
                     unit.nPlus = 0;
 
@@ -1035,7 +1033,7 @@ public partial class Rpg : Map
     private void EvSave()
     {
         int nFile = this.m_Now.Data();
-        C.ASSERT((nFile >= 0) && (nFile < 50));
+        C.ASSERT((nFile >= 0) && (nFile < SavePointCtr.MAX_SAVE));
 
         this.SaveData(nFile);
     }
@@ -1043,7 +1041,7 @@ public partial class Rpg : Map
     private void EvInsertCommonEvent()
     {
         int nEvent = this.m_Now.Data();
-        C.ASSERT((nEvent >= 0) && (nEvent < 50));
+        C.ASSERT((nEvent >= 0) && (nEvent < CommonEventCtr.MAX_COMMON_EVENT));
 
         EventRoot root = this.m_CommonEventCtr.GetEventRoot(nEvent);
         if (root == null)
@@ -1056,16 +1054,16 @@ public partial class Rpg : Map
 
         // The EV_WAIT node is a fixed head, so the copy can be linked in front of m_Now even when
         // the common event has no commands after its first node.
-        Node umn = new Node(ID.EV_WAIT, 0);
-        Node pml = umn;
-        pml.Next = null;
+        Node head = new Node(ID.EV_WAIT, 0);
+        Node tail = head;
+        tail.Next = null;
 
         int nJumpNum = 0;
         // Nodes are copied, not shared, so retargeting the jumps below does not change the common
         // event itself. Copying starts after ev.First.
-        for (Node nu = ev.First.Next; nu != null; nu = nu.Next)
+        for (Node src = ev.First.Next; src != null; src = src.Next)
         {
-            Node n = new Node(nu);
+            Node n = new Node(src);
             ID id = n.Exec();
 
             if ((id == ID.EV_JUMP) || (id == ID.EV_JUDGE_JUMP) || (id == ID.EV_JUDGE_NOT_JUMP))
@@ -1074,16 +1072,16 @@ public partial class Rpg : Map
                 nJumpNum++;
                 // m_JumpTbl holds 100 entries. Past that, the count is pinned at 99, so each
                 // further jump overwrites the last slot and only that last one gets relinked.
-                if (nJumpNum >= 100)
+                if (nJumpNum >= EventCtr.MAX_JUMP)
                 {
                     C.Trace("１つのリスト内のジャンプ命令が最大数をオーバーしました ＜Rpg.EvInsertCommonEvent＞");
-                    nJumpNum = 99;
+                    nJumpNum = EventCtr.MAX_JUMP - 1;
                 }
             }
 
-            pml.Next = n;
-            pml = pml.Next;
-            pml.Next = null;
+            tail.Next = n;
+            tail = tail.Next;
+            tail.Next = null;
         }
 
         // Every jump first points at the first copied node. Then each label found in the copy
@@ -1091,7 +1089,7 @@ public partial class Rpg : Map
         // the start of the inserted list.
         if (nJumpNum > 0)
         {
-            Node pre = umn;
+            Node pre = head;
             for (int i = 0; i < nJumpNum; i++)
             {
                 Node jumper = this.m_JumpTbl[i];
@@ -1121,9 +1119,9 @@ public partial class Rpg : Map
         // Splices the copy in between m_Pre and the rest of the current list. m_Now becomes the
         // leading EV_WAIT node, so the copied commands run next and the original list continues
         // after them.
-        this.m_Pre.Next = umn;
-        pml.Next = this.m_Now.Next;
-        this.m_Now = umn;
+        this.m_Pre.Next = head;
+        tail.Next = this.m_Now.Next;
+        this.m_Now = head;
     }
 
     private void EvSetRevivalSpot()
@@ -1137,12 +1135,12 @@ public partial class Rpg : Map
         C.ASSERT((nDir >= 0) && (nDir < 4));
         if (bAumonn == true)
         {
-            C.ASSERT((nEvent >= 0) && (nEvent < 100));
+            C.ASSERT((nEvent >= 0) && (nEvent < RevivalPointCtr.MAX_REVIVAL));
             this.m_nRevivalType = 0;
         }
         else
         {
-            C.ASSERT((nEvent >= 0) && (nEvent < 50));
+            C.ASSERT((nEvent >= 0) && (nEvent < SavePointCtr.MAX_SAVE));
             this.m_nRevivalType = 1;
         }
 
@@ -1156,7 +1154,7 @@ public partial class Rpg : Map
         this.m_nEscapeID = this.m_Now.Data();
         this.m_nEscapeDIR = this.m_Now.Data2();
 
-        C.ASSERT((this.m_nEscapeID >= 0) && (this.m_nEscapeID < 100));
+        C.ASSERT((this.m_nEscapeID >= 0) && (this.m_nEscapeID < RevivalPointCtr.MAX_REVIVAL));
         C.ASSERT((this.m_nEscapeDIR >= 0) && (this.m_nEscapeDIR < 4));
     }
 
@@ -1184,7 +1182,7 @@ public partial class Rpg : Map
     private void EvWarpON()
     {
         int nID = this.m_Now.Data();
-        C.ASSERT((nID >= 0) && (nID < 30));
+        C.ASSERT((nID >= 0) && (nID < WarpCtr.MAX_WARP));
 
         this.m_CharaCtr.m_bWarp[nID] = true;
     }
@@ -1192,7 +1190,7 @@ public partial class Rpg : Map
     private void EvWarpOFF()
     {
         int nID = this.m_Now.Data();
-        C.ASSERT((nID >= 0) && (nID < 30));
+        C.ASSERT((nID >= 0) && (nID < WarpCtr.MAX_WARP));
 
         this.m_CharaCtr.m_bWarp[nID] = false;
     }
@@ -1212,8 +1210,8 @@ public partial class Rpg : Map
         // If both free bounds are zero, no enemies are loaded for this map.
         if ((this.m_nMinFree == 0) && (this.m_nMaxFree == 0)) { return; }
 
-        bool[] bFlag = new bool[200];
-        for (int i = 0; i < 200; i++)
+        bool[] bFlag = new bool[EmergeCtr.MAX_EMERGE];
+        for (int i = 0; i < EmergeCtr.MAX_EMERGE; i++)
         {
             bFlag[i] = false;
         }
@@ -1224,18 +1222,18 @@ public partial class Rpg : Map
             {
                 byte data = this.m_EmergeData[nY, nX];
                 // 255 marks a tile with no encounter. Other bytes index the 200 encounter groups.
-                if (data == 255) { continue; }
+                if (data == NO_EMERGE) { continue; }
                 bFlag[data] = true;
             }
         }
 
-        bool[] bFlag2 = new bool[256];
-        for (int i = 0; i < 256; i++)
+        bool[] bFlag2 = new bool[EnemyCtr.MAX_ENEMY];
+        for (int i = 0; i < EnemyCtr.MAX_ENEMY; i++)
         {
             bFlag2[i] = false;
         }
 
-        for (int i = 0; i < 200; i++)
+        for (int i = 0; i < EmergeCtr.MAX_EMERGE; i++)
         {
             if (bFlag[i] == true)
             {
@@ -1254,7 +1252,7 @@ public partial class Rpg : Map
         int nCount2 = 0;
         // Prefabs are collected in enemy-ID order into at most MAX_MAP_ENEMY slots. File
         // extensions are stripped because Resources.Load takes names without them.
-        for (int i = 0; i < 256; i++)
+        for (int i = 0; i < EnemyCtr.MAX_ENEMY; i++)
         {
             if (bFlag2[i] == true)
             {
@@ -1287,7 +1285,7 @@ public partial class Rpg : Map
         // SE のロード!!
         for (int i = 4; i <= 11; i++)
         {
-            if (i < MAX_LEFT_PAGE) { strFile = "se00" + i; } 
+            if (i < 10) { strFile = "se00" + i; } 
             else if (i <= 99) { strFile = "se0" + i; }
 
             this.PlaySE(strFile, false);
@@ -1325,7 +1323,7 @@ public partial class Rpg : Map
         for (int i = 0; i < 2; i++)
         {
             this.m_ElsePT[i].Chara = nEvent[i];
-            this.m_ElsePT[i].Dir = 0;
+            this.m_ElsePT[i].Dir = UP;
             this.m_ElsePT[i].SetNowPos(pt);
         }
 
