@@ -2,10 +2,10 @@ using UnityEngine;
 using System.Collections;
 
 public class Battle : MonoBehaviour {
-	private GameObject[]	m_System = new GameObject[22];
-	private GameObject[]	m_Error = new GameObject[5];
+	private GameObject[]	m_System = new GameObject[MAX_SYSTEM];
+	private GameObject[]	m_Error = new GameObject[MAX_ERROR];
 	private GameObject[]	m_MenuObject = new GameObject[15];
-	private GameObject[]	m_Result = new GameObject[22];
+	private GameObject[]	m_Result = new GameObject[MAX_RESULT];
 	private const int MAX_SYSTEM = 22;
 	private const int MAX_ERROR = 5;
 	private const int MAX_MSG = 5;
@@ -112,7 +112,7 @@ public class Battle : MonoBehaviour {
 	private TextGUI		m_ItemWaitGUI = new TextGUI();
 	private GUIStyle	m_styleItemWait = new GUIStyle();
 	
-	private int[]		m_nErrorTbl = new int[5];
+	private int[]		m_nErrorTbl = new int[MAX_ERROR];
 	private int			m_nErrorNum = 0;
 	
 	private int			m_nEnemySkill = 5;
@@ -3595,13 +3595,13 @@ public class Battle : MonoBehaviour {
 		m_fTime = Time.time;
 		
 		Vector2 v = new Vector2(1.0f, 1.0f);
-		for(int i = 0; i < 22; ++i)
+		for(int i = 0; i < MAX_RESULT; ++i)
 		{
 			m_Result[i].GetComponent<SpriteRenderer>().enabled = false;
 			C.SetScale(m_Result[i], v);
 		}
 		
-		for(int i = 0; i < 11; ++i)
+		for(int i = 0; i < MAX_NUM_SPT; ++i)
 		{
 			m_ResultNum[i].EraseNum();
 		}
@@ -4247,7 +4247,7 @@ public class Battle : MonoBehaviour {
 		{
 			if(m_Chara.m_nStateTbl[i] > 0)
 			{
-				if(nPos >= 5)
+				if(nPos >= MAX_ERROR)
 				{
 					break;
 				}
@@ -4261,7 +4261,7 @@ public class Battle : MonoBehaviour {
 		{
 			if(m_nChangeTbl[2][i] < 0)
 			{
-				if(nPos >= 5)
+				if(nPos >= MAX_ERROR)
 				{
 					break;
 				}
@@ -4291,7 +4291,7 @@ public class Battle : MonoBehaviour {
 	
 	private void EraseError()
 	{
-		for(int i = 0; i < 5; ++i)
+		for(int i = 0; i < MAX_ERROR; ++i)
 		{
 			m_Error[i].GetComponent<SpriteRenderer>().enabled = false;
 		}
