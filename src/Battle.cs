@@ -1446,7 +1446,7 @@ public class Battle : MonoBehaviour {
 			{
 				ITEM_UNIT[] OwnItemTbl = chara.m_OwnItemTbl;
 				Item	item;
-				for(int i = 0; i < 100; ++i)
+				for(int i = 0; i < Chara.MAX_OWN_ITEM; ++i)
 				{
 					if(OwnItemTbl[i].nID == -1)
 					{
@@ -1503,7 +1503,7 @@ public class Battle : MonoBehaviour {
 						continue;
 					}
 					
-					C.ASSERT (nID >= 0 && nID < 64);
+					C.ASSERT (nID >= 0 && nID < SkillCtr.MAX_SKILL);
 					Skill	skill = m_SkillCtr.GetSkill(nID);
 					if(skill.m_strName.Length == 0)
 					{
@@ -1722,7 +1722,7 @@ public class Battle : MonoBehaviour {
 		Item	item = null;
 		int	nNum = 0;
 		int i;
-		for(i = 0; i < 100; i++)
+		for(i = 0; i < Chara.MAX_OWN_ITEM; i++)
 		{
 			if(OwnItemTbl[i].nID == -1)
 			{
@@ -1748,7 +1748,7 @@ public class Battle : MonoBehaviour {
 			nNum++;
 		}
 		// This is reached when the index was past the last usable item; nothing is consumed.
-		if(i >= 100)
+		if(i >= Chara.MAX_OWN_ITEM)
 		{
 			return;
 		}
@@ -1793,7 +1793,7 @@ public class Battle : MonoBehaviour {
 				continue;
 			}
 			
-			C.ASSERT (nID >= 0 && nID < 64);
+			C.ASSERT (nID >= 0 && nID < SkillCtr.MAX_SKILL);
 			skill = m_SkillCtr.GetSkill(nID);
 			if(skill.m_strName.Length == 0)
 			{
@@ -2217,7 +2217,7 @@ public class Battle : MonoBehaviour {
 		{
 			for(i = 1; i <= 99; i++)
 			{
-				if((nLevel + i) > 99)
+				if((nLevel + i) > Chara.MAX_LV)
 				{
 					break;
 				}
@@ -2261,7 +2261,7 @@ public class Battle : MonoBehaviour {
 		{
 			for(i = 1; i <= 99; i++)
 			{
-				if((nLevel + i) > 99)
+				if((nLevel + i) > Chara.MAX_LV)
 				{
 					break;
 				}
@@ -3274,7 +3274,7 @@ public class Battle : MonoBehaviour {
 		int nLeftExp = 0;
 		
 		// At level 99, or with no experience table, the gauge and experience gain are skipped.
-		if((m_Chara.m_nLV < 99) && (m_Chara.m_Ability[2].nExp > 0))	// 99はカンストのため変更なし
+		if((m_Chara.m_nLV < Chara.MAX_LV) && (m_Chara.m_Ability[2].nExp > 0))	// 99はカンストのため変更なし
 		{
 			int nAdd = m_Enemy.m_nExp;
 			// From level 42, gained experience is divided by 10. The remaining experience shown is
@@ -3727,7 +3727,7 @@ public class Battle : MonoBehaviour {
 				{
 					C.SetObject(m_Result[20], m_sptBattle[32], vt.x, vt.y, 14, true);
 					
-					C.ASSERT (nSkillLV >= 0 && nSkillLV < 64);
+					C.ASSERT (nSkillLV >= 0 && nSkillLV < SkillCtr.MAX_SKILL);
 					Skill	skill = m_Chara.m_SkillCtr.GetSkill(nSkillLV);
 					if(skill.m_strName.Length > 0)
 					{
@@ -3742,7 +3742,7 @@ public class Battle : MonoBehaviour {
 				{
 					C.SetObject(m_Result[20], m_sptBattle[33], vt.x, vt.y, 14, true);
 					
-					C.ASSERT (nCharaticLV >= 0 && nCharaticLV < 50);
+					C.ASSERT (nCharaticLV >= 0 && nCharaticLV < CharaticCtr.MAX_CHARATIC);
 					Charatic	charatic = m_Chara.m_CharaticCtr.GetCharatic(nCharaticLV);
 					if(charatic.m_strName.Length > 0)
 					{
