@@ -3650,7 +3650,7 @@ public class Battle : MonoBehaviour {
 			pt.y = ptAfter.y + 7;
 			
 			// The HP label is sprite 18. The other four labels use 20 through 23, which skips 19.
-			int nHP = 18 + i;
+			int nLabel = 18 + i;
 			if(i == 0)
 			{
 				vt = C.ConvertWorldPos(pt.x + 2, pt.y + 3);
@@ -3658,9 +3658,9 @@ public class Battle : MonoBehaviour {
 			else
 			{
 				vt = C.ConvertWorldPos(pt.x, pt.y + 3);
-				nHP++;
+				nLabel++;
 			}
-			C.SetObject(m_Result[i + 9], m_sptBattle[nHP], vt.x, vt.y, 14, true);
+			C.SetObject(m_Result[i + 9], m_sptBattle[nLabel], vt.x, vt.y, 14, true);
 			
 			m_ResultNum[i + 1].Ready(m_sptNum[0]);
 			m_ResultNum[i + 1].SetNumRight(nUp[i], new Point(pt.x + 200, pt.y + 3), new Size(18, 26));
@@ -3919,42 +3919,42 @@ public class Battle : MonoBehaviour {
 	
 	private int GetDP()
 	{
-		int	nAP = m_Chara.GetDP();
+		int	nDP = m_Chara.GetDP();
 		for(int i = 0; i < 3; ++i)
 		{
-			nAP += m_nChangeTbl[i][23];
+			nDP += m_nChangeTbl[i][23];
 		}
-		return nAP;
+		return nDP;
 	}
 	
 	private int GetRDP()
 	{
-		int	nAP = m_Chara.GetRDP();
+		int	nRDP = m_Chara.GetRDP();
 		for(int i = 0; i < 3; ++i)
 		{
-			nAP += m_nChangeTbl[i][24];
+			nRDP += m_nChangeTbl[i][24];
 		}
-		return nAP;
+		return nRDP;
 	}
 	
 	private int GetSPD()
 	{
-		int	nAP = m_Chara.GetSPD();
+		int	nSPD = m_Chara.GetSPD();
 		for(int i = 0; i < 3; ++i)
 		{
-			nAP += m_nChangeTbl[i][25];
+			nSPD += m_nChangeTbl[i][25];
 		}
-		return nAP;
+		return nSPD;
 	}
 	
 	private int GetMaxHP()
 	{
-		int	nAP = m_Chara.MaxHP();
+		int	nMaxHP = m_Chara.MaxHP();
 		for(int i = 0; i < 3; ++i)
 		{
-			nAP += m_nChangeTbl[i][26];
+			nMaxHP += m_nChangeTbl[i][26];
 		}
-		return nAP;
+		return nMaxHP;
 	}
 	
 	public bool IsEnemySkill()
@@ -4042,9 +4042,9 @@ public class Battle : MonoBehaviour {
 
 	private int GetEnemySPD()
 	{
-		int	nRES = m_Enemy.m_nSPD;
-		nRES += GetChange(45);
-		return nRES;
+		int	nSPD = m_Enemy.m_nSPD;
+		nSPD += GetChange(45);
+		return nSPD;
 	}
 
 	public void ChangeHP(int value)
