@@ -753,8 +753,7 @@ public class Battle : MonoBehaviour {
 	}
 	public bool IsHawkeye()
 	{
-		int nPer = m_nHawkeyePer;
-		if(Random.Range(0, 100) < nPer)
+		if(Random.Range(0, 100) < m_nHawkeyePer)
 		{
 			return true;
 		}
@@ -762,8 +761,7 @@ public class Battle : MonoBehaviour {
 	}
 	public bool IsCounter()
 	{
-		int nPer = m_nCounterPer;
-		if(Random.Range(0, 100) < nPer)
+		if(Random.Range(0, 100) < m_nCounterPer)
 		{
 			return true;
 		}
@@ -1872,8 +1870,7 @@ public class Battle : MonoBehaviour {
 						break;
 					}
 
-					int nPer = eSkill.m_nEmergeHitPer;
-					if(Random.Range(0, 100) < nPer)
+					if(Random.Range(0, 100) < eSkill.m_nEmergeHitPer)
 					{
 						skill = eSkill;
 						break;
@@ -1912,8 +1909,7 @@ public class Battle : MonoBehaviour {
 							skill = eSkill;
 							break;
 						}
-						int nPer = eSkill.m_nEmergeHitPer;
-						if(Random.Range(0, 100) < nPer)
+						if(Random.Range(0, 100) < eSkill.m_nEmergeHitPer)
 						{
 							skill = eSkill;
 							break;
