@@ -2,10 +2,10 @@ using UnityEngine;
 using System.Collections;
 
 public class Battle : MonoBehaviour {
-	private GameObject[]	m_System = new GameObject[22];
-	private GameObject[]	m_Error = new GameObject[5];
+	private GameObject[]	m_System = new GameObject[MAX_SYSTEM];
+	private GameObject[]	m_Error = new GameObject[MAX_ERROR];
 	private GameObject[]	m_MenuObject = new GameObject[15];
-	private GameObject[]	m_Result = new GameObject[22];
+	private GameObject[]	m_Result = new GameObject[MAX_RESULT];
 	private const int MAX_SYSTEM = 22;
 	private const int MAX_ERROR = 5;
 	private const int MAX_MSG = 5;
@@ -112,7 +112,7 @@ public class Battle : MonoBehaviour {
 	private TextGUI		m_ItemWaitGUI = new TextGUI();
 	private GUIStyle	m_styleItemWait = new GUIStyle();
 	
-	private int[]		m_nErrorTbl = new int[5];
+	private int[]		m_nErrorTbl = new int[MAX_ERROR];
 	private int			m_nErrorNum = 0;
 	
 	private int			m_nEnemySkill = 5;
@@ -753,8 +753,7 @@ public class Battle : MonoBehaviour {
 	}
 	public bool IsHawkeye()
 	{
-		int nPer = m_nHawkeyePer;
-		if(Random.Range(0, 100) < nPer)
+		if(Random.Range(0, 100) < m_nHawkeyePer)
 		{
 			return true;
 		}
@@ -762,8 +761,7 @@ public class Battle : MonoBehaviour {
 	}
 	public bool IsCounter()
 	{
-		int nPer = m_nCounterPer;
-		if(Random.Range(0, 100) < nPer)
+		if(Random.Range(0, 100) < m_nCounterPer)
 		{
 			return true;
 		}
@@ -1446,7 +1444,7 @@ public class Battle : MonoBehaviour {
 			{
 				ITEM_UNIT[] OwnItemTbl = chara.m_OwnItemTbl;
 				Item	item;
-				for(int i = 0; i < 100; ++i)
+				for(int i = 0; i < Chara.MAX_OWN_ITEM; ++i)
 				{
 					if(OwnItemTbl[i].nID == -1)
 					{
@@ -1503,7 +1501,7 @@ public class Battle : MonoBehaviour {
 						continue;
 					}
 					
-					C.ASSERT (nID >= 0 && nID < 64);
+					C.ASSERT (nID >= 0 && nID < SkillCtr.MAX_SKILL);
 					Skill	skill = m_SkillCtr.GetSkill(nID);
 					if(skill.m_strName.Length == 0)
 					{
@@ -1722,7 +1720,7 @@ public class Battle : MonoBehaviour {
 		Item	item = null;
 		int	nNum = 0;
 		int i;
-		for(i = 0; i < 100; i++)
+		for(i = 0; i < Chara.MAX_OWN_ITEM; i++)
 		{
 			if(OwnItemTbl[i].nID == -1)
 			{
@@ -1748,7 +1746,7 @@ public class Battle : MonoBehaviour {
 			nNum++;
 		}
 		// This is reached when the index was past the last usable item; nothing is consumed.
-		if(i >= 100)
+		if(i >= Chara.MAX_OWN_ITEM)
 		{
 			return;
 		}
@@ -1793,7 +1791,7 @@ public class Battle : MonoBehaviour {
 				continue;
 			}
 			
-			C.ASSERT (nID >= 0 && nID < 64);
+			C.ASSERT (nID >= 0 && nID < SkillCtr.MAX_SKILL);
 			skill = m_SkillCtr.GetSkill(nID);
 			if(skill.m_strName.Length == 0)
 			{
@@ -1872,8 +1870,7 @@ public class Battle : MonoBehaviour {
 						break;
 					}
 
-					int nPer = eSkill.m_nEmergeHitPer;
-					if(Random.Range(0, 100) < nPer)
+					if(Random.Range(0, 100) < eSkill.m_nEmergeHitPer)
 					{
 						skill = eSkill;
 						break;
@@ -1912,8 +1909,7 @@ public class Battle : MonoBehaviour {
 							skill = eSkill;
 							break;
 						}
-						int nPer = eSkill.m_nEmergeHitPer;
-						if(Random.Range(0, 100) < nPer)
+						if(Random.Range(0, 100) < eSkill.m_nEmergeHitPer)
 						{
 							skill = eSkill;
 							break;
@@ -2217,7 +2213,7 @@ public class Battle : MonoBehaviour {
 		{
 			for(i = 1; i <= 99; i++)
 			{
-				if((nLevel + i) > 99)
+				if((nLevel + i) > Chara.MAX_LV)
 				{
 					break;
 				}
@@ -2261,7 +2257,7 @@ public class Battle : MonoBehaviour {
 		{
 			for(i = 1; i <= 99; i++)
 			{
-				if((nLevel + i) > 99)
+				if((nLevel + i) > Chara.MAX_LV)
 				{
 					break;
 				}
@@ -3274,7 +3270,7 @@ public class Battle : MonoBehaviour {
 		int nLeftExp = 0;
 		
 		// At level 99, or with no experience table, the gauge and experience gain are skipped.
-		if((m_Chara.m_nLV < 99) && (m_Chara.m_Ability[2].nExp > 0))	// 99はカンストのため変更なし
+		if((m_Chara.m_nLV < Chara.MAX_LV) && (m_Chara.m_Ability[2].nExp > 0))	// 99はカンストのため変更なし
 		{
 			int nAdd = m_Enemy.m_nExp;
 			// From level 42, gained experience is divided by 10. The remaining experience shown is
@@ -3595,13 +3591,13 @@ public class Battle : MonoBehaviour {
 		m_fTime = Time.time;
 		
 		Vector2 v = new Vector2(1.0f, 1.0f);
-		for(int i = 0; i < 22; ++i)
+		for(int i = 0; i < MAX_RESULT; ++i)
 		{
 			m_Result[i].GetComponent<SpriteRenderer>().enabled = false;
 			C.SetScale(m_Result[i], v);
 		}
 		
-		for(int i = 0; i < 11; ++i)
+		for(int i = 0; i < MAX_NUM_SPT; ++i)
 		{
 			m_ResultNum[i].EraseNum();
 		}
@@ -3650,7 +3646,7 @@ public class Battle : MonoBehaviour {
 			pt.y = ptAfter.y + 7;
 			
 			// The HP label is sprite 18. The other four labels use 20 through 23, which skips 19.
-			int nHP = 18 + i;
+			int nLabel = 18 + i;
 			if(i == 0)
 			{
 				vt = C.ConvertWorldPos(pt.x + 2, pt.y + 3);
@@ -3658,9 +3654,9 @@ public class Battle : MonoBehaviour {
 			else
 			{
 				vt = C.ConvertWorldPos(pt.x, pt.y + 3);
-				nHP++;
+				nLabel++;
 			}
-			C.SetObject(m_Result[i + 9], m_sptBattle[nHP], vt.x, vt.y, 14, true);
+			C.SetObject(m_Result[i + 9], m_sptBattle[nLabel], vt.x, vt.y, 14, true);
 			
 			m_ResultNum[i + 1].Ready(m_sptNum[0]);
 			m_ResultNum[i + 1].SetNumRight(nUp[i], new Point(pt.x + 200, pt.y + 3), new Size(18, 26));
@@ -3727,7 +3723,7 @@ public class Battle : MonoBehaviour {
 				{
 					C.SetObject(m_Result[20], m_sptBattle[32], vt.x, vt.y, 14, true);
 					
-					C.ASSERT (nSkillLV >= 0 && nSkillLV < 64);
+					C.ASSERT (nSkillLV >= 0 && nSkillLV < SkillCtr.MAX_SKILL);
 					Skill	skill = m_Chara.m_SkillCtr.GetSkill(nSkillLV);
 					if(skill.m_strName.Length > 0)
 					{
@@ -3742,7 +3738,7 @@ public class Battle : MonoBehaviour {
 				{
 					C.SetObject(m_Result[20], m_sptBattle[33], vt.x, vt.y, 14, true);
 					
-					C.ASSERT (nCharaticLV >= 0 && nCharaticLV < 50);
+					C.ASSERT (nCharaticLV >= 0 && nCharaticLV < CharaticCtr.MAX_CHARATIC);
 					Charatic	charatic = m_Chara.m_CharaticCtr.GetCharatic(nCharaticLV);
 					if(charatic.m_strName.Length > 0)
 					{
@@ -3919,42 +3915,42 @@ public class Battle : MonoBehaviour {
 	
 	private int GetDP()
 	{
-		int	nAP = m_Chara.GetDP();
+		int	nDP = m_Chara.GetDP();
 		for(int i = 0; i < 3; ++i)
 		{
-			nAP += m_nChangeTbl[i][23];
+			nDP += m_nChangeTbl[i][23];
 		}
-		return nAP;
+		return nDP;
 	}
 	
 	private int GetRDP()
 	{
-		int	nAP = m_Chara.GetRDP();
+		int	nRDP = m_Chara.GetRDP();
 		for(int i = 0; i < 3; ++i)
 		{
-			nAP += m_nChangeTbl[i][24];
+			nRDP += m_nChangeTbl[i][24];
 		}
-		return nAP;
+		return nRDP;
 	}
 	
 	private int GetSPD()
 	{
-		int	nAP = m_Chara.GetSPD();
+		int	nSPD = m_Chara.GetSPD();
 		for(int i = 0; i < 3; ++i)
 		{
-			nAP += m_nChangeTbl[i][25];
+			nSPD += m_nChangeTbl[i][25];
 		}
-		return nAP;
+		return nSPD;
 	}
 	
 	private int GetMaxHP()
 	{
-		int	nAP = m_Chara.MaxHP();
+		int	nMaxHP = m_Chara.MaxHP();
 		for(int i = 0; i < 3; ++i)
 		{
-			nAP += m_nChangeTbl[i][26];
+			nMaxHP += m_nChangeTbl[i][26];
 		}
-		return nAP;
+		return nMaxHP;
 	}
 	
 	public bool IsEnemySkill()
@@ -4042,9 +4038,9 @@ public class Battle : MonoBehaviour {
 
 	private int GetEnemySPD()
 	{
-		int	nRES = m_Enemy.m_nSPD;
-		nRES += GetChange(45);
-		return nRES;
+		int	nSPD = m_Enemy.m_nSPD;
+		nSPD += GetChange(45);
+		return nSPD;
 	}
 
 	public void ChangeHP(int value)
@@ -4247,7 +4243,7 @@ public class Battle : MonoBehaviour {
 		{
 			if(m_Chara.m_nStateTbl[i] > 0)
 			{
-				if(nPos >= 5)
+				if(nPos >= MAX_ERROR)
 				{
 					break;
 				}
@@ -4261,7 +4257,7 @@ public class Battle : MonoBehaviour {
 		{
 			if(m_nChangeTbl[2][i] < 0)
 			{
-				if(nPos >= 5)
+				if(nPos >= MAX_ERROR)
 				{
 					break;
 				}
@@ -4291,7 +4287,7 @@ public class Battle : MonoBehaviour {
 	
 	private void EraseError()
 	{
-		for(int i = 0; i < 5; ++i)
+		for(int i = 0; i < MAX_ERROR; ++i)
 		{
 			m_Error[i].GetComponent<SpriteRenderer>().enabled = false;
 		}
