@@ -237,7 +237,7 @@ public class EnemyAction : MonoBehaviour {
 		this.gameObject.transform.localScale = (Vector3)vt;
 		m_Right.transform.localScale = (Vector3)vt;
 		m_Left.transform.localScale = (Vector3)vt;
-		m_fBottom = RUSH_SCALE;
+		m_fBottom = 1.3f;
 		m_nNow = 0;
 		m_nStart = 0;
 		m_fMoveTime = Time.time;
@@ -473,9 +473,9 @@ public class EnemyAction : MonoBehaviour {
 				}
 				return;
 			}
-			// The boss skill needs full enemy TP, counted against MAX_CMD (100), and more than 1 s
+			// The boss skill needs full enemy TP (100), and more than 1 s
 			// since the last charge.
-			if( bRushMove && m_Battle.IsEnemySkill() == true && m_Battle.GetEnemyTP() >= MAX_CMD && m_fRushTime > 1f ){
+			if( bRushMove && m_Battle.IsEnemySkill() == true && m_Battle.GetEnemyTP() >= 100 && m_fRushTime > 1f ){
 				m_Weak.GetComponent<SpriteRenderer>().enabled = false;
 				m_Weak.GetComponent<Collider2D>().enabled = false;
 				m_Battle.StartLastBossSkill();
@@ -1074,8 +1074,8 @@ public class EnemyAction : MonoBehaviour {
 			}else if( strArr[k][0] == '*' ){
 				int nStar = 0;
 				// Counts leading '*' characters, and that count is the length of the block to
-				// repeat. The scan stops at MAX_CMD/5, which is 20 stars.
-				for( ; nStar < MAX_CMD/5; nStar ++ ){
+				// repeat. The scan stops at 20 stars.
+				for( ; nStar < 20; nStar ++ ){
 					if( strArr[k][nStar] != '*' ) break;
 				}
 				strData = strArr[k].Substring( nStar );
