@@ -621,19 +621,19 @@ public class EnemyAction : MonoBehaviour {
 		m_fBossTime = m_fBossTime + delta;
 		// The arm timer wraps to 0 once it exceeds BOSS_TIME, so the swing cycle repeats.
 		if( m_fBossTime > BOSS_TIME ) m_fBossTime = 0f;
-		float fScale;
+		float fAngle;
 		if( m_fBossTime < BOSS_TIME / 2f ){
 			// Arm angle ramps linearly from -15 to +10 degrees and back over BOSS_TIME. At 1.5 s
 			// it reaches 1.5/1.5*25-15 = 10.
-			fScale = m_fBossTime / ( BOSS_TIME / 2f ) * 25f - 15f;
+			fAngle = m_fBossTime / ( BOSS_TIME / 2f ) * 25f - 15f;
 		}else{
-			fScale = ( BOSS_TIME - m_fBossTime ) / ( BOSS_TIME / 2f ) * 25f - 15f;
+			fAngle = ( BOSS_TIME - m_fBossTime ) / ( BOSS_TIME / 2f ) * 25f - 15f;
 		}
 		Vector3 vtAngle = m_Right.transform.localEulerAngles;
-		vtAngle.z = fScale;
+		vtAngle.z = fAngle;
 		m_Right.transform.localEulerAngles = vtAngle;
 		vtAngle = m_Left.transform.localEulerAngles;
-		vtAngle.z = fScale;
+		vtAngle.z = fAngle;
 		m_Left.transform.localEulerAngles = vtAngle;
 	}
 	private void UpdateWeak()
