@@ -26,8 +26,7 @@ public class GameBow : MonoBehaviour
     /// </summary>
     private const int SLOPE_ANGLE	= 40;
     /// <summary>
-    /// TOP and BOTTOM are the screen heights the aim can target. HitArrow also subtracts TOP from
-    /// SkillTP, so changing TOP changes skill damage as well.
+    /// TOP and BOTTOM are the screen heights the aim can target.
     /// </summary>
     private const int TOP			= 100;
     private const int BOTTOM		= 530;
@@ -1491,7 +1490,7 @@ public class GameBow : MonoBehaviour
             nAddTP = 8;
         }
         // Skill 1 multiplies damage by 2.25, other skills by 1.35. Then up to 70% more is added
-        // from SkillTP above TOP: with base 100, skill 5 and SkillTP 150, 135 becomes 135+47=182.
+        // from SkillTP above 100: with base 100, skill 5 and SkillTP 150, 135 becomes 135+47=182.
         if( m_nSkill > 0 ) {
             if( m_nSkill == 1 ) {
                 nDamage = (int)(nDamage*2.25f);
@@ -1500,7 +1499,7 @@ public class GameBow : MonoBehaviour
                 nDamage = (int)(nDamage*1.35f);
             }
             // SkillTP is expected to be in 100..200 here, as the assert checks.
-            int nPlusBar = m_Battle.SkillTP - TOP;
+            int nPlusBar = m_Battle.SkillTP - 100;
             C.ASSERT( nPlusBar>=0 && nPlusBar<=100 );
             nDamage += (int)((float)nDamage * (nPlusBar*0.7f/100.0f));
         }
