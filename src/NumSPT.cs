@@ -4,7 +4,7 @@ using UnityEngine;
 /// Sprite version of NumGUI: up to five digit sprites scaled to the requested size in world units.
 /// </summary>
 public class NumSPT {
-	GameObject[] m_GameObject = new GameObject[5];
+	GameObject[] m_GameObject = new GameObject[MAX_DIGIT];
 	const int MAX_DIGIT = 5;
 	Sprite[] m_Sprite = new Sprite[10];
 	Vector2[] m_vtPos = new Vector2[MAX_DIGIT];
@@ -52,7 +52,7 @@ public class NumSPT {
 	// ソーティング設定
 	public void SetOrder( int order ) {
 		m_nOrder = order;
-		for( int i = 0 ; i < 5 ; i++ ) {
+		for( int i = 0 ; i < MAX_DIGIT ; i++ ) {
 			m_GameObject[i].GetComponent<SpriteRenderer>().sortingOrder = order;
 		}
 	}
