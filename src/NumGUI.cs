@@ -5,7 +5,7 @@ using UnityEngine;
 /// images indexed 0-9.
 /// </summary>
 public class NumGUI {
-	GameObject[] m_GameObject = new GameObject[5];
+	GameObject[] m_GameObject = new GameObject[MAX_DIGIT];
 	const int MAX_DIGIT = 5;
 	Texture2D[] m_Texture = new Texture2D[10];
 	RECT[] m_rcAREA = new RECT[MAX_DIGIT];
