@@ -63,17 +63,17 @@ public class Balloon {
 
 		// Text up to three characters starts 4/15 of the width in at size 19. Longer text starts
 		// 3/15 in at size 17, so a width of 150 gives 40 or 30. str must not be null.
-		float width = m_rcArea.x + m_rcArea.width * 4.0f / 15.0f;
+		float left = m_rcArea.x + m_rcArea.width * 4.0f / 15.0f;
 		// text size
 		if(str.Length <= 3) {
 			m_styleText.fontSize = C.DeviceFontSize(19);
 		}
 		else {
 			m_styleText.fontSize = C.DeviceFontSize(17);
-			width = m_rcArea.x + m_rcArea.width * 3.0f / 15.0f;
+			left = m_rcArea.x + m_rcArea.width * 3.0f / 15.0f;
 		}
 
-		m_rcText = C.GetWorldToScreenRect(new Rect(width, m_rcArea.y - m_rcArea.height * 0.34f, m_rcArea.width, m_styleText.fontSize));
+		m_rcText = C.GetWorldToScreenRect(new Rect(left, m_rcArea.y - m_rcArea.height * 0.34f, m_rcArea.width, m_styleText.fontSize));
 		// The y value is flipped because GUI coordinates count y down from the top of the screen.
 		m_rcText.y = Screen.height - m_rcText.y;
 	}
