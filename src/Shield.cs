@@ -145,7 +145,7 @@ public class Shield:MonoBehaviour
 				// that point stops the press.
 				if(hit && hit.gameObject.name == "Shield"){
 					m_bPush = true;
-					// The click and the drag position at 399 both convert with z left at zero, so
+					// The click and the drag position below both convert with z left at zero, so
 					// their difference compares like with like.
 					m_vtClick = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 
