@@ -237,7 +237,7 @@ public class EnemyAction : MonoBehaviour {
 		this.gameObject.transform.localScale = (Vector3)vt;
 		m_Right.transform.localScale = (Vector3)vt;
 		m_Left.transform.localScale = (Vector3)vt;
-		m_fBottom = RUSH_SCALE;
+		m_fBottom = 1.3f;
 		m_nNow = 0;
 		m_nStart = 0;
 		m_fMoveTime = Time.time;
@@ -473,9 +473,9 @@ public class EnemyAction : MonoBehaviour {
 				}
 				return;
 			}
-			// The boss skill needs full enemy TP, counted against MAX_CMD (100), and more than 1 s
+			// The boss skill needs full enemy TP (100), and more than 1 s
 			// since the last charge.
-			if( bRushMove && m_Battle.IsEnemySkill() == true && m_Battle.GetEnemyTP() >= MAX_CMD && m_fRushTime > 1f ){
+			if( bRushMove && m_Battle.IsEnemySkill() == true && m_Battle.GetEnemyTP() >= 100 && m_fRushTime > 1f ){
 				m_Weak.GetComponent<SpriteRenderer>().enabled = false;
 				m_Weak.GetComponent<Collider2D>().enabled = false;
 				m_Battle.StartLastBossSkill();
@@ -621,19 +621,19 @@ public class EnemyAction : MonoBehaviour {
 		m_fBossTime = m_fBossTime + delta;
 		// The arm timer wraps to 0 once it exceeds BOSS_TIME, so the swing cycle repeats.
 		if( m_fBossTime > BOSS_TIME ) m_fBossTime = 0f;
-		float fScale;
+		float fAngle;
 		if( m_fBossTime < BOSS_TIME / 2f ){
 			// Arm angle ramps linearly from -15 to +10 degrees and back over BOSS_TIME. At 1.5 s
 			// it reaches 1.5/1.5*25-15 = 10.
-			fScale = m_fBossTime / ( BOSS_TIME / 2f ) * 25f - 15f;
+			fAngle = m_fBossTime / ( BOSS_TIME / 2f ) * 25f - 15f;
 		}else{
-			fScale = ( BOSS_TIME - m_fBossTime ) / ( BOSS_TIME / 2f ) * 25f - 15f;
+			fAngle = ( BOSS_TIME - m_fBossTime ) / ( BOSS_TIME / 2f ) * 25f - 15f;
 		}
 		Vector3 vtAngle = m_Right.transform.localEulerAngles;
-		vtAngle.z = fScale;
+		vtAngle.z = fAngle;
 		m_Right.transform.localEulerAngles = vtAngle;
 		vtAngle = m_Left.transform.localEulerAngles;
-		vtAngle.z = fScale;
+		vtAngle.z = fAngle;
 		m_Left.transform.localEulerAngles = vtAngle;
 	}
 	private void UpdateWeak()
@@ -1074,8 +1074,8 @@ public class EnemyAction : MonoBehaviour {
 			}else if( strArr[k][0] == '*' ){
 				int nStar = 0;
 				// Counts leading '*' characters, and that count is the length of the block to
-				// repeat. The scan stops at MAX_CMD/5, which is 20 stars.
-				for( ; nStar < MAX_CMD/5; nStar ++ ){
+				// repeat. The scan stops at 20 stars.
+				for( ; nStar < 20; nStar ++ ){
 					if( strArr[k][nStar] != '*' ) break;
 				}
 				strData = strArr[k].Substring( nStar );
