@@ -30,7 +30,7 @@ public class EventCtr {
 	protected EventRoot[] m_EventRoot = new EventRoot[MAX_LINK];
 
 	// 顔グラフィックテーブル
-	protected bool[] m_FaceTbl = new bool[MAX_JUMP];
+	protected bool[] m_FaceTbl = new bool[FaceCtr.MAX_FACE];
 
 	// 実行コードテーブル
 	protected bool[] m_nExecType1 = new bool[1002];
@@ -239,7 +239,7 @@ public class EventCtr {
 		}
 		
 		// 顔グラフィックテーブル
-		for (int i = 0; i < MAX_JUMP; i++) {
+		for (int i = 0; i < FaceCtr.MAX_FACE; i++) {
 			m_FaceTbl[i] = false;
 		}
 	}
@@ -488,7 +488,7 @@ public class EventCtr {
 						// 顔グラフィックテーブルを作る
 						// ------------------------------
 						if (nExec == ID.EV_TEXT && nData1 != -1) {
-							C.ASSERT (nData1 >= 0 && nData1 < MAX_JUMP);
+							C.ASSERT (nData1 >= 0 && nData1 < FaceCtr.MAX_FACE);
 							m_FaceTbl[nData1] = true;
 						}
 					}
