@@ -567,10 +567,10 @@ public class Map : MonoBehaviour {
 
             // 顔フラグを見て、画像ファイルをロード
             bool[] bFaceTbl = m_EventCtr.GetFaceTbl();
-            // The face flag table is indexed up to MAX_EFFECT_STOCK entries. m_strFace has only 10
+            // The face flag table is indexed up to FaceCtr.MAX_FACE entries. m_strFace has only 10
             // slots, so more than 10 flagged faces overruns it. The ASSERT below only reports this
             // after the write has already happened.
-            for (int i = 0; i < MAX_EFFECT_STOCK; i++) {
+            for (int i = 0; i < FaceCtr.MAX_FACE; i++) {
                 if (bFaceTbl[i]) {
 
                     Face face = m_FaceCtr.GetRealFace(i);
