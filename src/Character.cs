@@ -809,10 +809,10 @@ public int AddItem(ITEM_UNIT unit) {
            (m_OwnItemTbl[i].nPlus == unit.nPlus)) {
             // 強化アイテムは９９、防具などは１０まで
             if(item.Target >= (int)TARGET.ENHANCE_ARMS && item.Target <= (int)TARGET.EQUIP_PIECE) {
-				// Enhancement materials (ENHANCE_ARMS..EQUIP_PIECE) stack to MAX_LV (99), and
+				// Enhancement materials (ENHANCE_ARMS..EQUIP_PIECE) stack to 99, and
 				// everything else stacks to 10. A full stack returns -1 and does not spill into a
 				// new slot.
-				if(m_OwnItemTbl[i].nNum >= Chara.MAX_LV) {
+				if(m_OwnItemTbl[i].nNum >= 99) {
 					return -1;
 				}
             }
