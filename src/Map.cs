@@ -357,7 +357,7 @@ public class Map : MonoBehaviour {
         m_strStartMap = Conv.ReadStr(br);
         m_ptStart = Conv.ReadPoint(br);
         m_ptStartLeftup = Conv.ReadPoint(br);
-        m_nStartID = (int)Conv.ReadInt(br);
+        m_nStartID = Conv.ReadInt(br);
 
         Conv.ReadBool(br);
 
@@ -518,8 +518,8 @@ public class Map : MonoBehaviour {
             }
 
             // 歩いた後
-            m_nMinFree = (int)Conv.ReadInt(br);
-            m_nMaxFree = (int)Conv.ReadInt(br);
+            m_nMinFree = Conv.ReadInt(br);
+            m_nMaxFree = Conv.ReadInt(br);
 
             // The footprint buffer is rebuilt or cleared only on an initial load. A reload with
             // bInit false keeps the previous buffer, even if the new map's size differs. Every use
@@ -647,7 +647,7 @@ public class Map : MonoBehaviour {
                 // value instead, because RefreshUpper tests move == 2 on it.
                 for (int i = 0; i < CELL_MAX; i++) m_bMoveTbl[i] = BitConverter.ToInt32(jmp, i * 4) != 0 ? true : false;
 
-                m_nBkgndNum = (int)Conv.ReadInt(br);	// 背景数
+                m_nBkgndNum = Conv.ReadInt(br);	// 背景数
 
                 for (int i = 0; i < 5; i++) m_strBkgnd[i] = Conv.ReadStr(br);	//背景イメージ用の文字列
 
