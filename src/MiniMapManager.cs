@@ -395,9 +395,9 @@ public class MiniMapManager
 			return;
 		}
 		Point posNow;
-		// While Move is 8 the search starts from the current cell; otherwise from the cell being
+		// While Move is STOP the search starts from the current cell; otherwise from the cell being
 		// moved to.
-		if(m_Rpg.Move == 8) posNow = m_Rpg.Now.Clone();
+		if(m_Rpg.Move == Rpg.STOP) posNow = m_Rpg.Now.Clone();
 		else                posNow = m_Rpg.Next.Clone();
 		Point posGoal = new Point();
 		posGoal.x = pt.x + m_ptLeftup.x;
