@@ -100,8 +100,8 @@ public int[]     m_nCharaticLV = new int[MAX_LV+2];
 public ITEM_UNIT[] m_OwnItemTbl = new ITEM_UNIT[MAX_OWN_ITEM];     // 所有アイテム
 public ITEM_UNIT[] m_Equip = new ITEM_UNIT[6];             // 装備
 
-public bool[]    m_bGainSkillTbl = new bool[64];   // 覚えた技
-public bool[]    m_bGainCharaticTbl = new bool[50];  // 獲得したクセ
+public bool[]    m_bGainSkillTbl = new bool[SkillCtr.MAX_SKILL];   // 覚えた技
+public bool[]    m_bGainCharaticTbl = new bool[CharaticCtr.MAX_CHARATIC];  // 獲得したクセ
 
 public int[]    m_SetItemTbl = new int[5];      // 戦闘中セットアイテム
 public int[]    m_SetSkillTbl = new int[5];     // 戦闘中セット技
@@ -202,10 +202,10 @@ public Chara(Chara chara) {
         m_Equip[i] = chara.m_Equip[i];
     }
 
-    for(int i=0; i<64; i++) {
+    for(int i=0; i<SkillCtr.MAX_SKILL; i++) {
         m_bGainSkillTbl[i] = chara.m_bGainSkillTbl[i];
     }
-    for(int i=0; i<50; i++) {
+    for(int i=0; i<CharaticCtr.MAX_CHARATIC; i++) {
         m_bGainCharaticTbl[i] = chara.m_bGainCharaticTbl[i];
     }
 
@@ -265,10 +265,10 @@ void New(string strName) {
         m_Equip[i].nPlus = 0;
     }
     
-    for(int i=0; i<64; i++) {
+    for(int i=0; i<SkillCtr.MAX_SKILL; i++) {
         m_bGainSkillTbl[i] = false;
     }
-    for(int i=0; i<50; i++) {
+    for(int i=0; i<CharaticCtr.MAX_CHARATIC; i++) {
         m_bGainCharaticTbl[i] = false;
     }
     
@@ -353,10 +353,10 @@ public void Load(System.IO.BinaryReader br) {
         m_Equip[i].nPlus = Conv.ReadInt(br);
     }
 
-    for(int i=0; i<64; i++) {
+    for(int i=0; i<SkillCtr.MAX_SKILL; i++) {
         m_bGainSkillTbl[i] = Conv.ReadBool(br);
     }
-    for(int i=0; i<50; i++) {
+    for(int i=0; i<CharaticCtr.MAX_CHARATIC; i++) {
         m_bGainCharaticTbl[i] = Conv.ReadBool(br);
     }
 
@@ -645,7 +645,7 @@ public int GetHawkeyePlus() {
     for(int i=1; i<=m_nLV; i++) {
 		int id = m_nCharaticLV[i];
 		if(id != -1) {
-		    C.ASSERT(id >= 0 && id < 50);
+		    C.ASSERT(id >= 0 && id < CharaticCtr.MAX_CHARATIC);
 	        // m_CharaticCtr is used here without an assert; it must be set before the call.
 	        Charatic charatic = m_CharaticCtr.GetCharatic(id);
 	        if(charatic.m_strName.Length > 0) {
@@ -677,7 +677,7 @@ public int GetCounterPlus() {
     for(int i=1; i<=m_nLV; i++) {
 		int id = m_nCharaticLV[i];
 		if(id != -1) {
-		    C.ASSERT(id >= 0 && id < 50);
+		    C.ASSERT(id >= 0 && id < CharaticCtr.MAX_CHARATIC);
 	        Charatic charatic = m_CharaticCtr.GetCharatic(id);
 	        if(charatic.m_strName.Length > 0) {
                 if(charatic.m_nTarget == (int)TARGET.COUNTER) {
@@ -929,7 +929,7 @@ public void LevelUp() {
         // treated as an empty table entry and is not granted.
         int nGain = m_nSkillLV[ m_nLV ];
         if(nGain != -1) {
-            C.ASSERT(nGain >= 0 && nGain < 64);
+            C.ASSERT(nGain >= 0 && nGain < SkillCtr.MAX_SKILL);
 
             Skill gainSkill = m_SkillCtr.GetSkill(nGain);
             if(gainSkill.m_strName.Length > 0) {
@@ -942,7 +942,7 @@ public void LevelUp() {
 
         nGain = m_nCharaticLV[ m_nLV ];
         if(nGain != -1) {
-            C.ASSERT(nGain >= 0 && nGain < 50);
+            C.ASSERT(nGain >= 0 && nGain < CharaticCtr.MAX_CHARATIC);
 
             Charatic gainCharatic = m_CharaticCtr.GetCharatic(nGain);
             if(gainCharatic.m_strName.Length > 0) {
@@ -1022,7 +1022,7 @@ public void SetAdjustStatus() {
         m_nSPI = m_Ability[m_nLV].nSPI;
         m_nExp = m_Ability[m_nLV].nExp;
 
-        for(int i=0; i<64; i++) {
+        for(int i=0; i<SkillCtr.MAX_SKILL; i++) {
             m_bGainSkillTbl[i] = false;
         }
         C.ASSERT(m_SkillCtr != null);
@@ -1031,7 +1031,7 @@ public void SetAdjustStatus() {
         for(int i=1; i<=m_nLV; i++) {
             int nGain = m_nSkillLV[ i ];
             if(nGain != -1) {
-                C.ASSERT(nGain >= 0 && nGain < 64);
+                C.ASSERT(nGain >= 0 && nGain < SkillCtr.MAX_SKILL);
                 Skill gainSkill = m_SkillCtr.GetSkill(nGain);
                 if(gainSkill.m_strName.Length > 0) {
                     m_bGainSkillTbl[nGain] = true;
@@ -1040,14 +1040,14 @@ public void SetAdjustStatus() {
         }
 
 
-        for(int i=0; i<50; i++) {
+        for(int i=0; i<CharaticCtr.MAX_CHARATIC; i++) {
             m_bGainCharaticTbl[i] = false;
         }
         C.ASSERT(m_CharaticCtr != null);
         for(int i=1; i<=m_nLV; i++) {
             int nGain = m_nCharaticLV[ i ];
             if(nGain != -1) {
-                C.ASSERT(nGain >= 0 && nGain < 50);
+                C.ASSERT(nGain >= 0 && nGain < CharaticCtr.MAX_CHARATIC);
                 Charatic gainCharatic = m_CharaticCtr.GetCharatic(nGain);
                 if(gainCharatic.m_strName.Length > 0) {
                     m_bGainCharaticTbl[nGain] = true;
