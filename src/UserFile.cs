@@ -11,11 +11,11 @@ public class UserFile
 	public	double			m_dVersion;
 
 	public	int				m_nCodeNum;						// 以下のコード数
-	public	string[]		m_strCode	= new string[50];	// コードごとの文字列
+	public	string[]		m_strCode	= new string[C.MAX_CODE];	// コードごとの文字列
 
-	public	int[]			m_nReserved	= new int[100];			// 予約
+	public	int[]			m_nReserved	= new int[C.RESERVED_NUM];			// 予約
 
-	public	string[]		m_strReserved= new string[20];		// 予約テキスト
+	public	string[]		m_strReserved= new string[C.RESERVED_STR];		// 予約テキスト
 
 	public	string			m_strCheck;							// 確認用文字列
 
