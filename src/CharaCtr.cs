@@ -259,7 +259,7 @@ public class CharaCtr
 		chara.m_nSPI    = user.m_nSPI;
 		chara.m_nExp    = user.m_nExp;
 		chara.m_nPoint  = user.m_nPoint;
-		for ( int i = 0; i < 100; i++ ) {
+		for ( int i = 0; i < Chara.MAX_OWN_ITEM; i++ ) {
 			chara.m_OwnItemTbl[ i ].nID		= user.m_OwnItemTbl[ i ].nID;
 			chara.m_OwnItemTbl[ i ].nNum	= user.m_OwnItemTbl[ i ].nNum;
 			chara.m_OwnItemTbl[ i ].nPlus	= user.m_OwnItemTbl[ i ].nPlus;
@@ -269,7 +269,7 @@ public class CharaCtr
 			chara.m_Equip[ i ].nNum	= user.m_Equip[ i ].nNum;
 			chara.m_Equip[ i ].nPlus	= user.m_Equip[ i ].nPlus;
 		}
-		for ( int i = 0; i < 64; i++ ) {
+		for ( int i = 0; i < SkillCtr.MAX_SKILL; i++ ) {
 			chara.m_bGainSkillTbl[ i ] = ( user.m_GainSkillTbl[ i ] != 0 ? true : false);
 		}
 		for ( int i = 0; i < CharaticCtr.MAX_CHARATIC; i++ ) {
@@ -348,7 +348,7 @@ public class CharaCtr
 		user.m_nSPI    = chara.m_nSPI;
 		user.m_nExp    = chara.m_nExp;
 		user.m_nPoint  = chara.m_nPoint;
-		for ( int i = 0; i < 100; i++ ) {
+		for ( int i = 0; i < Chara.MAX_OWN_ITEM; i++ ) {
 			user.m_OwnItemTbl[ i ].nID	 = chara.m_OwnItemTbl[ i ].nID;
 			user.m_OwnItemTbl[ i ].nNum  = chara.m_OwnItemTbl[ i ].nNum;
 			user.m_OwnItemTbl[ i ].nPlus = chara.m_OwnItemTbl[ i ].nPlus;
@@ -358,7 +358,7 @@ public class CharaCtr
 			user.m_Equip[ i ].nNum  = chara.m_Equip[ i ].nNum;
 			user.m_Equip[ i ].nPlus = chara.m_Equip[ i ].nPlus;
 		}
-		for ( int i = 0; i < 64; i++ ) {
+		for ( int i = 0; i < SkillCtr.MAX_SKILL; i++ ) {
 			user.m_GainSkillTbl[ i ] = ( chara.m_bGainSkillTbl[ i ] ? (byte)1 : (byte)0 );
 		}
 		for ( int i = 0; i < CharaticCtr.MAX_CHARATIC; i++ ) {
