@@ -71,7 +71,7 @@ public class Map : MonoBehaviour {
     protected CELL[]   m_CellTbl2 = new CELL[CELL_MAX2];    // ２層目セルテーブル
     protected bool[] m_bMoveTbl = new bool[CELL_MAX];       // セルの移動可能テーブル
     protected int[] m_nMoveTbl2 = new int[CELL_MAX];        // ２層目の移動可能テーブル
-    protected string[] m_strBkgnd = new string[5];			// 背景セルイベント画像
+    protected string[] m_strBkgnd = new string[C.MAX_BKGND];			// 背景セルイベント画像
     protected byte[] m_byBkgndTbl = new byte[CELL_MAX];		// 背景テーブル
     protected bool[] m_bSwitch = new bool[1000];			// スイッチＯＮ−ＯＦＦ
     protected int[] m_nSwitchID = new int[1000];			// スイッチＩＤ
@@ -103,8 +103,8 @@ public class Map : MonoBehaviour {
     protected Action[] m_EffectStock = new Action[MAX_EFFECT_STOCK];// エフェクトストック
 
     // スプライトテーブル
-    protected string[] m_strFace = new string[10];      // 登録されている顔テーブルファイル名
-    protected Sprite[][] m_FaceSpriteTbl = new Sprite[10][]; // 顔の絵
+    protected string[] m_strFace = new string[FaceCtr.MAX_REGIST_FACE];      // 登録されている顔テーブルファイル名
+    protected Sprite[][] m_FaceSpriteTbl = new Sprite[FaceCtr.MAX_REGIST_FACE][]; // 顔の絵
     protected int m_nRegistFace;  // 登録されている顔数
 
     // 描画に関連する領域
@@ -335,7 +335,7 @@ public class Map : MonoBehaviour {
         m_AsiatoManager.Initialize();
 
         // Load FaceChip
-        for (int i = 0; i < 10; i++) { m_FaceSpriteTbl[i] = null; }
+        for (int i = 0; i < FaceCtr.MAX_REGIST_FACE; i++) { m_FaceSpriteTbl[i] = null; }
         for (int i = 0; i < m_nRegistFace; i++) {
            strFile = "Face/" + m_strFace[i];
            SetFaceSprite(m_FaceSpriteTbl, i, strFile);
@@ -581,7 +581,7 @@ public class Map : MonoBehaviour {
 
                     // 読み込んだグラフィック数＋１
                     m_nRegistFace++;
-                    C.ASSERT(m_nRegistFace <= 10);
+                    C.ASSERT(m_nRegistFace <= FaceCtr.MAX_REGIST_FACE);
                 }
             }
 
@@ -649,7 +649,7 @@ public class Map : MonoBehaviour {
 
                 m_nBkgndNum = Conv.ReadInt(br);	// 背景数
 
-                for (int i = 0; i < 5; i++) m_strBkgnd[i] = Conv.ReadStr(br);	//背景イメージ用の文字列
+                for (int i = 0; i < C.MAX_BKGND; i++) m_strBkgnd[i] = Conv.ReadStr(br);	//背景イメージ用の文字列
 
                 // These five ints are read only to advance the stream. Their values are dropped.
                 for (int i = 0; i < 5; i++) Conv.ReadInt(br);
