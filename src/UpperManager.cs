@@ -140,7 +140,7 @@ public class UpperManager
 	// ユニットを追加する
 	public void AddUpper( int x, int y, int nID )
 	{
-		Unit taget = null;
+		Unit target = null;
 
 
 		// 既に登録されている時は移動させる
@@ -148,30 +148,30 @@ public class UpperManager
 			Unit one = m_UpperList[i];
 			if( one != null ){
 				if( one.X == x && one.Y == y ){
-					taget = one;
-					taget.Check = true;
+					target = one;
+					target.Check = true;
 
 					// 違うユニット画像だったら差し替える
-					if( taget.ID != nID ){
-						taget.ID = nID;
+					if( target.ID != nID ){
+						target.ID = nID;
 						GameObject obj;
 						obj = m_ObjectList[i];
 						// nID must be a valid index into m_Cell.
 						obj.GetComponent<SpriteRenderer>().sprite = m_Cell[nID];
 						obj.GetComponent<SpriteRenderer>().enabled = true;
-						taget.GameObject = obj;
+						target.GameObject = obj;
 					}
 					break;
 				}
 			}
 		}
 
-		if( taget == null ){
-			taget = new Unit( Unit.UPPER, x, y, nID );
-			taget.Check = true;
+		if( target == null ){
+			target = new Unit( Unit.UPPER, x, y, nID );
+			target.Check = true;
 
 			int k = GetEmptyID();
-			m_UpperList[k] = taget;
+			m_UpperList[k] = target;
 
 			// ゲームオブジェクトを探す
 			GameObject obj;
@@ -179,10 +179,10 @@ public class UpperManager
 			obj.GetComponent<SpriteRenderer>().sprite = m_Cell[nID];
 			obj.GetComponent<SpriteRenderer>().enabled = true;
 
-			taget.GameObject = obj;
+			target.GameObject = obj;
 		}
 
-		taget.GameObject.transform.position = m_Map.GetPosition( taget );
+		target.GameObject.transform.position = m_Map.GetPosition( target );
 	}
 
 	// 空いているユニット配列番号を得る
