@@ -107,10 +107,10 @@ public class NamePad
 		}
 
 		// 入力連続位置
-		int x = 42;			// 幅
-		int y = 66;			// 開始Ｘ
-		int z = 116;		// Ｙ
-		int d = 51;			// 間隔
+		int nFontSize = 42;			// 幅
+		int nStartX = 66;			// 開始Ｘ
+		int nY = 116;		// Ｙ
+		int nGap = 51;			// 間隔
 
 		for( int i = 0 ; i < 4 ; i++ ) {
 			m_strInput[i] = string.Empty;
@@ -119,7 +119,7 @@ public class NamePad
 			m_ptInput[i] = new Point2( m_ptLeftup[2].x + m_sizeUnit[2].cx*i, m_ptLeftup[2].y );
 			m_InputGUI[i] = new TextGUI();
 			m_InputGUI[i].Text = string.Empty;
-			m_InputGUI[i].SetArea( y+d*i, z, x, m_InputStyle );
+			m_InputGUI[i].SetArea( nStartX+nGap*i, nY, nFontSize, m_InputStyle );
 		}
 		pos = m_Cursor.transform.position;
 		pos.x = m_ptInput[0].x;
