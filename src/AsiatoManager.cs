@@ -61,12 +61,12 @@ public class AsiatoManager {
 		
 		GameObject parent;
 		
-		Transform Boss_Map = m_Parent.transform.FindChild("Asiato");
-		if(Boss_Map == null) {
+		Transform transformAsiato = m_Parent.transform.FindChild("Asiato");
+		if(transformAsiato == null) {
 			parent = new GameObject("Asiato");
 			parent.transform.parent = m_Parent.transform;
 		} else {
-			parent = Boss_Map.gameObject;
+			parent = transformAsiato.gameObject;
 		}
 
 		for(int i = 0; i < num; i++) {
