@@ -9,10 +9,10 @@ public class Size
 	//-----------------------------------------------
 	// [データ構造]
 	//-----------------------------------------------
-	public Size(int w, int y)
+	public Size(int w, int h)
 	{
 		cx = w;
-		cy = y;
+		cy = h;
 	}
 	
 	public Size()
@@ -52,10 +52,10 @@ public class Size2
 	//-----------------------------------------------
 	// [データ構造]
 	//-----------------------------------------------
-	public Size2(float w, float y)
+	public Size2(float w, float h)
 	{
 		cx = w;
-		cy = y;
+		cy = h;
 	}
 	
 	public Size2()
