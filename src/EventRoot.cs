@@ -156,11 +156,10 @@ public class EventRoot
         }
 
         // データも空の場合
-        bool tf = m_Event[number].Chara == -1 &&
+        return m_Event[number].Chara == -1 &&
             m_Event[number].First.Next == null &&
             m_Event[number].Emerge == Event.EMERGE.NOT_EMERGE &&
             m_Event[number].Type == Event.TYPE.NORMAL;
-        return tf;
     }
 
 
