@@ -495,8 +495,8 @@ SCENES = {
 
 
 def common_events():
-    # 5: the warp wing's destination (Rpg.7.cs:108-121); 6: the escape rope (Rpg_1_Text_1.cs:609);
-    # 9: a tap on the radio (RPG.3.cs:96). Child 0 of each runs.
+    # 5: the warp wing's destination (Rpg.MenuPages.cs:108-121); 6: the escape rope (Rpg.ShopAndItems.cs:609);
+    # 9: a tap on the radio (Rpg.Input.cs:96). Child 0 of each runs.
     back_to_town_revival = cmd(EV_SET_REVIVAL_SPOT, 0x100 | DOWN, 0)
     return [
         event(5, 5, 0, page(commands=[se('se026'), cmd(EV_REVIVAL), back_to_town_revival])),
@@ -576,7 +576,7 @@ def town_events():
         text('Good luck, %n!$Mira', FACE, 1),
         label('end'),
     ]
-    # The banner hidden while he speaks; then the full-screen ad, one per 300 s (Rpg.11.cs:1067-1073).
+    # The banner hidden while he speaks; then the full-screen ad, one per 300 s (Rpg.EventScenes.cs:1067-1073).
     elder_waiting = [
         cmd(EV_EVENT_TURN, 0),
         cmd(EV_BANNER_AD_HIDE),
@@ -709,7 +709,7 @@ def field_events():
         # A material, the only one found without a battle: what the shops' sell-all buys.
         event(4, 1, 11, page(type=TREASURE, type_data=3)),
         # The entrance, where the town gate and the Warp Wing put the hero: after either, the step
-        # check at the end of the script (Rpg.8.cs:1231) runs it. The escape rope leads back to
+        # check at the end of the script (Rpg.SaveAndEvents.cs:1231) runs it. The escape rope leads back to
         # revival point 1; the Warp Wing does not work while an escape point is set.
         event(3, 5, 11, page(boot=STEP, commands=[
             cmd(EV_SET_ESCAPE, 1, UP),

@@ -2,9 +2,9 @@ using Xunit;
 
 // What the game asks of the ad plug-in, as look lists it. m_nCharge stays 0 (unpaid), so the
 // gates let the calls through: the registrations in Rpg.Awake (Rpg.cs:720-729), the banner at a
-// new game (Rpg.2.cs:340-343), and the elder's script (make_data.py elder_waiting) hiding and
+// new game (Rpg.GameLoop.cs:340-343), and the elder's script (make_data.py elder_waiting) hiding and
 // showing it and asking for the full-screen ad, at most one per 300 s from -180 s, so not
-// before 120 s of game time (Rpg.cs:271, Rpg.11.cs:1067-1073).
+// before 120 s of game time (Rpg.cs:271, Rpg.EventScenes.cs:1067-1073).
 public class AdTests
 {
 	[Fact]
