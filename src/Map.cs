@@ -76,7 +76,7 @@ public class Map : MonoBehaviour {
     protected bool[] m_bSwitch = new bool[1000];			// スイッチＯＮ−ＯＦＦ
     protected int[] m_nSwitchID = new int[1000];			// スイッチＩＤ
     protected Text m_SwitchText = new Text(1000);			// スイッチテキスト
-    protected bool[] m_bLocalSwitch = new bool[MAX_SCENE];	// ローカルスイッチ
+    protected bool[] m_bLocalSwitch = new bool[C.MAX_LOCAL_SWITCH];	// ローカルスイッチ
 
     protected short[,]  m_MapData;       // マップデータバッファ
     protected byte[,] m_UpperData;       // 上層レイヤーセットされているIDと参照しているパーツ
@@ -193,7 +193,7 @@ public class Map : MonoBehaviour {
             m_bSwitch[i] = false;
             m_nSwitchID[i] = i;
         }
-        for (int i = 0; i < MAX_SCENE; i++)
+        for (int i = 0; i < C.MAX_LOCAL_SWITCH; i++)
         {
             m_bLocalSwitch[i] = false;
         }

@@ -1120,8 +1120,8 @@ public partial class Rpg : Map {
 
 			if(number >= 0)
 			{
-				// Each page shows VIEW_FUNC_NUM slots. For example, with 10 per page, item 2 on
-				// page 1 is slot 12.
+				// Each page shows VIEW_FUNC_NUM slots. For example, with 20 per page, item 2 on
+				// page 1 is slot 22.
 				int file_num = number + m_nTestArea * VIEW_FUNC_NUM;
 				m_SelMenu.EraseMenu();
 

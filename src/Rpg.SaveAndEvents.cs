@@ -113,8 +113,8 @@ public partial class Rpg : Map
 			CheckUserFile (VIEW_FUNC_NUM, table, date, lv, next, place);
 
 			for (i=0; i<VIEW_FUNC_NUM; i++) {
-				// The slot number shown is offset by the chosen area, e.g. area 2 with
-				// VIEW_FUNC_NUM 10 gives slots 20 to 29.
+				// The slot number shown is offset by the chosen area, e.g. area 1 with
+				// VIEW_FUNC_NUM 20 gives slots 20 to 39.
 				nNum = i + m_nTestArea * VIEW_FUNC_NUM;
 				dateTime = date [i];
 				if (table [i]) {
@@ -1176,8 +1176,8 @@ public partial class Rpg : Map
 		// Wait が0じゃないなら
 		if(m_Wait != 0f){
 
-			// With double speed on, the wait is divided by FF_SCALE; with FF_SCALE of 2, a 1.0
-			// second wait ends after 0.5 seconds.
+			// With double speed on, the wait is divided by FF_SCALE; with FF_SCALE of 2.5, a 1.0
+			// second wait ends after 0.4 seconds.
 			float wait = m_Wait;
 			//　２倍速がＯＮなら
 			if(m_bToggle && m_bToggleON){
