@@ -446,7 +446,7 @@ ENEMIES = {
     GIANT_RABBIT: enemy('Giant Rabbit', 'boss.png', hp=60, ap=14, dp=6, rdp=4, spd=6, exp=40,
                         money=50, drop=POTION, drop_per=100.0, drop2=-1, drop2_per=0.0,
                         kind=2, lv=3,
-                        # An enemy skill on target 20 takes the hero's HP (Battle.cs:2648)
+                        # An enemy skill on target 20 takes the hero's HP (Battle.cs:2644)
                         skills=(enemy_skill('Right Paw', action(INC_HP, -6, se_key='se034',
                                                                 msgs=('The right paw swipes!',
                                                                       '', 'It missed.'))),
@@ -483,7 +483,7 @@ def ability(lv):
                 exp=10 * (lv - 1) * lv if lv >= 1 else 0, need=0)
 
 
-# Scenes: 0 the sage's tale (EV_SET_TOPIC 0), 3 played after a lost battle (Battle.cs:3166).
+# Scenes: 0 the sage's tale (EV_SET_TOPIC 0), 3 played after a lost battle (Battle.cs:3162).
 STEP_TOPIC, STEP_KEY_WAIT, STEP_FILTER = 0, 1, 2
 TOPIC_AREA = (70, 200, 470, 500)
 DIM = (STEP_FILTER, ((0, 0, 540, 960), 50, 0xFF000000))
@@ -709,7 +709,7 @@ def field_events():
         # A material, the only one found without a battle: what the shops' sell-all buys.
         event(4, 1, 11, page(type=TREASURE, type_data=3)),
         # The entrance, where the town gate and the Warp Wing put the hero: after either, the step
-        # check at the end of the script (Rpg.SaveAndEvents.cs:1231) runs it. The escape rope leads back to
+        # check at the end of the script (Rpg.SaveAndEvents.cs:1232) runs it. The escape rope leads back to
         # revival point 1; the Warp Wing does not work while an escape point is set.
         event(3, 5, 11, page(boot=STEP, commands=[
             cmd(EV_SET_ESCAPE, 1, UP),

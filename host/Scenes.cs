@@ -114,7 +114,7 @@ public static class Scenes
 		Child(battle, "Light", 0f, 0f).AddComponent<Light>();
 		Child(battle, "Target", 0f, 0f).AddComponent<SpriteRenderer>();
 		// Added last, so its Start follows its parts' Starts: in test mode it resets them at once
-		// (Battle.cs:437, GameBow.cs:347).
+		// (Battle.cs:437, GameBow.cs:346).
 		battle.AddComponent<Battle>();
 	}
 
