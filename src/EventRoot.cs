@@ -167,8 +167,8 @@ public class EventRoot
     public int GetValidNum()
     {
 
-        // The count starts at 1, so it counts every non-empty slot plus one; for example, 2
-        // non-empty slots give 3.
+        // Slot 0 always exists, so the count starts at 1 and the loop counts the other non-empty
+        // slots.
         int nValid = 1;
 
         // 参照データの場合は常に１で良い
@@ -177,7 +177,7 @@ public class EventRoot
             return 1;
         }
 
-        for (int i = 0; i < MAX_NUM; i++)
+        for (int i = 1; i < MAX_NUM; i++)
         {
             if (!IsEmpty(i))
             {
